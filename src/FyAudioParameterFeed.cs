@@ -1,0 +1,14 @@
+using UnityEngine;
+using System;
+using Sirenix.OdinInspector;
+
+[Serializable]
+public class FyAudioParameterFeed
+{
+	/// <summary>
+	/// Not serialized, so it has to be assigned at runtime.
+	/// </summary>
+	[NonSerialized]
+	public FyAudioParameter m_Parameter;
+	public FyFloatAsset m_ValueAsset;
+}

@@ -1,0 +1,20 @@
+using UnityEngine;
+using UnityEngine.Events;
+using System;
+
+//==================================================================================================================================================================================================
+[Serializable]
+public struct FyInteger
+{
+    /// <summary>
+    /// A null asset throws when it is not in value mode.
+    /// </summary>
+    public FyIntegerAsset       m_Asset;
+    public int                  m_Value;
+    public bool                 m_UseValue;
+    /// <summary>
+    /// Set and Get both need an asset when value mode is off.
+    /// </summary>
+    public int      Get()                   { return m_UseValue ? m_Value : m_Asset.Get(); }
+    public void     Set(int v)              { if (m_UseValue) m_Value = v; else m_Asset.Set(v); }
+}

@@ -1,0 +1,25 @@
+using UnityEngine;
+
+public class GenericItemAudio : MonoBehaviour
+{
+    public FyAudioPlayer m_PickupSound;
+    public FyAudioPlayer m_DeliverSound;
+
+    private void Awake()
+    {
+        // Static events that are never unsubscribed. Handlers stay attached after this object is
+        // destroyed.
+        PzItemHolder.OnItemPickedUp += OnItemPickedUp;
+        PzItemHolder.OnItemInserted += OnItemDeliver;
+    }
+
+    private void OnItemDeliver(PzItemHolder holder)
+    {
+        m_DeliverSound.Play();
+    }
+
+    private void OnItemPickedUp(PzItemHolder holder)
+    {
+        m_PickupSound.Play();
+    }
+}

@@ -1,0 +1,228 @@
+using System.Collections;
+using System.Collections.Generic;
+using UnityEngine;
+using System.Linq;
+/// <summary>
+/// Rotates groups of hex tiles around fixed pivots; solved when every solution tile sits within
+/// minDistance of a slot taken from the authored layout.
+/// </summary>
+public class HungarianHexManager : CustomPuzzle {
+    [System.Serializable]
+    public class HexSlot {
+        [HideInInspector]
+        public Vector3 m_position;
+        public bool m_IsConnected;
+
+        public HexSlot (Vector3 posiition) {
+            m_position = posiition;
+        }
+    }
+
+
+    public Transform[] m_RotatorPivots;
+    public List<HungarianHexTile> m_Tiles;
+
+    public Transform m_TileParent;
+
+    public FySequence m_TurnSequence;
+
+    public Transform m_InputCollidersParent;
+
+    public GameObject m_SolutionIndicatorPrefab;
+
+    public GameObject[] m_ButtonRenderers;
+
+    public FySequence m_SequenceHighglightButton;
+
+    private List<HungarianHexTile> tempClosestTiles;
+
+    private bool isBusy;
+
+    private float minDistance;
+
+    [SerializeField]
+    private List<HexSlot> m_AllHexSlots;
+
+    [Header ("Audio")]
+    public FyAudioPlayer audio_Turn;
+
+    public override void Awake () {
+        base.Awake ();
+        PrepareHexPuzzle ();
+    }
+
+    /// <summary>
+    /// Slots are recorded from the authored positions of solution tiles before any tile is moved,
+    /// so the authored layout defines the answer.
+    /// </summary>
+    private void PrepareHexPuzzle () {
+        m_AllHexSlots = new List<HexSlot> ();
+        List<Vector3> startPositions = new List<Vector3> ();
+        List<Vector3> gameplayPositions = new List<Vector3> ();
+        foreach (HungarianHexTile o in m_Tiles) {
+            if (o.m_IsSolution) {
+                HexSlot slot = new HexSlot (o.transform.position);
+                m_AllHexSlots.Add (slot);
+                Debug.Log(slot + " added!");
+                GameObject g = Instantiate (m_SolutionIndicatorPrefab, this.transform);
+                g.transform.position = o.transform.position;
+                g.transform.rotation = o.transform.rotation;
+
+            } else {
+                // Non-solution tiles stay as rotatable filler but are never drawn.
+                o.GetComponent<MeshRenderer> ().enabled = false;
+            }
+
+            // Tiles flagged as starting positions donate their positions to the solution tiles;
+            // the rest donate theirs to the non-solution tiles.
+            if (o.m_IsStartingPosition) {
+                startPositions.Add (o.transform.position);
+            } else {
+                gameplayPositions.Add (o.transform.position);
+            }
+        }
+
+        // Squared distance threshold, a tenth of the squared spacing of the first two pivots.
+        // Example: pivots 2 units apart give 4 * 0.1 = 0.4, so a tile counts as in a slot within
+        // about 0.63 units. Needs at least two pivots.
+        minDistance = Vector3.SqrMagnitude (m_RotatorPivots[0].transform.position - m_RotatorPivots[1].transform.position) * 0.1f;
+
+        int k = 0;
+        int f = 0;
+        // Requires as many starting-position tiles as solution tiles, and as many other tiles as
+        // non-solution tiles; otherwise the index runs past the list.
+        for (int i = 0; i < m_Tiles.Count; i++) {
+            if (m_Tiles[i].m_IsSolution) {
+                m_Tiles[i].transform.position = startPositions[k];
+                Debug.Log("set position to "+ m_Tiles[i].transform.position.ToString());
+                k++;
+            } else {
+                m_Tiles[i].transform.position = gameplayPositions[f];
+                Debug.Log ("set position to " + m_Tiles[i].transform.position.ToString ());
+                f++;
+            }
+
+        }
+
+        CheckConnectedTiles ();
+    }
+
+    public override void OnActivatePuzzle () {
+        base.OnActivatePuzzle ();
+        m_InputCollidersParent.gameObject.SetActive (true);
+    }
+    public override void OnDeactivatePuzzle () {
+        base.OnDeactivatePuzzle ();
+        m_InputCollidersParent.gameObject.SetActive (false);
+    }
+    /// <summary>
+    /// Input is ignored while a rotation runs; isBusy is cleared only by TurnRotationFinished.
+    /// </summary>
+    public void PlayerPressedButton (int i) {
+        if (!isBusy) {
+            StartCoroutine (ExecuteHungarialRotation (m_RotatorPivots[i]));
+
+            // Points the highlight sequence's first entry at the pressed button before replaying
+            // it.
+            m_SequenceHighglightButton.m_Entries[0].m_Object.m_Value = m_ButtonRenderers[i];
+            m_SequenceHighglightButton.Replay ();
+        }
+    }
+
+    /// <summary>
+    /// Waits a frame, then parents the six tiles nearest the pivot under the turn sequence so its
+    /// animation carries them around.
+    /// </summary>
+    private IEnumerator ExecuteHungarialRotation (Transform t) {
+        isBusy = true;
+
+        yield return 0;
+        Debug.Log (t.gameObject.name);
+        tempClosestTiles = FindClosestTiles (t.position);
+        m_TurnSequence.transform.position = t.transform.position;
+        m_TurnSequence.transform.localRotation = Quaternion.identity;
+
+        ParentTilesInList (tempClosestTiles, m_TurnSequence.transform, true);
+
+        m_TurnSequence.Replay ();
+        audio_Turn.Play ();
+    }
+    /// <summary>
+    /// Must be called when the turn sequence ends; without it isBusy stays set and tiles stay
+    /// parented to the turner.
+    /// </summary>
+    public void TurnRotationFinished () {
+        ParentTilesInList (tempClosestTiles, m_TileParent, false);
+        isBusy = false;
+        CheckConnectedTiles ();
+
+
+
+    }
+
+    /// <summary>
+    /// All solution tiles are reset to disconnected first, so a tile that left its slot gets its
+    /// leave feedback.
+    /// </summary>
+    private void CheckConnectedTiles () {
+        int count = 0;
+        foreach (HungarianHexTile tile in m_Tiles) {
+            if (tile.m_IsSolution) {
+                tile.SetConnectionStatus(false);
+            }
+        }
+            foreach (HexSlot hexSlot in m_AllHexSlots) {
+            HungarianHexTile t = ReturnTileInSlot (hexSlot);
+            if (t == null) {
+                hexSlot.m_IsConnected = false;
+                continue;
+            } else {
+                hexSlot.m_IsConnected = true;
+                t.SetConnectionStatus (true);
+                count++;
+            }
+        }
+
+        Debug.Log (count + "/" + m_AllHexSlots.Count);
+        // Also fires with zero slots, since the count is then trivially equal.
+        if (count == m_AllHexSlots.Count) {
+
+            m_EventOnSolve.Invoke (null);
+            foreach (HungarianHexTile tile in m_Tiles) {
+                if (tile.m_IsSolution) {
+                    tile.ShowReward ();
+                }
+            }
+            
+
+        }
+    }
+
+    private HungarianHexTile ReturnTileInSlot (HexSlot slot) {
+        foreach (HungarianHexTile h in m_Tiles) {
+            // Any solution tile fills any slot; slots are not tied to a particular tile.
+            if (h.m_IsSolution && Vector3.SqrMagnitude(h.transform.position - slot.m_position) < minDistance ){
+                return h;
+                
+            }
+        }
+        return null;
+
+    }
+
+    private void ParentTilesInList (List<HungarianHexTile> tiles, Transform parent, bool setScriptTo) {
+        foreach (HungarianHexTile i in tiles) {
+            i.transform.parent = parent;
+            // Tile scripts run only while being turned, so their LateUpdate holds their world
+            // rotation during the spin.
+            i.enabled = setScriptTo;
+        }
+    }
+
+    private List<HungarianHexTile> FindClosestTiles (Vector3 position) {
+        // Takes six tiles, the ring around a pivot; fewer if the list is shorter.
+        List<HungarianHexTile> closestHexTiles = m_Tiles.OrderBy (i => (i.transform.position - position).sqrMagnitude).Take (6).ToList ();
+        return closestHexTiles;
+    }
+
+}

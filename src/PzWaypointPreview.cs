@@ -1,0 +1,19 @@
+using UnityEngine;
+
+public class PzWaypointPreview : FyCameraPreview, IFyCameraPreview {
+    /// <summary>
+    /// Previews from the waypoint's camera parameters when present, otherwise from the waypoint
+    /// transform.
+    /// </summary>
+    public void UpdateTransform(ref Vector3 vPosition, ref Quaternion qRotation) {
+        PzWaypointCameraParameters scanPreview = GetComponentInChildren<PzWaypointCameraParameters>();
+
+        if(scanPreview != null) {
+            vPosition = scanPreview.transform.position;
+            qRotation = scanPreview.transform.rotation;
+        } else {
+            vPosition = transform.position;
+            qRotation = transform.rotation;
+        }
+    }
+}
