@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System;
-using Sirenix.OdinInspector;
 using UnityEngine;
 
 [CreateAssetMenu(menuName = "Example Studio/Art/Audio Asset", order = 1020)]

@@ -1,6 +1,7 @@
 using UnityEngine;
 using FMODUnity;
 using FMOD.Studio;
+using FMOD;
 
 public class FyAudioEventInstance
 {
@@ -117,7 +118,7 @@ public class FyAudioEventInstance
         m_EventInstance.start();
     }
 
-    public void Stop(STOP_MODE stopMode)
+    public void Stop(STOP_MODE stopMode = STOP_MODE.ALLOWFADEOUT)
     {
         m_EventInstance.stop(stopMode);
     }

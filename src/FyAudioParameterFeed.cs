@@ -1,6 +1,5 @@
 using UnityEngine;
 using System;
-using Sirenix.OdinInspector;
 
 [Serializable]
 public class FyAudioParameterFeed

@@ -9,6 +9,8 @@ public static class FyColorBlind
     const string c_ColorDefectKeyword = "_COLORDEFECT";
     const string c_DefectModeProperty = "_ColorDefectIndex";
 
+    public enum ColorBlindMode { NoColorBlind, Protanopia, Protanomaly, Deuteranopia, Deuteranomaly, Tritanopia, Tritanomaly, Achromatopia, Achromatomaly }
+
     /// <summary>
     /// Runs before the first scene loads, so the keyword starts off and no stale mode carries into
     /// play.
@@ -16,14 +18,14 @@ public static class FyColorBlind
     [RuntimeInitializeOnLoadMethod(RuntimeInitializeLoadType.BeforeSceneLoad)]
     static void Init()
     {
-        SetColorBlindMode((int)FyColorBlindMode.None);
+        SetColorBlindMode((int)ColorBlindMode.NoColorBlind);
     }
 
     public static void SetColorBlindMode(int iMode)
     {
         // Only None turns the keyword off; any other value, even one outside the enum, turns it
         // on.
-        if (iMode == (int)FyColorBlindMode.None)
+        if (iMode == (int)ColorBlindMode.NoColorBlind)
         {
             Shader.DisableKeyword(c_ColorDefectKeyword);
         }

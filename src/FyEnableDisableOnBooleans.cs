@@ -10,10 +10,10 @@ public class FyEnableDisableOnBooleans : MonoBehaviour, IFyInvoke
 	public bool m_EvaluateOnStart;
 
 	[Space]
-	public FyCollection m_GameObjects = new FyCollection(typeof(GameObject), bIsStrongReference: false);
+	public FyCollection m_GameObjects = new FyCollection(typeof(GameObject), bAllowDuplicates: false);
 
 	[Space]
-	public FyCollection m_Components = new FyCollection(typeof(Behaviour), bIsStrongReference: false);
+	public FyCollection m_Components = new FyCollection(typeof(Behaviour), bAllowDuplicates: false);
 
 	[Space]
 	public FyBooleanCombination m_Booleans = new FyBooleanCombination();

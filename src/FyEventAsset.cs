@@ -25,7 +25,7 @@ public class FyEventAsset : ScriptableObject, IFyInvoke
         Invoke(hFrom);
     }
 
-    public void Invoke(Component hTriggeredBy)
+    public void Invoke(Component hTriggeredBy = null)
     {
         // A false condition asset blocks the event entirely, before the trigger source is
         // recorded.

@@ -13,7 +13,7 @@ public class FyFlags
     [SerializeField] private    int[]   m_aFlags;
     [NonSerialized]  public     Type    m_hType;
 
-    public                      FyFlags(Type hType, bool bStartEnabled, params int[] aToggleFlags)
+    public                      FyFlags(Type hType, bool bStartEnabled = false, params int[] aToggleFlags)
                                 {
                                     m_hType         = hType;
                                     int nMaxValue   = Enum.GetValues(m_hType).Cast<int>().Max();

@@ -182,7 +182,7 @@ public class FyInteractionPan : FyInteraction
 
     protected override FyInputController.EventStatus OnInput(FyInputController.EventData hEvent)
     {
-        if (hEvent.m_eCategory != FyInputController.EventCategory.CLICK)
+        if (hEvent.m_eCategory != FyInputController.InputCategory.PRIMARY)
         {
             return FyInputController.EventStatus.MAINTAIN;
         }

@@ -94,7 +94,7 @@ public class FyInteractionPinchZoom : FyInteraction
         }
 
         FyInputController.EventStatus eReturnStatus = FyInputController.EventStatus.MAINTAIN;
-        if (hEvent.m_eCategory != FyInputController.EventCategory.CLICK)
+        if (hEvent.m_eCategory != FyInputController.InputCategory.PRIMARY)
         {
             return eReturnStatus;
         }

@@ -88,7 +88,7 @@ public class FyInteractionPress : FyInteraction
     protected override FyInputController.EventStatus
     OnInput( FyInputController.EventData hEvent )
     {
-        if ( hEvent.m_eCategory != FyInputController.Category.POINTER )
+        if ( hEvent.m_eCategory != FyInputController.InputCategory.PRIMARY )
             return FyInputController.EventStatus.MAINTAIN;
 
         // This interaction doesn't logically need 'BEGAN' and 'ENDED' explicit - and depending on the device and collider, a drag motion might trigger an 'ENDED' state quickly due to a the input collission being lost.

@@ -210,7 +210,7 @@ public class FyInteractionRotate : FyInteraction
     protected override FyInputController.EventStatus
     OnInput( FyInputController.EventData hEvent )
     {
-        if ( hEvent.m_eCategory != FyInputController.Category.POINTER )
+        if ( hEvent.m_eCategory != FyInputController.InputCategory.PRIMARY )
             return  FyInputController.EventStatus.MAINTAIN;
 
         FyInputController.EventStatus eReturnStatus = FyInputController.EventStatus.MAINTAIN;

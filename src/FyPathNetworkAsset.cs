@@ -250,7 +250,7 @@ public class FyPathNetworkAsset : ScriptableObject
         {
             // Paths whose route is NONE are skipped, so their endpoints stay out of the lookup
             // unless another path uses them.
-            if(p.GetRoute() == FyPathRoute.NONE)
+            if(p.GetRoute() == FyPath.Route.INVALID)
             {
                 Debug.LogError("Incomplete path detected: " + FyTypes.GetPath(p));
                 continue;

@@ -69,7 +69,7 @@ public class FyPerformanceHandler : MonoBehaviour, IFyEventListener
 	/* Called from editor to create a new performance settings group. */
 	public void AddNewPerformanceGroup ()
 	{
-		m_PerformanceGroups = FyTypes.Append(m_PerformanceGroups, new PerformanceGroupInfo());
+		m_PerformanceGroups = FyTypes.Append(m_PerformanceGroups, new[] { new PerformanceGroupInfo() });
 	}
 	
 	/* Called from editor to remove a specific performance setting. */

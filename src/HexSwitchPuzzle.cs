@@ -133,14 +133,14 @@ public class HexSwitchPuzzle : BaseGridSelectionPuzzle
 
       // Swap in place
       (tileB as HexSwitchPuzzleTile).TurnOff();
-      StartCoroutine(MoveTransform(tileB.GetTransform(), tileB.GetTransform().position, slotA.GetTransform().position, m_SwapDuration));
+      StartCoroutine(MoveTransform(tileB.GetTransform(), tileB.GetTransform().position, slotA.GetTransform().position, m_SwapDuration, false));
       // Tile A keeps its 0.05 lift while it travels, so the two tiles do not pass through each
       // other.
-      StartCoroutine(MoveTransform(tileA.GetTransform(), tileA.GetTransform().position, slotB.GetTransform().position + slotB.GetTransform().up * 0.05f, m_SwapDuration));
+      StartCoroutine(MoveTransform(tileA.GetTransform(), tileA.GetTransform().position, slotB.GetTransform().position + slotB.GetTransform().up * 0.05f, m_SwapDuration, false));
       // The extra 0.01 seconds lets both moves finish before the drop begins.
       yield return new WaitForSeconds(m_SwapDuration + 0.01f);
 
-      yield return StartCoroutine(MoveTransform(tileA.GetTransform(), tileA.GetTransform().position, slotB.GetTransform().position, m_DropDuration));
+      yield return StartCoroutine(MoveTransform(tileA.GetTransform(), tileA.GetTransform().position, slotB.GetTransform().position, m_DropDuration, false));
     }
     else if (m_TileSwapMethod == TileSwapMethod.FLIP)
     {

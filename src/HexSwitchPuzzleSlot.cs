@@ -112,7 +112,7 @@ public class HexSwitchPuzzleSlot : PzHexagon, IBaseGridSelectionPuzzleSlot
         HexSwitchPuzzleSlot neighbour = GetNeighbour((Border)i);
         // Both hexes must agree on the shared edge, so one open side facing a wall does not pass
         // the light.
-        if ((neighbour != null) && BorderingHexesShareState(this, neighbour))
+        if ((neighbour != null) && BorderingHexesShareState(this, neighbour, false))
         {
           bool wasLit = neighbour.IsLit();
           neighbour.SetLit(true);

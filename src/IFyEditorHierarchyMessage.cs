@@ -1,5 +1,5 @@
 using UnityEngine;
-using FyEditor;
+using static FyEditor;
 
 public interface IFyEditorHierarchyMessage
 {

@@ -20,7 +20,7 @@ public class LaserTube : PzSquare {
     /// <summary>
     /// Authored tube openings, read into m_Tubes once in Awake; rotation changes m_Tubes only.
     /// </summary>
-    public FyFlags m_TubesFlags = new FyFlags (typeof (PzSquare.Direction), off_key: false);
+    public FyFlags m_TubesFlags = new FyFlags (typeof (PzSquare.Direction), bStartEnabled: false);
     public GameObject[] m_OutputGroups = new GameObject[8];
     public GameObject[] m_FeedbackObjects = new GameObject[8];
     public Transform[] m_TubePivots = new Transform[8];

@@ -2,7 +2,6 @@ using System;
 using FMOD.Studio;
 using FMODUnity;
 using UnityEngine;
-using Yarn.Unity;
 using Random = UnityEngine.Random;
 
 [CreateAssetMenu(menuName = "Fantastic, yes/Pz Framework/Collectibles/Collectible System Asset")]

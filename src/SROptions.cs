@@ -58,9 +58,9 @@ public class SROptions
         if (gameSerializationAsset)
         {
             // Marks each level definition completed, which unlocks every level without playing it.
-            for (int i = 0; i < gameSerializationAsset.m_LevelAssets.Length; i++)
+            foreach (PzLevelSerializationAsset levelAsset in gameSerializationAsset.m_LevelAssets)
             {
-                gameSerializationAsset.m_LevelAssets[i].m_LevelDefinition.SetCompleted();
+                levelAsset.m_LevelDefinition.SetCompleted();
             }
         }
     }
@@ -76,55 +76,55 @@ public class SROptions
     [Category("Color Blind Modes")]
     public void NormalImage()
     {
-        FyColorBlind.SetColorBlindMode(FyColorBlind.ColorBlindMode.NoColorBlind);
+        FyColorBlind.SetColorBlindMode((int)FyColorBlind.ColorBlindMode.NoColorBlind);
     }
 
     [Category("Color Blind Modes")]
     public void Protanopia()
     {
-        FyColorBlind.SetColorBlindMode(FyColorBlind.ColorBlindMode.Protanopia);
+        FyColorBlind.SetColorBlindMode((int)FyColorBlind.ColorBlindMode.Protanopia);
     }
 
     [Category("Color Blind Modes")]
     public void Protanomaly()
     {
-        FyColorBlind.SetColorBlindMode(FyColorBlind.ColorBlindMode.Protanomaly);
+        FyColorBlind.SetColorBlindMode((int)FyColorBlind.ColorBlindMode.Protanomaly);
     }
 
     [Category("Color Blind Modes")]
     public void Deuteranopia()
     {
-        FyColorBlind.SetColorBlindMode(FyColorBlind.ColorBlindMode.Deuteranopia);
+        FyColorBlind.SetColorBlindMode((int)FyColorBlind.ColorBlindMode.Deuteranopia);
     }
 
     [Category("Color Blind Modes")]
     public void Deuteranomaly()
     {
-        FyColorBlind.SetColorBlindMode(FyColorBlind.ColorBlindMode.Deuteranomaly);
+        FyColorBlind.SetColorBlindMode((int)FyColorBlind.ColorBlindMode.Deuteranomaly);
     }
 
     [Category("Color Blind Modes")]
     public void Tritanopia()
     {
-        FyColorBlind.SetColorBlindMode(FyColorBlind.ColorBlindMode.Tritanopia);
+        FyColorBlind.SetColorBlindMode((int)FyColorBlind.ColorBlindMode.Tritanopia);
     }
 
     [Category("Color Blind Modes")]
     public void Tritanomaly()
     {
-        FyColorBlind.SetColorBlindMode(FyColorBlind.ColorBlindMode.Tritanomaly);
+        FyColorBlind.SetColorBlindMode((int)FyColorBlind.ColorBlindMode.Tritanomaly);
     }
 
     [Category("Color Blind Modes")]
     public void Achromatopia()
     {
-        FyColorBlind.SetColorBlindMode(FyColorBlind.ColorBlindMode.Achromatopia);
+        FyColorBlind.SetColorBlindMode((int)FyColorBlind.ColorBlindMode.Achromatopia);
     }
 
     [Category("Color Blind Modes")]
     public void Achromatomaly()
     {
-        FyColorBlind.SetColorBlindMode(FyColorBlind.ColorBlindMode.Achromatomaly);
+        FyColorBlind.SetColorBlindMode((int)FyColorBlind.ColorBlindMode.Achromatomaly);
     }
 
     // returns the singleton instance

@@ -6,6 +6,15 @@ using System.Runtime.InteropServices;
 
 namespace FMOD
 {
+	/// <summary>Where an event sounds from.</summary>
+	public struct ATTRIBUTES_3D
+	{
+		public VECTOR position;
+		public VECTOR velocity;
+		public VECTOR forward;
+		public VECTOR up;
+	}
+
 	public enum RESULT { OK = 0, ERR_INVALID_HANDLE = 30, ERR_INVALID_PARAM = 31, ERR_EVENT_NOTFOUND = 74 }
 
 	public struct VECTOR

@@ -10,14 +10,6 @@ namespace FMOD.Studio
 {
 	public enum STOP_MODE { ALLOWFADEOUT, IMMEDIATE }
 	public enum PLAYBACK_STATE { PLAYING, SUSTAINING, STOPPED, STARTING, STOPPING }
-	/// <summary>Where an event sounds from. (The game names it through FMOD.Studio, so it lives here.)</summary>
-	public struct ATTRIBUTES_3D
-	{
-		public VECTOR position;
-		public VECTOR velocity;
-		public VECTOR forward;
-		public VECTOR up;
-	}
 
 	public enum EVENT_PROPERTY { CHANNELPRIORITY, SCHEDULE_DELAY, SCHEDULE_LOOKAHEAD, MINIMUM_DISTANCE, MAXIMUM_DISTANCE, MAX }
 
