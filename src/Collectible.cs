@@ -60,5 +60,6 @@ public abstract class Collectible : ScriptableObject
 	[ContextMenu("Regenerate GUID")]
 	public void RegenerateGUID()
 	{
+		FyIdentifierHelper.RegenerateGUID(ref m_ID);
 	}
 }

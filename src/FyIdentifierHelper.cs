@@ -3,9 +3,10 @@ using UnityEngine;
 public class FyIdentifierHelper
 {
     /// <summary>
-    /// Empty: the string passed by reference is left unchanged.
+    /// Writes a new GUID into the string passed by reference.
     /// </summary>
     public static void RegenerateGUID(ref string guidString)
     {
+        guidString = System.Guid.NewGuid().ToString();
     }
 }

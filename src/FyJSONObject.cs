@@ -1,7 +1,9 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Text;
+using System.Text.RegularExpressions;
 using UnityEngine;
 
 /// <summary>
@@ -58,20 +60,19 @@ public sealed class FyJSONObject : IEnumerable
         static private bool isArray(string sData) { return sData.Length > 1 && CheckCharacter(sData[0], Token.BeginArray) && CheckCharacter(sData[sData.Length - 1], Token.EndArray); }
         /// <summary>
         /// Tries string, object and array by their first and last characters, then int, float and
-        /// bool; anything else becomes a Null value. Quoted text is taken as is, with no escape
-        /// handling.
+        /// bool; anything else becomes a Null value. Quoted text is unescaped.
         /// </summary>
         public FyJSONObject Execute(string sData)
         {
             sData = sData.Trim();
 
-            if (isString(sData)) { return (FyJSONObject)sData.Substring(1, sData.Length - 2); }
+            if (isString(sData)) { return (FyJSONObject)Regex.Unescape(sData.Substring(1, sData.Length - 2)); }
             if (isObject(sData)) { return ParseObject(sData); }
             if (isArray(sData)) { return ParseArray(sData); }
 
             // Int is tried before float, so "3" gives an Integer and "3.5" a Float.
-            int iValue; if (int.TryParse(sData, out iValue)) { return (FyJSONObject)iValue; }
-            float fValue; if (float.TryParse(sData, out fValue)) { return (FyJSONObject)fValue; }
+            int iValue; if (int.TryParse(sData, NumberStyles.Integer, CultureInfo.InvariantCulture, out iValue)) { return (FyJSONObject)iValue; }
+            float fValue; if (float.TryParse(sData, NumberStyles.Float, CultureInfo.InvariantCulture, out fValue)) { return (FyJSONObject)fValue; }
             bool bValue; if (bool.TryParse(sData, out bValue)) { return (FyJSONObject)bValue; }
 
             return FyJSONObject.CreateNull();
@@ -97,11 +98,16 @@ public sealed class FyJSONObject : IEnumerable
             int iCaretPrevious = 0;
 
             Stack<char> tokenStateStack = new Stack<char>();
+            bool bEscaped = false;
             FyJSONObject keyToken = (FyJSONObject)string.Empty; //Not ideal but non-nullable
 
             foreach (char nCharacter in sData)
             {
                 Token nToken = GetToken(nCharacter);
+                // Inside a string only an unescaped quote is a token; a backslash escapes the next character.
+                bool bInString = tokenStateStack.Count > 0 && GetToken(tokenStateStack.Peek()) == Token.String;
+                if (bInString && (bEscaped || nToken != Token.String)) { nToken = Token.None; }
+                bEscaped = bInString && !bEscaped && nCharacter == '\\';
                 int iCaretDifference = iCaret - iCaretPrevious;
 
                 switch (nToken)
@@ -156,7 +162,6 @@ public sealed class FyJSONObject : IEnumerable
                     case Token.String:
                         // A quote closes an open string when the stack top is a quote, otherwise
                         // opens one, so braces and commas inside strings do not change depth.
-                        // Escaped quotes inside strings are not told apart.
                         if (GetToken(tokenStateStack.Peek()) == Token.String)
                         {
                             tokenStateStack.Pop();
@@ -183,10 +188,15 @@ public sealed class FyJSONObject : IEnumerable
             int iCaretPrevious = 0;
 
             Stack<char> tokenStateStack = new Stack<char>();
+            bool bEscaped = false;
 
             foreach (char nCharacter in sData)
             {
                 Token nToken = GetToken(nCharacter);
+                // Inside a string only an unescaped quote is a token; a backslash escapes the next character.
+                bool bInString = tokenStateStack.Count > 0 && GetToken(tokenStateStack.Peek()) == Token.String;
+                if (bInString && (bEscaped || nToken != Token.String)) { nToken = Token.None; }
+                bEscaped = bInString && !bEscaped && nCharacter == '\\';
                 int iCaretDifference = iCaret - iCaretPrevious;
 
                 switch (nToken)
@@ -278,6 +288,20 @@ public sealed class FyJSONObject : IEnumerable
         void BeginObject(int nIndentation = 0) { Append('{', nIndentation); }
         void EndObject(int nIndentation = 0) { Append('}', nIndentation); }
 
+        // Quote, backslash and control characters get JSON escapes.
+        static string Escape(string sValue)
+        {
+            StringBuilder stringBuilder = new StringBuilder();
+            foreach (char nCharacter in sValue)
+            {
+                int iShort = "\"\\\b\f\n\r\t".IndexOf(nCharacter);
+                if (iShort >= 0) { stringBuilder.Append('\\').Append("\"\\bfnrt"[iShort]); }
+                else if (nCharacter < ' ') { stringBuilder.Append("\\u").Append(((int)nCharacter).ToString("x4", CultureInfo.InvariantCulture)); }
+                else { stringBuilder.Append(nCharacter); }
+            }
+            return stringBuilder.ToString();
+        }
+
         void AddValueSeparator() { Append(", "); }
         void AddNameSeparator() { Append(": "); }
 
@@ -301,17 +325,16 @@ public sealed class FyJSONObject : IEnumerable
                 case JSONType.Float:
                     // Always keeps at least one decimal so the value reads back as a Float: 2
                     // becomes "2.0", 1.234567 becomes "1.23457".
-                    Append(jsonObject.FloatValue.ToString("0.0####;-0.0####;0.0"), iIndentation);
+                    Append(jsonObject.FloatValue.ToString("0.0####;-0.0####;0.0", CultureInfo.InvariantCulture), iIndentation);
                     break;
 
                 case JSONType.Integer:
-                    Append(jsonObject.IntegerValue.ToString(), iIndentation);
+                    Append(jsonObject.IntegerValue.ToString(CultureInfo.InvariantCulture), iIndentation);
                     break;
 
                 case JSONType.String:
                     BeginString(iIndentation);
-                    // String contents are written without escaping.
-                    Append(jsonObject.StringValue);
+                    Append(Escape(jsonObject.StringValue));
                     EndString();
                     break;
 
@@ -348,7 +371,7 @@ public sealed class FyJSONObject : IEnumerable
                         foreach (KeyValuePair<string, FyJSONObject> pair in jsonDictionary)
                         {
                             BeginString(nIndentation + 1);
-                            Append(pair.Key);
+                            Append(Escape(pair.Key));
                             EndString();
 
                             AddNameSeparator();

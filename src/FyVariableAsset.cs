@@ -29,6 +29,7 @@ public abstract class FyVariableAsset<T> : ScriptableObject, IFyVariable
     [ContextMenu("Regenerate GUID")]
     public void RegenerateGUID()
     {
+        FyIdentifierHelper.RegenerateGUID(ref m_GUID);
     }
 
     #endregion

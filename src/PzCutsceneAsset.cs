@@ -28,6 +28,7 @@ public class PzCutsceneAsset : ScriptableObject
 	[ContextMenu("Regenerate GUID")]
 	public void RegenerateGUID()
 	{
+		FyIdentifierHelper.RegenerateGUID(ref m_GUID);
 	}
 
 	private void OnValidate()

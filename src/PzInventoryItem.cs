@@ -51,7 +51,7 @@ public class PzInventoryItem : ScriptableObject
     [ContextMenu("Regenerate GUID")]
     private void RegenerateGUID()
     {
-
+        FyIdentifierHelper.RegenerateGUID(ref m_GUID);
     }
 
     private void OnValidate()

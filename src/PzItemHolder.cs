@@ -59,7 +59,7 @@ public class PzItemHolder : FyInteractionPress
     [ContextMenu("Regenerate GUID")]
     private void RegenerateGUID()
     {
-
+        FyIdentifierHelper.RegenerateGUID(ref m_GUID);
     }
 
     private void Start()

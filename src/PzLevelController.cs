@@ -58,9 +58,8 @@ public class PzLevelController : MonoBehaviour
     {
         m_System.UnloadDefinition(currentDefinition);
 
-        // Waits first for unloading to begin, since Update only starts unloads on a later frame,
-        // and then for it to finish.
-        while (!m_System.IsUnloading) { yield return m_Wait; }
+        // Waits first for the next Update, which starts any unloads, and then for them to finish.
+        yield return null;
         while (m_System.IsUnloading) { yield return m_Wait; }
         
         // Others are already unloaded, so nothing else is unloaded here.

@@ -465,9 +465,8 @@ public class PzLevelSerializationAsset : ScriptableObject, IFySerializable
 
       if( !m_ItemHoldersOccupied.ContainsKey( itemHolder.GUID ) )
       {
-        // This is break, not continue, so the first holder without saved state stops processing
-        // for every holder after it.
-        break;
+        // A holder without saved state is skipped; the holders after it are still restored.
+        continue;
       }
 
       bool occupiedState = m_ItemHoldersOccupied[ itemHolder.GUID ];
@@ -648,6 +647,7 @@ public class PzLevelSerializationAsset : ScriptableObject, IFySerializable
   [ ContextMenu( "Regenerate GUID" ) ]
   void RegenerateGUID()
   {
+    FyIdentifierHelper.RegenerateGUID( ref m_GUID );
   }
 
   void OnValidate()
@@ -657,6 +657,12 @@ public class PzLevelSerializationAsset : ScriptableObject, IFySerializable
   [ ContextMenu( "Generate Sub-Assets" ) ]
   public void GenerateSubAssets()
   {
+    if( m_ItemHoldersAsset == null )
+    {
+      m_ItemHoldersAsset = CreateInstance< FyCollectionAsset >();
+      m_ItemHoldersAsset.m_TypeName = typeof( PzItemHolder ).Name;
+    }
+    m_ItemHoldersAsset.name = name + k_ItemHoldersSuffix;
   }
   #endregion
 }

@@ -374,9 +374,9 @@ public class PzLevelSystemAsset : ScriptableObject, IFyEventListener
                         continue;
                     }
 
-                    // The main scene gets a higher priority value and so is ordered after the
+                    // The main scene gets the lower priority value and so is ordered after the
                     // others.
-                    sceneData.m_hOperation.priority = sceneData.bLoadLast ? 2 : 1;
+                    sceneData.m_hOperation.priority = sceneData.bLoadLast ? 1 : 2;
                     // Activation is held back and released in the LOADING branch on later frames.
                     sceneData.m_hOperation.allowSceneActivation = false;
                     sceneData.m_eState = SceneState.LOADING;
@@ -500,11 +500,11 @@ public class PzLevelSystemAsset : ScriptableObject, IFyEventListener
     /// </summary>
     void EnvironmentChanged()
     {
-        // Removes one reference per scene, then adds it back from the loaded definitions under the
-        // new environment, so scenes that no longer fit drop to zero.
+        // Clears every scene's references, then adds them back from the loaded definitions under
+        // the new environment, so scenes that no longer fit drop to zero.
         foreach (var sceneData in m_aSceneData.Values)
         {
-            sceneData.m_nReferences -= 1;
+            sceneData.m_nReferences = 0;
         }
 
         foreach (var hDefinition in m_aDefinitions)

@@ -132,6 +132,7 @@ public class PzPuzzleAsset : ScriptableObject, IFyEventListener
     [ContextMenu("Regenerate GUID")]
     public void RegenerateGUID()
     {
+        FyIdentifierHelper.RegenerateGUID(ref m_GUID);
     }
 
     private void OnValidate()
@@ -432,10 +433,30 @@ public class PzPuzzleAsset : ScriptableObject, IFyEventListener
     [ContextMenu("Generate Sub-Assets")]
     public void GenerateSubAssets()
     {
+        // Only missing sub-assets are created, so existing states and events keep their links.
+        if (m_ActiveState == null) { m_ActiveState = CreateInstance<FyBooleanAsset>(); m_ActiveState.RegenerateGUID(); }
+        if (m_CompletionState == null) { m_CompletionState = CreateInstance<FyBooleanAsset>(); m_CompletionState.RegenerateGUID(); }
+        if (m_ActivateEvent == null) m_ActivateEvent = CreateInstance<FyEventAsset>();
+        if (m_DeactivateEvent == null) m_DeactivateEvent = CreateInstance<FyEventAsset>();
+        if (m_CompleteEvent == null) m_CompleteEvent = CreateInstance<FyEventAsset>();
+        if (m_AutoSolveEvent == null) m_AutoSolveEvent = CreateInstance<FyEventAsset>();
+        if (m_ResetEvent == null) m_ResetEvent = CreateInstance<FyEventAsset>();
+        CorrectSubAssetNames();
+
+        // Registers to the new events, as loading the asset with its sub-assets does.
+        OnDisable();
+        OnEnable();
     }
 
     [ContextMenu("Rename Sub-Assets")]
     public void CorrectSubAssetNames()
     {
+        m_ActiveState.name = name + "-Active";
+        m_CompletionState.name = name + "-Completed";
+        m_ActivateEvent.name = name + "-Activate";
+        m_DeactivateEvent.name = name + "-Deactivate";
+        m_CompleteEvent.name = name + "-Complete";
+        m_AutoSolveEvent.name = name + "-AutoSolve";
+        m_ResetEvent.name = name + "-Reset";
     }
 }

@@ -26,7 +26,7 @@ public class PzWaypoint : MonoBehaviour, IFyCameraPreview
     [ContextMenu("Regenerate GUID")]
     public void RegenerateGUID()
     {
-
+        FyIdentifierHelper.RegenerateGUID(ref m_GUID);
     }
 
     /// <summary>

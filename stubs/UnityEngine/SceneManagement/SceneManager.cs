@@ -41,7 +41,7 @@ namespace UnityEngine.SceneManagement
 		/// <summary>How many frames a load or unload takes.</summary>
 		public static int framesPerOperation = 2;
 
-		internal static void Reset() { s_Loaded.Clear(); s_Active = default(Scene); s_NextHandle = 0; }
+		internal static void Reset() { s_Queue.Clear(); Engine.OnFrame -= Tick; s_Loaded.Clear(); s_Active = default(Scene); s_NextHandle = 0; }
 
 		public static int sceneCount { get { return s_Loaded.Count; } }
 		public static Scene GetSceneAt(int index) { return s_Loaded[index]; }
@@ -77,40 +77,31 @@ namespace UnityEngine.SceneManagement
 		}
 
 		public static AsyncOperation LoadSceneAsync(int buildIndex, LoadSceneMode mode = LoadSceneMode.Single) { return LoadSceneAsync(s_BuildList[buildIndex], mode); }
-		public static AsyncOperation LoadSceneAsync(string name, LoadSceneMode mode = LoadSceneMode.Single)
-		{
-			var op = new AsyncOperation();
-			int frames = 0;
-			Action tick = null;
-			tick = () =>
-			{
-				frames++;
-				op.progress = Math.Min(0.9f, 0.9f * frames / Math.Max(1, framesPerOperation));
-				if (frames < framesPerOperation || !op.allowSceneActivation) return;
-				Engine.OnFrame -= tick;
-				LoadScene(name, mode);
-				op.Complete();
-			};
-			Engine.OnFrame += tick;
-			return op;
-		}
-
+		public static AsyncOperation LoadSceneAsync(string name, LoadSceneMode mode = LoadSceneMode.Single) { return Queue(() => LoadScene(name, mode), true); }
 		public static AsyncOperation UnloadSceneAsync(string name) { return UnloadSceneAsync(GetSceneByName(name)); }
-		public static AsyncOperation UnloadSceneAsync(Scene scene)
+		public static AsyncOperation UnloadSceneAsync(Scene scene) { return scene.isLoaded ? Queue(() => Unload(scene), false) : null; }
+
+		// Operations run one at a time, as Unity's loading queue does: the queued one with the highest
+		// priority starts first, and a load waiting for allowSceneActivation holds the queue.
+		class Pending { public AsyncOperation op; public Action finish; public bool load; public int frames; }
+		static readonly List<Pending> s_Queue = new List<Pending>();
+		static AsyncOperation Queue(Action finish, bool load)
 		{
-			if (!scene.isLoaded) return null;
-			var op = new AsyncOperation();
-			int frames = 0;
-			Action tick = null;
-			tick = () =>
-			{
-				if (++frames < framesPerOperation) return;
-				Engine.OnFrame -= tick;
-				Unload(scene);
-				op.Complete();
-			};
-			Engine.OnFrame += tick;
-			return op;
+			var p = new Pending { op = new AsyncOperation(), finish = finish, load = load };
+			if (s_Queue.Count == 0) Engine.OnFrame += Tick;
+			s_Queue.Add(p);
+			return p.op;
+		}
+		static void Tick()
+		{
+			Pending p = s_Queue.FirstOrDefault(x => x.frames > 0) ?? s_Queue.OrderByDescending(x => x.op.priority).First();
+			p.frames++;
+			if (p.load) p.op.progress = Math.Min(0.9f, 0.9f * p.frames / Math.Max(1, framesPerOperation));
+			if (p.frames < framesPerOperation || p.load && !p.op.allowSceneActivation) return;
+			s_Queue.Remove(p);
+			if (s_Queue.Count == 0) Engine.OnFrame -= Tick;
+			p.finish();
+			p.op.Complete();
 		}
 
 		static void Unload(Scene scene)
