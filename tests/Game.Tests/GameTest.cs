@@ -13,6 +13,7 @@ public abstract class GameTest : IDisposable
 	protected GameTest()
 	{
 		Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", DataPath);
+		System.Globalization.CultureInfo.CurrentCulture = System.Globalization.CultureInfo.InvariantCulture;
 		EngineDriver.Reset();
 	}
 

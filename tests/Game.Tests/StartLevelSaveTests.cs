@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using UnityEngine;
 using UnityEngine.Playables;
@@ -113,5 +114,128 @@ public class StartLevelSaveTests : GameTest
 		boot.LevelSystem.ResetGame();
 		Assert.Equal("Boot", SceneManager.GetSceneAt(0).name);
 		Assert.Equal(1, SceneManager.sceneCount);
+	}
+
+	class Level
+	{
+		public BootScene Boot;
+		public PzPuzzleAsset Puzzle;
+		public PzCutsceneAsset Cutscene;
+		public FyIntegerAsset Coins;
+		public FyFloatAsset Volume;
+		public FyStringAsset Motto;
+		public PzInventoryItem Key;
+		public AudioCollectible Memory;
+		public PzWaypoint Waypoint;
+		public PzItemHolder Holder;
+	}
+
+	static T Interaction<T>(string name, FyInteractableSystemAsset system) where T : FyInteraction
+	{
+		var go = new GameObject(name);
+		go.SetActive(false);
+		go.AddComponent<BoxCollider>();
+		T interaction = go.AddComponent<T>();
+		interaction.m_InteractableSystem = system;
+		interaction.m_DetectionObject.SetToValue(go);
+		interaction.m_CollisionObject.SetToValue(go);
+		return interaction;
+	}
+
+	/// <summary>The boot scene and an intro level with one of each kind of saved state, as both starts build them.</summary>
+	static Level Build(bool newHolder = false)
+	{
+		var level = new Level { Boot = BootScene.Create() };
+		PzLevelSerializationAsset intro = level.Boot.IntroSerialization;
+		level.Puzzle = BootScene.Asset<PzPuzzleAsset>("Puzzle");
+		BootScene.AssetGUID(level.Puzzle);
+		level.Puzzle.GenerateSubAssets();
+		level.Cutscene = BootScene.Asset<PzCutsceneAsset>("Cutscene");
+		BootScene.AssetGUID(level.Cutscene);
+		level.Cutscene.m_HasPlayed = BootScene.Variable<FyBooleanAsset, bool>("Cutscene-HasPlayed", false);
+		level.Cutscene.m_IsPlaying = BootScene.Variable<FyBooleanAsset, bool>("Cutscene-IsPlaying", false);
+		level.Cutscene.m_Timeline = BootScene.Asset<TimelineAsset>("Cutscene-Timeline");
+		level.Cutscene.m_Director = new GameObject("Director").AddComponent<PlayableDirector>();
+		level.Coins = BootScene.Variable<FyIntegerAsset, int>("Coins", 0);
+		level.Volume = BootScene.Variable<FyFloatAsset, float>("Volume", 0f);
+		level.Motto = BootScene.Variable<FyStringAsset, string>("Motto", "");
+		level.Key = BootScene.Asset<PzInventoryItem>("Key");
+		BootScene.AssetGUID(level.Key);
+		level.Key.m_ItemPrefab = new GameObject("KeyPrefab", typeof(PzPhysicalItem));
+		level.Key.m_ItemPrefab.SetActive(false);
+		level.Memory = BootScene.Asset<AudioCollectible>("Memory");
+		BootScene.AssetGUID(level.Memory);
+		intro.m_PuzzleAssets.m_Value = new Object[] { level.Puzzle };
+		intro.m_CutsceneAssets.m_Value = new Object[] { level.Cutscene };
+		intro.m_Variables.m_Value = new Object[] { level.Coins, level.Volume, level.Motto };
+		intro.m_AvailableItems.m_Value = new Object[] { level.Key };
+		intro.m_InventoryAsset.m_Capacity = 4;
+		intro.m_InventoryAsset.Initialize();
+
+		var system = BootScene.Asset<FyInteractableSystemAsset>("InteractableSystem");
+		level.Waypoint = new GameObject("Waypoint").AddComponent<PzWaypoint>();
+		BootScene.AssetGUID(level.Waypoint);
+		var interaction = Interaction<PzWaypointInteraction>("WaypointInteraction", system);
+		interaction.m_Waypoint = level.Waypoint;
+		interaction.gameObject.SetActive(true);
+		intro.m_WaypointInteractionsAsset.Register(interaction.gameObject);
+		var holders = (FyCollectionAsset)BootScene.Get(intro, "m_ItemHoldersAsset");
+		if (newHolder)
+		{
+			// A holder added after the save has no saved state; the holders after it are still restored.
+			PzItemHolder added = Interaction<PzItemHolder>("NewHolder", system);
+			BootScene.AssetGUID(added);
+			added.m_Occupied = BootScene.Variable<FyBooleanAsset, bool>("NewHolder-Occupied", false);
+			added.gameObject.SetActive(true);
+			holders.Register(added.gameObject);
+		}
+		level.Holder = Interaction<PzItemHolder>("Holder", system);
+		BootScene.AssetGUID(level.Holder);
+		level.Holder.m_TargetInventory = intro.m_InventoryAsset;
+		level.Holder.m_ItemParent = level.Holder.transform;
+		level.Holder.m_Occupied = BootScene.Variable<FyBooleanAsset, bool>("Holder-Occupied", false);
+		level.Holder.gameObject.SetActive(true);
+		holders.Register(level.Holder.gameObject);
+		return level;
+	}
+
+	[Fact]
+	public void J04_Save_WritesWhatTheNextStartRestores()
+	{
+		CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+		Level first = Build();
+		Assert.True(StartLevel(first.Boot));
+		first.Puzzle.DoActivate();
+		first.Puzzle.DoComplete();
+		first.Cutscene.m_HasPlayed.Set(true);
+		first.Coins.Set(7);
+		first.Volume.Set(1.5f);
+		first.Motto.Set("He said \"hi\" [ok] {x}, a:b");
+		first.Boot.IntroSerialization.m_InventoryAsset.AddItem(first.Key);
+		first.Holder.Deliver(first.Key);
+		first.Boot.IntroSerialization.m_CurrentWaypointAsset.Set(first.Waypoint);
+		first.Boot.GameSerialization.SetCollected(first.Memory);
+		first.Boot.SaveEvent.Invoke();
+		EngineDriver.Reset();
+
+		Level next = Build(newHolder: true);
+		Assert.True(StartLevel(next.Boot));
+		PzLevelSerializationAsset intro = next.Boot.IntroSerialization;
+		Assert.True(next.Boot.IntroLevel.GetHasProgress());
+		Assert.True(next.Puzzle.IsCompleted);
+		Assert.True(next.Cutscene.HasPlayed);
+		Assert.Equal(7, next.Coins.Get());
+		Assert.Equal(1.5f, next.Volume.Get());
+		Assert.Equal("He said \"hi\" [ok] {x}, a:b", next.Motto.Get());
+		Assert.Same(next.Key, intro.m_InventoryAsset.GetItem(0));
+		Assert.Same(next.Key, next.Holder.CurrentItem);
+		Assert.True(next.Holder.m_Occupied.Get());
+		Assert.Same(next.Waypoint, intro.m_CurrentWaypointAsset.Get());
+		Assert.True(next.Boot.GameSerialization.IsCollected(next.Memory));
+
+		next.Boot.GameSerialization.OnGameFinished();
+		Assert.True(next.Boot.IntroLevel.GetCompleted());
+		next.Boot.GameSerialization.ClearData();
+		Assert.False(File.Exists(Path.Combine(Application.persistentDataPath, "save.json")));
 	}
 }
