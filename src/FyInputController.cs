@@ -457,7 +457,7 @@ public class FyInputController : MonoBehaviour
                     hTransform = cHit2D.transform;
                     vNormal = Vector3.forward;
                 }
-                else if((cHit3D = (iObject.m_hObject as Collider)).Raycast(ti.m_hCameraRay, out hit3D, float.MaxValue))
+                else if((cHit3D = (iObject.m_hObject as Collider)) != null && cHit3D.Raycast(ti.m_hCameraRay, out hit3D, float.MaxValue))
                 {                        
                     fDistance = hit3D.distance;
                     vNormal = hit3D.normal;
@@ -558,7 +558,7 @@ public class FyInputController : MonoBehaviour
                         fDistance = 0;
                         hTransform = cHit2D.transform;
                     }
-                    else if(!(cHit3D = (iPreferred as Collider)).Raycast(ti.m_hCameraRay, out hit3D, float.MaxValue))
+                    else if((cHit3D = (iPreferred as Collider)) == null || !cHit3D.Raycast(ti.m_hCameraRay, out hit3D, float.MaxValue))
                     {
                         ti.m_aCollisions[nCollision].m_bColliding = false;
                         bCollision = true;
