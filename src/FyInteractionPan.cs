@@ -467,5 +467,6 @@ public class FyInteractionPan : FyInteraction
         }
 
         m_Stopped.Invoke(this);
+        m_UpdateRoutine = null;
     }
 }

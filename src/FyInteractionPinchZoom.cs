@@ -170,7 +170,7 @@ public class FyInteractionPinchZoom : FyInteraction
                 m_PinchComplete.Invoke(this);
                 eReturnStatus = FyInputController.EventStatus.COMPLETE;
             }
-            else if (m_fDistanceDelta >= m_ZoomThreshold)
+            else if (m_ZoomThreshold < 0 && m_fDistanceDelta <= m_ZoomThreshold)
             {
                 m_Released.Invoke(this);
                 m_ZoomComplete.Invoke(this);
@@ -210,7 +210,7 @@ public class FyInteractionPinchZoom : FyInteraction
         return FyInputController.EventStatus.MAINTAIN;
     }
 
-    private Vector2 GetValueFromEvent(FyInputController.EventData hEvent)
+    private Vector3 GetValueFromEvent(FyInputController.EventData hEvent)
     {
         switch (m_InputCalculationSpace)
         {

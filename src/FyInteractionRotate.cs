@@ -243,7 +243,8 @@ public class FyInteractionRotate : FyInteraction
                     StopCoroutine( m_UpdateRoutine );
 
                     // If the user interrupts the update process, we need to make sure the object is positioned correctly  at the next notch, not somewhere in between values.
-                    UpdateNotchInstantly();
+                    if ( m_NotchCount > 0 )
+                        UpdateNotchInstantly();
 
                     // Due to the odd use-case interrupting this - we need to manually 'Stop' it.
                     m_Stopped.Invoke( this );
@@ -413,9 +414,8 @@ public class FyInteractionRotate : FyInteraction
         Transform hTransform = m_TargetTransform.Get<Transform>();
 
         Quaternion qNewRotation = Quaternion.AngleAxis( fRotation, m_RotationAxisVector );
-        // Rotation is applied before the anchor, so the axis is read in the parent frame of the
-        // anchor pose.
-        hTransform.localRotation = qNewRotation * m_qAnchorRotation;
+        // Rotation is applied after the anchor, so the axis is the transform's own local axis.
+        hTransform.localRotation = m_qAnchorRotation * qNewRotation;
     }
 
     // ------------------

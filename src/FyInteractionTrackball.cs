@@ -147,6 +147,7 @@ public class FyInteractionTrackball : FyInteraction
                 if ( m_CurrentVelocity != null )
                     m_CurrentVelocity.Set( 0.0f, true, this );
 
+                m_hRotationAxisAverage.Clear();
                 m_hVelocityAverage.Clear();
 
                 m_Interacting = true;

@@ -282,17 +282,18 @@ public class FyInteractionLockOnEvent : MonoBehaviour, IFyEventListener
 
     public void OnEvent(FyEventAsset hAsset, Component hTriggeredBy)
     {
+        GameObject hHolder = (hTriggeredBy != null) ? hTriggeredBy.gameObject : null;
         if (object.ReferenceEquals(hAsset, m_LockEvent))
         {
-            m_aComponents.Add(hTriggeredBy.gameObject);
+            m_aComponents.Add(hHolder);
         }
         else if (object.ReferenceEquals(hAsset, m_UnlockEvent))
         {
             // An unlock without a matching lock only warns; removal is then a no-op.
-            if (!m_aComponents.Contains(hTriggeredBy.gameObject))
+            if (!m_aComponents.Contains(hHolder))
                 Debug.LogWarning("Interaction unlock: No lock for component: " + hTriggeredBy);
 
-            m_aComponents.Remove(hTriggeredBy.gameObject);
+            m_aComponents.Remove(hHolder);
         }
 
         m_InteractionBlocker.enabled = m_aComponents.Count > 0;

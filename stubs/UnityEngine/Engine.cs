@@ -38,7 +38,9 @@ namespace UnityEngine
 
 		internal static void Reset()
 		{
-			foreach (GameObject go in GameObjects.ToArray()) if (go.transform.m_Parent == null) go.DestroyNow();
+			// Objects created while others are destroyed (an OnDestroy reaching for a singleton) go in a later pass.
+			for (int pass = 0; pass < 4 && GameObjects.Count > 0; pass++)
+				foreach (GameObject go in GameObjects.ToArray()) if (go.transform.m_Parent == null) go.DestroyNow();
 			foreach (ScriptableObject so in Assets.ToArray()) so.DestroyNow();
 			GameObjects.Clear(); Assets.Clear(); Coroutines.Clear(); s_Destroys.Clear();
 			Time.Reset(); Input.Reset(); SceneManagement.SceneManager.Reset(); PlayerPrefs.Reset(); Resources.table.Clear(); Application.Reset(); Shader.Reset();
