@@ -190,9 +190,9 @@ public class FyCondition : FyMath, IFyInvoke, IFyEditorHierarchyMessage
 			}
 		}
 		// A final reduction in case the last entry left an operator pending; an empty entry list
-		// leaves nothing here to pop.
+		// leaves nothing here to pop and evaluates as false.
 		EvaluateStack();
-		bool flag = m_EvaluationStack.Pop() == EvaluationState.TRUE;
+		bool flag = m_EvaluationStack.Count > 0 && m_EvaluationStack.Pop() == EvaluationState.TRUE;
 		// With ON_RESULT_CHANGED the events fire only when the result differs from the stored
 		// m_Result, which starts at its serialized value.
 		if (m_EventsTrigger == EventsTrigger.ON_EACH_EVALUATION || flag != m_Result)
@@ -571,12 +571,13 @@ public class FyCondition : FyMath, IFyInvoke, IFyEditorHierarchyMessage
 	}
 
 	/// <summary>
-	/// Reduces the top of the stack. Nothing happens below three items, so a single operand pushed
-	/// after an operator waits until a later entry completes it.
+	/// Reduces the top of the stack. Apart from a NOT, which needs only its operand, nothing happens
+	/// below three items, so a single operand pushed after an operator waits until a later entry
+	/// completes it.
 	/// </summary>
 	private void EvaluateStack(bool bClearPreviousStop = false)
 	{
-		if (m_EvaluationStack.Count >= 3)
+		if (m_EvaluationStack.Count >= 2)
 		{
 			EvaluationState evaluationState = m_EvaluationStack.Pop();
 			EvaluationState evaluationState2 = m_EvaluationStack.Pop();
@@ -586,6 +587,11 @@ public class FyCondition : FyMath, IFyInvoke, IFyEditorHierarchyMessage
 			{
 				m_EvaluationStack.Push((evaluationState == EvaluationState.TRUE) ? EvaluationState.FALSE : EvaluationState.TRUE);
 				EvaluateStack(bClearPreviousStop);
+			}
+			else if (m_EvaluationStack.Count == 0)
+			{
+				m_EvaluationStack.Push(evaluationState2);
+				m_EvaluationStack.Push(evaluationState);
 			}
 			else if (evaluationState2 == EvaluationState.STOP)
 			{

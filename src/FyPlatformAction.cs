@@ -39,6 +39,7 @@ public class FyPlatformAction : MonoBehaviour
         bool bShouldInvoke = bGameEnvironment && m_Platforms.IsOn(nPlatform);
         if(bShouldInvoke)
         {
+            m_Method.Initialize();
             m_Method.InvokeVoid();
         }
     }

@@ -147,7 +147,7 @@ namespace UnityEngine
 				if (b is MonoBehaviour mb && !mb.m_Started) { mb.m_Started = true; Call(b, "Start"); }
 				if (b.isActiveAndEnabled && !b.m_Destroyed) Call(b, "Update");
 			}
-			Resume(y => y == null || y is WaitForSeconds || y is Coroutine || y is AsyncOperation);
+			Resume(y => !(y is WaitForEndOfFrame || y is WaitForFixedUpdate));
 			OnFrame?.Invoke();
 			foreach (Behaviour b in LiveBehaviours()) Call(b, "LateUpdate");
 			Resume(y => y is WaitForEndOfFrame);

@@ -64,7 +64,7 @@ namespace UnityEngine
 		/// <summary>Set by Quit: the stand-in records the request and does not end the process.</summary>
 		public static bool quitRequested { get; private set; }
 		public static readonly List<string> openedURLs = new List<string>();
-		internal static void Reset() { quitRequested = false; openedURLs.Clear(); targetFrameRate = -1; Screen.sleepTimeout = SleepTimeout.SystemSetting; }
+		internal static void Reset() { quitRequested = false; openedURLs.Clear(); targetFrameRate = -1; platform = RuntimePlatform.LinuxPlayer; isPlaying = true; Screen.sleepTimeout = SleepTimeout.SystemSetting; }
 		public static void Quit() { quitRequested = true; Engine.Broadcast("OnApplicationQuit", null); }
 		public static void OpenURL(string url) { openedURLs.Add(url); }
 	}
