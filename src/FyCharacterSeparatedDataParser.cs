@@ -106,9 +106,10 @@ public class FyCharacterSeparatedDataParser
 		}
 
 		//Handle last field in the file
-		aLineEntries.Add( cBuilder.ToString() );
-		// Runs even when the text ends in a newline, so the callback then receives one more record
-		// holding a single empty field.
-		onLineRead( nLine++, aLineEntries );
+		if( aLineEntries.Count > 0 || cBuilder.Length > 0 )
+		{
+			aLineEntries.Add( cBuilder.ToString() );
+			onLineRead( nLine++, aLineEntries );
+		}
 	}
 }

@@ -66,6 +66,7 @@ public class FyColorModifier : FyMaterialPropertyModifier<Color>
 			}
 
 			m_Mesh.MarkDynamic();
+			m_MeshFilter.sharedMesh = m_Mesh;
 			SetPropertyValue(m_InitialColor);
 		}
 		else

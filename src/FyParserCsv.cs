@@ -111,7 +111,7 @@ public class FyParserCsv : IEnumerable, IEnumerator
 
         while (nIndex < sText.Length && sText[nIndex] == '\"')
         {
-            if (nIndex < sText.Length - 1 && sText[nIndex + 1] == '\"')
+            if (bWithinQuote && nIndex < sText.Length - 1 && sText[nIndex + 1] == '\"')
             {
                 sToken = sToken + '\"';
                 ++nIndex;
@@ -139,7 +139,7 @@ public class FyParserCsv : IEnumerable, IEnumerator
                 nIndex = nIndexEnd;
             }
         }
-        sToken.Trim();
+        sToken = sToken.Trim();
 
         // Any delimiter other than a separator, or the end of text, ends the row. A separator
         // means more fields follow.

@@ -106,7 +106,7 @@ public class FyPath : MonoBehaviour
 		{
 			m_fLength = 0.0f;
 
-			Vector3 vPt = (m_EndPointA != null) ? m_EndPointA.transform.position : Vector3.zero;
+			Vector3 vPt = GetPoint(0.0f);
 
 			// An INVALID route gives zero divisions, so the length stays 0.
 			int nDivisions  = GetStandardDivisions();
@@ -181,7 +181,7 @@ public class FyPath : MonoBehaviour
 		float fClosestWithinSegment;
 
 		float fPrevT = 0.0f;
-		Vector3 vPrevPt = m_EndPointA.transform.position;
+		Vector3 vPrevPt = GetPoint(0.0f);
 
 		int nDivisions = GetStandardDivisions();
 		float fDivisions = (float)nDivisions;
@@ -212,7 +212,7 @@ public class FyPath : MonoBehaviour
 	{
 		float fClosestSqrDistance = float.MaxValue;
 
-		Vector3 vPrevPt = (m_EndPointA != null) ? m_EndPointA.transform.position : Vector3.zero;
+		Vector3 vPrevPt = GetPoint(0.0f);
 
 		int nDivisions = GetStandardDivisions();
 		float fDivisions = nDivisions;
@@ -427,7 +427,10 @@ public class FyPath : MonoBehaviour
 				bClipOccurred |= IntersectsSphere(ref nClipT2, m_vPt4, m_ClipRadii.y);
 
 			if (bClipOccurred)
+			{
 				GetSlice(out m_vPt1, out m_vPt2, out m_vPt3, out m_vPt4, out m_eRoute, nClipT1, nClipT2);
+				m_nValidFlags = 0; // the factors were built from the unclipped curve
+			}
 		}
 
 		return true;

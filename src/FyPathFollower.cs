@@ -573,7 +573,7 @@ public class FyPathFollower : MonoBehaviour
                 fDistanceToTarget = (transform.position - m_hTargetPath.GetPoint(m_fTargetPathLocation)).magnitude;
                 fDecelerationDistanceNeeded = FyMath.DistanceOverAcceleration (
                     m_fCurrentMovementSpeed,
-                    m_DecelerationSpeed,
+                    -m_DecelerationSpeed,
                     m_fCurrentMovementSpeed / m_DecelerationSpeed
                 );
             }

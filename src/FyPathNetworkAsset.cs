@@ -88,7 +88,7 @@ public class FyPathNetworkAsset : ScriptableObject
         m_aVisited.Add(hToPath);
 
         // Setup seeds...
-        hInitialData = (m_aNodeDataPool.GetEnumerator().Current == null) ? new NodeData() : m_aNodeDataPool.GetEnumerator().Current;
+        hInitialData = TakeNodeData();
         hInitialData.hPath      = hToPath;
         hInitialData.hConnector = hToPath.m_EndPointA;
         hInitialData.hPrevious  = null;
@@ -99,7 +99,7 @@ public class FyPathNetworkAsset : ScriptableObject
         hInitialData.nDepth     = 1;
         m_aConsider.Add(hInitialData);
 
-        hFinalData = (m_aNodeDataPool.GetEnumerator().Current == null) ? new NodeData() : m_aNodeDataPool.GetEnumerator().Current;
+        hFinalData = TakeNodeData();
         hFinalData.hPath        = hToPath;
         hFinalData.hConnector   = hToPath.m_EndPointB;
         hFinalData.hPrevious    = null;
@@ -132,7 +132,7 @@ public class FyPathNetworkAsset : ScriptableObject
 
         foreach(FyPath hPath in pathSet)
         {
-            NodeData hNodeData = (m_aNodeDataPool.GetEnumerator().Current == null) ? new NodeData() : m_aNodeDataPool.GetEnumerator().Current;
+            NodeData hNodeData = TakeNodeData();
             hNodeData.hPath      = hPath;
             // The node leaves each path through the endpoint that is not the target.
             hNodeData.hConnector = (hToTransform == hPath.m_EndPointA) ? hPath.m_EndPointB : hPath.m_EndPointA;
@@ -325,6 +325,19 @@ public class FyPathNetworkAsset : ScriptableObject
     }
 
     /// <summary>
+    /// Takes a node out of the pool, or makes a new one when the pool is empty.
+    /// </summary>
+    private NodeData TakeNodeData()
+    {
+        foreach(NodeData hNodeData in m_aNodeDataPool)
+        {
+            m_aNodeDataPool.Remove(hNodeData);
+            return hNodeData;
+        }
+
+        return new NodeData();
+    }
+    /// <summary>
     /// Returns a node and every node before it to the pool. A node shared by several branches may
     /// be reset more than once; Contains keeps the pool free of duplicates.
     /// </summary>
@@ -394,6 +407,7 @@ public class FyPathNetworkAsset : ScriptableObject
             if((hChosenNode.hPath.m_EndPointA == hChosenNode.hConnector && hChosenNode.hPath.m_ClipRadii.x > 0f) ||
                (hChosenNode.hPath.m_EndPointB == hChosenNode.hConnector && hChosenNode.hPath.m_ClipRadii.y > 0f))
             {
+                hChosenNode.hPrevious = null;   // the chain may still be shared by other open nodes
                 PoolNodeDataChain(hChosenNode);
                 continue;
             }
@@ -412,7 +426,7 @@ public class FyPathNetworkAsset : ScriptableObject
                 if(hChosenNode.hConnector == hPath.m_EndPointB && hPath.m_ClipRadii.y > 0f)
                     continue;
 
-                NodeData hNodeData = (m_aNodeDataPool.GetEnumerator().Current == null) ? new NodeData() : m_aNodeDataPool.GetEnumerator().Current;
+                NodeData hNodeData = TakeNodeData();
                 hNodeData.hPath         = hPath;
                 hNodeData.hConnector    = (hChosenNode.hConnector == hPath.m_EndPointA) ? hPath.m_EndPointB : hPath.m_EndPointA;
                 hNodeData.hPrevious     = hChosenNode;
@@ -439,10 +453,13 @@ public class FyPathNetworkAsset : ScriptableObject
                 m_aVisited.Add(hPath);
             }
 
-            // A dead end with no new neighbours goes back to the pool at once, together with its
-            // chain.
+            // A dead end with no new neighbours goes back to the pool at once; its chain may still
+            // be shared by other open nodes, so it is left to them.
             if(addedNewLinks == false)
+            {
+                hChosenNode.hPrevious = null;
                 PoolNodeDataChain(hChosenNode);
+            }
         }
 
         foreach(NodeData hNodeData in m_aConsider)

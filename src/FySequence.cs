@@ -542,9 +542,7 @@ public class FySequence : MonoBehaviour, IFyInvoke, IFyEditorHierarchyMessage
 		}
 		else if (e.m_TimeframeEnd == TimeframeEnd.SPEED)
 		{
-			// Any non-TARGET value type lands in this first branch, so speed uses the vector
-			// difference even for rotation, variable or colour entries with OFFSET or RANGE.
-			if (e.m_Action == Action.MOVE || e.m_Action == Action.SCALE || e.m_ValueType != ValueType.TARGET)
+			if (e.m_Action == Action.MOVE || e.m_Action == Action.SCALE)
 			{
 				// Example: a 10 unit move at speed 5 ends 2 seconds after it starts. A speed of
 				// zero gives an infinite end time.
@@ -639,6 +637,7 @@ public class FySequence : MonoBehaviour, IFyInvoke, IFyEditorHierarchyMessage
 			// Scrubs using the assigned asset's duration, not the duration the director is
 			// playing.
 			e.m_Director.time = fTime * e.m_Timeline.duration;
+			e.m_Director.Evaluate();
 		}
 		else if (e.m_Action == Action.VARIABLE)
 		{

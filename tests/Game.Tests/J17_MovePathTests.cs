@@ -69,8 +69,6 @@ public class J17_MovePathTests : GameTest
 	{
 		FyPath along = Path("Along", new Vector3(-2f, 0f, 5f), new Vector3(0f, 0f, 5f));
 		FyPath up = Path("Up", new Vector3(0f, 0f, 5f), new Vector3(0f, 2f, 5f));
-		// FyPath measures distances over its route, which only a GetPoint-like call sets up (reported).
-		up.GetRoute();
 		var paths = Asset<FyCollectionAsset>();
 		paths.m_TypeName = "FyPath";
 		paths.Register(along.gameObject);
