@@ -47,11 +47,20 @@ public class PzWaypointInteraction : FyInteractionPress, IPzScannable
         // Only enabled interactions report themselves as scannable.
         m_IsPotentialTarget = true;
 
-        // Tell the scanner about this scannable point!
-        if (m_ScannerComponentAsset != null && m_ScannerComponentAsset.Get() != null)
+        // Tell the scanner about this scannable point, now and whenever a scanner is set later!
+        if (m_ScannerComponentAsset != null)
+        {
+            m_ScannerComponentAsset.Register(OnScannerChanged);
+            OnScannerChanged(m_ScannerComponentAsset.Get(), null, this);
+        }
+    }
+
+    private void OnScannerChanged(object iNewValue, object iOldValue, Object hChangedBy)
+    {
+        if (iNewValue != null)
         {
             // Assumes the asset holds a PzScanner; any other component would leave hScanner null.
-            var hScanner = m_ScannerComponentAsset.Get() as PzScanner;
+            var hScanner = iNewValue as PzScanner;
             hScanner.Register(this);
         }
     }
@@ -61,6 +70,10 @@ public class PzWaypointInteraction : FyInteractionPress, IPzScannable
         base.OnDisable();
         m_IsPotentialTarget = false;
 
+        if (m_ScannerComponentAsset != null)
+        {
+            m_ScannerComponentAsset.Deregister(OnScannerChanged);
+        }
         if (m_ScannerComponentAsset != null && m_ScannerComponentAsset.Get() != null)
         {
             var hScanner = m_ScannerComponentAsset.Get() as PzScanner;

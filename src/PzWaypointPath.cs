@@ -79,7 +79,7 @@ public class PzWaypointPath : CinemachineSmoothPath {
     public float GetDollyPositionAtTime(float fTime) {
         // Maps time to path units through the transition curve; the time fraction is not clamped,
         // so the curve's own clamping decides values past the end.
-        return PathLength * m_TransitionCurve.Evaluate(fTime / TransitionTime);
+        return GetPathPositionFromDistance(PathLength * m_TransitionCurve.Evaluate(fTime / TransitionTime));
     }
 
     private Waypoint CreateWaypoint(PzWaypoint waypoint) {

@@ -17,6 +17,13 @@ public class PzWaypointScannerPool : MonoBehaviour {
                 // Moved after the routine starts; the routine runs synchronously up to its first
                 // yield, so the object is placed before it renders.
                 child.transform.position = interaction.ScannableTransform.position;
+                // A pooled object with a screen marker has it follow the point over the pool's canvas.
+                PzWaypointScannerUIObject marker = child.GetComponent<PzWaypointScannerUIObject>();
+                if(marker != null) {
+                    Camera camera = Camera.main;
+                    Vector2 vCanvasSize = ((RectTransform)GetComponentInParent<Canvas>().transform).sizeDelta;
+                    marker.Begin(child.transform.position, Vector3.Distance(camera.transform.position, child.transform.position), vCanvasSize, vCanvasSize / 2, camera);
+                }
                 return;
             }
         }

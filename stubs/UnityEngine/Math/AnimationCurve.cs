@@ -32,7 +32,7 @@ namespace UnityEngine
     [Serializable]
     public class AnimationCurve : IEquatable<AnimationCurve>
     {
-        List<Keyframe> m_Keys = new List<Keyframe>();
+        [SerializeField] List<Keyframe> m_Keys = new List<Keyframe>();
 
         public AnimationCurve() { }
         public AnimationCurve(params Keyframe[] keys) { this.keys = keys; }

@@ -26,8 +26,8 @@ namespace UnityEngine
     [Serializable]
     public class Gradient : IEquatable<Gradient>
     {
-        GradientColorKey[] m_ColorKeys;
-        GradientAlphaKey[] m_AlphaKeys;
+        [SerializeField] GradientColorKey[] m_ColorKeys;
+        [SerializeField] GradientAlphaKey[] m_AlphaKeys;
 
         public Gradient()
         {
