@@ -15,6 +15,13 @@ public class GenericPuzzleAudio : MonoBehaviour
         PzPuzzleAsset.OnAnyPuzzleSolved += OnPuzzleCompleted;
     }
 
+    private void OnDestroy()
+    {
+        PzPuzzleAsset.OnAnyPuzzleActivated -= OnPuzzleActivated;
+        PzPuzzleAsset.OnAnyPuzzleDeactivated -= OnPuzzleDeactivated;
+        PzPuzzleAsset.OnAnyPuzzleSolved -= OnPuzzleCompleted;
+    }
+
     private void OnPuzzleActivated(PzPuzzleAsset puzzle)
     {
         // The active count is checked so the snapshot starts only when a puzzle is active, and it

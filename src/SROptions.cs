@@ -1,5 +1,6 @@
 using System;
 using System.ComponentModel;
+using System.Linq;
 using UnityEngine;
 
 /// <summary>
@@ -42,9 +43,8 @@ public class SROptions
 	[Category("Serialization")]
 	public void ClearSaveData()
 	{
-		// Takes the first loaded serialization asset; if none is loaded the array is empty and
-		// indexing it throws before the check below runs.
-		PzGameSerializationAsset gameSerializationAsset = Resources.FindObjectsOfTypeAll<PzGameSerializationAsset>()[0];
+		// Takes the first loaded serialization asset, or null when none is loaded.
+		PzGameSerializationAsset gameSerializationAsset = Resources.FindObjectsOfTypeAll<PzGameSerializationAsset>().FirstOrDefault();
 		if (gameSerializationAsset)
 		{
 			gameSerializationAsset.ClearData();
@@ -54,7 +54,7 @@ public class SROptions
     [Category("Serialization")]
     public void UnlockAllLevels()
     {
-        PzGameSerializationAsset gameSerializationAsset = Resources.FindObjectsOfTypeAll<PzGameSerializationAsset>()[0];
+        PzGameSerializationAsset gameSerializationAsset = Resources.FindObjectsOfTypeAll<PzGameSerializationAsset>().FirstOrDefault();
         if (gameSerializationAsset)
         {
             // Marks each level definition completed, which unlocks every level without playing it.

@@ -47,14 +47,13 @@ public class UIAIBox : MonoBehaviour, IFyEventListener
 	{
 		m_ForceUpdateOn.Register(this);
 		m_CloseOn.Register(this);
+		SceneManager.activeSceneChanged += OnSceneChanged;
 	}
 
 	private void OnDisable()
 	{
 		m_ForceUpdateOn.Deregister(this);
 		m_CloseOn.Deregister(this);
-		// Unsubscribed on disable but subscribed in Awake, so scene changes are only followed
-		// until first disable.
 		SceneManager.activeSceneChanged -= OnSceneChanged;
 	}
 
@@ -83,6 +82,7 @@ public class UIAIBox : MonoBehaviour, IFyEventListener
 		}
 		if (m_AITicker != null)
 		{
+			m_AITicker.Stop();
 			m_AITicker.SetLocalizationAsset(null);
 		}
 
@@ -96,8 +96,6 @@ public class UIAIBox : MonoBehaviour, IFyEventListener
 		m_AIButton.onClick.AddListener(OnAIButton);
 		// The default height comes from the authored size and is what ResetHeight returns to.
 		m_DefaultBoxHeight = m_BoxRect.sizeDelta.y;
-
-		SceneManager.activeSceneChanged += OnSceneChanged;
 	}
 
 	private void OnSceneChanged(Scene from, Scene to)

@@ -41,7 +41,7 @@ namespace UnityEngine.SceneManagement
 		/// <summary>How many frames a load or unload takes.</summary>
 		public static int framesPerOperation = 2;
 
-		internal static void Reset() { s_Queue.Clear(); Engine.OnFrame -= Tick; s_Loaded.Clear(); s_Active = default(Scene); s_NextHandle = 0; }
+		internal static void Reset() { activeSceneChanged = null; sceneLoaded = null; sceneUnloaded = null; s_Queue.Clear(); Engine.OnFrame -= Tick; s_Loaded.Clear(); s_Active = default(Scene); s_NextHandle = 0; }
 
 		public static int sceneCount { get { return s_Loaded.Count; } }
 		public static Scene GetSceneAt(int index) { return s_Loaded[index]; }
