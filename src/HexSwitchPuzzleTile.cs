@@ -85,9 +85,8 @@ public class HexSwitchPuzzleTile : MonoBehaviour, IBaseGridSelectionPuzzleTile
     foreach (var pair in m_LaserInstances)
     {
       pair.Value.enabled = false;
-      // Inside the loop, a tile with no open edges never hides its centre piece.
-      m_CenterPieceInstance.SetActive(false);
     }
+    m_CenterPieceInstance.SetActive(false);
   }
 
   [ContextMenu("Simulate Press")]

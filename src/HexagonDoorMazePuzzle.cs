@@ -114,9 +114,9 @@ public class HexagonDoorMazePuzzle : MonoBehaviour, IFyEventListener
         // Requires a current selection. It is null while teleporting.
         m_CurrentlySelected.Deselect();
 
-        // Entry 2 is assumed to be the teleport destination. The revert then finishes in
+        // The follower teleports back to the start. The revert then finishes in
         // OnFollowerReachedTarget through m_IsReverting.
-        m_FollowerTeleportSequence.m_Entries[2].m_TargetValue = m_StartingHex.transform.position;
+        TeleportFollower(m_StartingHex);
 
         if (m_InvokeOnInvalidSolution != null)
         {

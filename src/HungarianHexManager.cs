@@ -154,7 +154,9 @@ public class HungarianHexManager : CustomPuzzle {
     public void TurnRotationFinished () {
         ParentTilesInList (tempClosestTiles, m_TileParent, false);
         isBusy = false;
-        CheckConnectedTiles ();
+        if (CheckConnectedTiles () && !thisPuzzleWasSolved) {
+            OnSolvedByPlayer ();
+        }
 
 
 
@@ -162,9 +164,9 @@ public class HungarianHexManager : CustomPuzzle {
 
     /// <summary>
     /// All solution tiles are reset to disconnected first, so a tile that left its slot gets its
-    /// leave feedback.
+    /// leave feedback. Returns whether every slot is filled.
     /// </summary>
-    private void CheckConnectedTiles () {
+    private bool CheckConnectedTiles () {
         int count = 0;
         foreach (HungarianHexTile tile in m_Tiles) {
             if (tile.m_IsSolution) {
@@ -184,17 +186,21 @@ public class HungarianHexManager : CustomPuzzle {
         }
 
         Debug.Log (count + "/" + m_AllHexSlots.Count);
-        // Also fires with zero slots, since the count is then trivially equal.
-        if (count == m_AllHexSlots.Count) {
+        // Also true with zero slots, since the count is then trivially equal.
+        return count == m_AllHexSlots.Count;
+    }
 
-            m_EventOnSolve.Invoke (null);
-            foreach (HungarianHexTile tile in m_Tiles) {
-                if (tile.m_IsSolution) {
-                    tile.ShowReward ();
-                }
+    /// <summary>
+    /// Called once, from the first turn that fills every slot; a layout already solved at load
+    /// does not count.
+    /// </summary>
+    public override void OnSolvedByPlayer () {
+        base.OnSolvedByPlayer ();
+        m_EventOnSolve.Invoke (null);
+        foreach (HungarianHexTile tile in m_Tiles) {
+            if (tile.m_IsSolution) {
+                tile.ShowReward ();
             }
-            
-
         }
     }
 

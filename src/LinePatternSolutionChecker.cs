@@ -56,10 +56,10 @@ public class LinePatternSolutionChecker : MonoBehaviour
                 return false;
             }
 
-            // Forward step, wrapping from the last socket to 0. With 4 objects, sockets 2,3,0,1
+            // Forward step, wrapping from the last socket to 0. With 4 sockets, sockets 2,3,0,1
             // pass.
             if ((m_CurrentOrder[i] - iCurrentPosition) == 1 ||
-                ((m_CurrentOrder[i] == 0) && (iCurrentPosition == m_CurrentOrder.Length - 1)))
+                ((m_CurrentOrder[i] == 0) && (iCurrentPosition == m_SocketsOrder.Length - 1)))
             {
                 iCurrentPosition = m_CurrentOrder[i];
             }
@@ -75,7 +75,7 @@ public class LinePatternSolutionChecker : MonoBehaviour
             return true;
         }
 
-        // Forward failed, so retry the same chain stepping backwards, e.g. 1,0,3,2 with 4 objects.
+        // Forward failed, so retry the same chain stepping backwards, e.g. 1,0,3,2 with 4 sockets.
         iCurrentPosition = m_CurrentOrder[0];
 
         for (int i = 1; i < m_CurrentOrder.Length; i++)
@@ -87,7 +87,7 @@ public class LinePatternSolutionChecker : MonoBehaviour
 
             // Backward wrap goes from socket 0 to the last socket.
             if ((m_CurrentOrder[i] - iCurrentPosition) == -1 ||
-                ((m_CurrentOrder[i] == m_CurrentOrder.Length - 1) && (iCurrentPosition == 0)))
+                ((m_CurrentOrder[i] == m_SocketsOrder.Length - 1) && (iCurrentPosition == 0)))
             {
                 iCurrentPosition = m_CurrentOrder[i];
             }

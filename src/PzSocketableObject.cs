@@ -79,17 +79,15 @@ public class PzSocketableObject : MonoBehaviour
     }
 
     // We cast a shape that extends outwards from our current position, to detect
-    //  if/what collider it would hit right now. Extents needs to be halved in the
-    //  case of a Box overlap. Not sure why.
+    //  if/what collider it would hit right now. Bounds extents are already half sizes.
     if( m_SourceCollider is BoxCollider )
     {
-      m_OverlappedColliders = Physics.OverlapBox( m_SourceCollider.bounds.center, m_SourceCollider.bounds.extents / 2.0f );
+      m_OverlappedColliders = Physics.OverlapBox( m_SourceCollider.bounds.center, m_SourceCollider.bounds.extents );
     }
     else if( m_SourceCollider is SphereCollider )
     {
-      // Uses the length of the extents vector as the radius. That is about 1.73 times the real
-      // radius of a sphere, so the check reaches farther than the collider.
-      m_OverlappedColliders = Physics.OverlapSphere( m_SourceCollider.bounds.center, m_SourceCollider.bounds.extents.magnitude );
+      // A sphere's bounds extents are its radius on every axis.
+      m_OverlappedColliders = Physics.OverlapSphere( m_SourceCollider.bounds.center, Mathf.Max( m_SourceCollider.bounds.extents.x, m_SourceCollider.bounds.extents.y, m_SourceCollider.bounds.extents.z ) );
     }
     else
     {
