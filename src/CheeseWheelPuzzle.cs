@@ -23,6 +23,8 @@ public class CheeseWheelPuzzle : MonoBehaviour
 
     bool m_IsMoving;
 
+    bool m_IsSolved;
+
     #endregion
 
 
@@ -69,8 +71,7 @@ public class CheeseWheelPuzzle : MonoBehaviour
     #region Logic
     public void CheesePartPressed(int index)
     {
-        // Presses are ignored while a move is still playing or once solved. This CheckWin call can
-        // invoke the completion event again.
+        // Presses are ignored while a move is still playing or once solved.
         if (CheckWin() || m_IsMoving) { return; }
 
         if (m_AudioOnPressed != null)
@@ -130,7 +131,11 @@ public class CheeseWheelPuzzle : MonoBehaviour
         if (added == 0)
         {
             // Won
-            m_InvokeOnCompleted.Invoke(null);
+            if (!m_IsSolved)
+            {
+                m_InvokeOnCompleted.Invoke(null);
+            }
+            m_IsSolved = true;
             
             return true;
         }

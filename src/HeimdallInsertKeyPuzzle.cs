@@ -71,4 +71,10 @@ public class HeimdallInsertKeyPuzzle : CustomPuzzle
             
         }
     }
+
+    public override void OnSolvedByPlayer()
+    {
+        base.OnSolvedByPlayer();
+        m_EventOnSolve.Invoke(null);
+    }
 }
