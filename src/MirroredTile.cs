@@ -17,6 +17,8 @@ public class MirroredTile : MonoBehaviour
     /// </summary>
     public void Activate(bool bHighlight)
     {
+        m_Press.enabled = true;
+
         if (bHighlight)
         {
             Revert(true);

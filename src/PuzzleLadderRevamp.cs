@@ -215,6 +215,7 @@ public class PuzzleLadderManager : MonoBehaviour
         LadderPath path = GeneratePath(columnID);
 
         m_MovingBall = m_Columns[columnID].EnergyBall;
+        m_AssetLadderBusy.Set(true);
 
         StartCoroutine(BallFollowsPathCO(path));
     }

@@ -40,6 +40,10 @@ public class ReliefSymbol : MonoBehaviour
     private void OnSelected()
     {
         m_MaterialModifier.SetColor(m_SelectedColor);
+        if (m_OnGrabbed != null)
+        {
+            m_OnGrabbed(this);
+        }
     }
 
     private void OnDeselected()

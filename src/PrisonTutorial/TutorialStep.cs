@@ -65,14 +65,13 @@ namespace PrisonTutorial
         {
             m_HintSystemAsset.ClearOverrideHint();
             m_TutMaster.m_AIForceClose.Invoke(null);
+            SetObjects(false);
 
             // The completion event is optional; it fires only when a value is assigned.
             if (m_EventOnComplete.m_Value != null)
             {
                 m_EventOnComplete.Invoke(null);
             }
-
-            SetObjects(false);
         }
 
         public void OnInvoke(Component hFrom)
