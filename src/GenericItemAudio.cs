@@ -7,10 +7,14 @@ public class GenericItemAudio : MonoBehaviour
 
     private void Awake()
     {
-        // Static events that are never unsubscribed. Handlers stay attached after this object is
-        // destroyed.
         PzItemHolder.OnItemPickedUp += OnItemPickedUp;
         PzItemHolder.OnItemInserted += OnItemDeliver;
+    }
+
+    private void OnDestroy()
+    {
+        PzItemHolder.OnItemPickedUp -= OnItemPickedUp;
+        PzItemHolder.OnItemInserted -= OnItemDeliver;
     }
 
     private void OnItemDeliver(PzItemHolder holder)

@@ -2,15 +2,14 @@ using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>
-/// Runtime list of items; nothing is stored until Initialize runs, and until then every method
-/// returns without effect.
+/// Runtime list of items.
 /// </summary>
 [CreateAssetMenu(fileName = "Inventory", menuName = "Weldalia/Pz Framework/Inventory/Inventory Asset", order = 1020)]
 public class PzInventoryAsset : ScriptableObject
 {
     public delegate void OnInventoryUpdated(int iSlot, bool bAdded);
 
-    private List<PzInventoryItem> m_Items;
+    private List<PzInventoryItem> m_Items = new List<PzInventoryItem>();
     [Tooltip("The number of items that the inventory should be capable of holding")]
     public int m_Capacity;
 

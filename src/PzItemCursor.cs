@@ -56,9 +56,12 @@ public class PzItemCursor : MonoBehaviour, IFyEventListener
         // Default depth until a drag starts and possibly replaces it with the item's inspect
         // distance.
         this.m_CameraDragDistance = m_DistanceFromCamera;
-        // Registered in Awake but deregistered in OnDisable, so after disable and re-enable the
-        // camera change is no longer followed.
         this.RegisterCameraChange(true);
+    }
+
+    private void OnDestroy()
+    {
+        this.RegisterCameraChange(false);
     }
 
     private void RegisterCameraChange(bool bRegister)
@@ -103,7 +106,6 @@ public class PzItemCursor : MonoBehaviour, IFyEventListener
         {
             this.StopDrag();
         }
-        this.RegisterCameraChange(false);
     }
 
     private void Update()

@@ -189,12 +189,11 @@ public class PzItemHolder : FyInteractionPress
     {
         if (m_CurrentItem != null)
         {
-            if(m_ItemInstance == null)
+            if(m_ItemInstance != null)
             {
-                // Only spawns when no instance exists, so delivering into a holder that already
-                // has an instance keeps the old one.
-                m_ItemInstance = m_CurrentItem.Spawn(m_ItemParent).GetComponent<PzPhysicalItem>();
+                GameObject.Destroy(m_ItemInstance.gameObject);
             }
+            m_ItemInstance = m_CurrentItem.Spawn(m_ItemParent).GetComponent<PzPhysicalItem>();
             this.SetOccupied(true);
         }
         else

@@ -45,9 +45,12 @@ public class PzItemInspector : MonoBehaviour, IFyEventListener
 
     private void Awake()
     {
-        // Registered in Awake but deregistered in OnDisable, so after a disable and re-enable
-        // camera changes are no longer tracked.
         RegisterCameraChange(true);
+    }
+
+    private void OnDestroy()
+    {
+        RegisterCameraChange(false);
     }
 
     private void RegisterCameraChange(bool bRegister)
@@ -72,7 +75,6 @@ public class PzItemInspector : MonoBehaviour, IFyEventListener
 
     private void OnDisable()
     {
-        RegisterCameraChange(false);
         m_StartOnEvent.Deregister(this);
         m_EndOnEvent.Deregister(this);
     }

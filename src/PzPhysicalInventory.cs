@@ -25,16 +25,19 @@ public class PzPhysicalInventory : MonoBehaviour
 
     private void OnEnable()
     {
-        // Rebuilt on every enable, so instances from an earlier enable are no longer tracked.
+        // Rebuilt on every enable from the items already held, so each slot keeps its instance.
         m_ItemInstances = new List<PzPhysicalItem>(m_Inventory.m_Capacity);
+        for (int i = 0; m_Inventory.GetItem(i) != null; i++)
+            AddItemInstance(m_Inventory.GetItem(i));
 
-        m_Inventory.Initialize();
         m_Inventory.OnUpdated += OnInventoryUpdated;
     }
 
     private void OnDisable()
     {
         m_Inventory.OnUpdated -= OnInventoryUpdated;
+        for (int i = 0; i < m_ItemInstances.Count; i++)
+            Destroy(m_ItemInstances[i].gameObject);
     }
 
     /// <summary>

@@ -12,6 +12,7 @@ namespace UnityEngine
 		internal bool m_Awoken;
 
 		public GameObject gameObject { get { return m_GameObject; } }
+		public override string name { get { return m_GameObject != null ? m_GameObject.name : base.name; } set { if (m_GameObject != null) m_GameObject.name = value; else base.name = value; } }
 		public Transform transform { get { return m_GameObject.transform; } }
 		public string tag { get { return m_GameObject.tag; } set { m_GameObject.tag = value; } }
 		public bool CompareTag(string t) { return m_GameObject.CompareTag(t); }

@@ -150,10 +150,19 @@ namespace UnityEngine
 			Resume(y => !(y is WaitForEndOfFrame || y is WaitForFixedUpdate));
 			OnFrame?.Invoke();
 			foreach (Behaviour b in LiveBehaviours()) Call(b, "LateUpdate");
+			// Each enabled camera renders: the scripts on its object get OnPreRender and OnPostRender.
+			foreach (Behaviour cam in LiveBehaviours()) if (cam is Camera) Render(cam.gameObject);
 			Resume(y => y is WaitForEndOfFrame);
 			foreach (var d in s_Destroys.ToArray())
 				if (d.time <= Time.time) { s_Destroys.Remove(d); if (d.obj) d.obj.DestroyNow(); }
 			Coroutines.RemoveAll(c => c.m_Done);
+		}
+
+		static void Render(GameObject go)
+		{
+			foreach (string message in new[] { "OnPreRender", "OnPostRender" })
+				foreach (Component c in go.m_Components.ToArray())
+					if (c is Behaviour b && b.enabled && !c.m_Destroyed) Call(c, message);
 		}
 
 		internal static Coroutine StartCoroutine(MonoBehaviour owner, IEnumerator routine)
@@ -258,7 +267,7 @@ namespace UnityEngine
 			{
 				if (c is Transform || c.m_Destroyed) continue;
 				var copy = (Component)Activator.CreateInstance(c.GetType(), true);
-				copy.m_GameObject = go; copy.name = go.name;
+				copy.m_GameObject = go;
 				if (c is Behaviour b) ((Behaviour)copy).SetEnabledSilently(b.enabled);
 				go.m_Components.Add(copy);
 				map[c] = copy;

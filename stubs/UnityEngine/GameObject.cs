@@ -76,7 +76,6 @@ namespace UnityEngine
 					if (r != null && GetComponent(r) == null) AddComponent(r);
 			var c = (Component)Activator.CreateInstance(type, true);
 			c.m_GameObject = this;
-			c.name = name;
 			Engine.FillSerializedDefaults(c);
 			m_Components.Add(c);
 			if (activeInHierarchy) Engine.Activate(c);

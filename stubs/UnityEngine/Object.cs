@@ -15,7 +15,7 @@ namespace UnityEngine
 		internal bool m_Destroyed;
 		string m_Name = "";
 
-		public string name { get { return m_Name; } set { m_Name = value ?? ""; } }
+		public virtual string name { get { return m_Name; } set { m_Name = value ?? ""; } }
 		public HideFlags hideFlags { get; set; }
 		public int GetInstanceID() { return m_InstanceID; }
 		public override string ToString() { return m_Name + " (" + GetType().FullName + ")"; }

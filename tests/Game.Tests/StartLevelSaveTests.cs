@@ -170,7 +170,6 @@ public class StartLevelSaveTests : GameTest
 		intro.m_Variables.m_Value = new Object[] { level.Coins, level.Volume, level.Motto };
 		intro.m_AvailableItems.m_Value = new Object[] { level.Key };
 		intro.m_InventoryAsset.m_Capacity = 4;
-		intro.m_InventoryAsset.Initialize();
 
 		var system = BootScene.Asset<FyInteractableSystemAsset>("InteractableSystem");
 		level.Waypoint = new GameObject("Waypoint").AddComponent<PzWaypoint>();
