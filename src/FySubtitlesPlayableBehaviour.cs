@@ -53,6 +53,7 @@ public class FySubtitlesPlayableBehaviour : PlayableBehaviour
         }
         
         m_PlaybackTime = 0;
+        m_HasShown = false;
     }
 
     public override void OnBehaviourPause(Playable playable, FrameData data)

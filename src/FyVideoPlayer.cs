@@ -183,8 +183,7 @@ public class FyVideoPlayer : MonoBehaviour, IFyInvoke
 		else
 		{
 			m_hVideoPlayer.audioOutputMode = VideoAudioOutputMode.AudioSource;
-			// Track 0 is routed to the audio source field, which is never assigned in the code
-			// shown.
+			m_hAudioSource = gameObject.AddComponent<AudioSource>();
 			m_hVideoPlayer.SetTargetAudioSource(0, m_hAudioSource);
 		}
 			
@@ -206,8 +205,12 @@ public class FyVideoPlayer : MonoBehaviour, IFyInvoke
 		// Exit if the Video is no longer playing.
 		if(!m_hVideoPlayer.isPlaying)
 			return;
+
+		// The routed audio follows the volume asset, scaled by the multiplier.
+		if (m_hAudioSource != null)
+			m_hAudioSource.volume = m_VolumeMultiplier * (m_Volume != null ? m_Volume.Get() : 1f);
 		
-		if (m_hVideoPlayer == null || m_Subtitles == null || SubtitleManager.Instance == null)
+		if (m_hVideoPlayer == null || m_Subtitles == null || m_Subtitles.m_Entries.Length == 0 || SubtitleManager.Instance == null)
 			return;
 			
 		double nTimePosition = m_hVideoPlayer.time;

@@ -65,7 +65,7 @@ public class PzAudioCollectiblePlayer : MonoBehaviour
         }
 
         // Handle subtitles
-        if (m_SubtitlesAsset == null)
+        if (m_SubtitlesAsset == null || m_SubtitlesAsset.m_Entries.Length == 0)
         {
             return;
         }

@@ -139,6 +139,7 @@ public class PzCutscenePlayer : MonoBehaviour, IFyInvoke
 		// the cutscene a second time.
 		m_Director.stopped -= OnCutsceneEnded;
 		m_IsPlaying = false;
+		m_SkipPending = false;
 		StartCoroutine(DoTransition(m_Exit, false));
 	}
 

@@ -57,6 +57,7 @@ public class PzFullscreenVideoPlayer : MonoBehaviour
             m_OnEndedCallback = onEndedCallback;
 
         m_IsWaitingForTransition = waitForTransition;
+        m_OnTransitionCallback = onTransitionCallback;
 
         // When waiting, only the coroutine starts; playback itself happens once OnTransitionEnded
         // clears the flag.
@@ -71,7 +72,6 @@ public class PzFullscreenVideoPlayer : MonoBehaviour
         }
         else
         {
-            m_OnTransitionCallback = onTransitionCallback;
             m_HudVisibilityAsset.SetValue(false);
             m_EventInstance = new FyAudioEventInstance(videoCollectible.AudioEvent, transform);
 
