@@ -117,6 +117,11 @@ public class FyAudioPlayer : MonoBehaviour, IFyEventListener, IFyInvoke
         // instance is made.
         if (Application.isPlaying)
         {
+            if (m_AudioInstance != null)
+            {
+                Stop();
+                m_AudioInstance.Release();
+            }
             m_AudioInstance = new FyAudioEventInstance(this);
 
             if (!m_FollowObject.m_UseValue && m_FollowObject.m_Asset != null)
@@ -244,7 +249,7 @@ public class FyAudioPlayer : MonoBehaviour, IFyEventListener, IFyInvoke
         m_AudioInstance.DetachFromGameObject();
     }
 
-    private void OnFollowObjectChanged(object oldObject, object newObject, UnityEngine.Object changedBy)
+    private void OnFollowObjectChanged(object newObject, object oldObject, UnityEngine.Object changedBy)
     {
         AttachToGameObject((GameObject)newObject);
     }

@@ -42,7 +42,7 @@ namespace UnityEngine
 			for (int pass = 0; pass < 4 && GameObjects.Count > 0; pass++)
 				foreach (GameObject go in GameObjects.ToArray()) if (go.transform.m_Parent == null) go.DestroyNow();
 			foreach (ScriptableObject so in Assets.ToArray()) so.DestroyNow();
-			GameObjects.Clear(); Assets.Clear(); Coroutines.Clear(); s_Destroys.Clear();
+			GameObjects.Clear(); Assets.Clear(); Coroutines.Clear(); s_Destroys.Clear(); s_Started = false;
 			Time.Reset(); Input.Reset(); SceneManagement.SceneManager.Reset(); PlayerPrefs.Reset(); Resources.table.Clear(); Application.Reset(); Shader.Reset();
 		}
 
@@ -127,8 +127,26 @@ namespace UnityEngine
 			}
 		}
 
+		static bool s_Started;
+		static List<MethodInfo> s_Initializers;
+
+		// The [RuntimeInitializeOnLoadMethod] methods of the game, run once a start, on its first frame.
+		static void RunInitializers()
+		{
+			if (s_Initializers == null)
+				s_Initializers = AppDomain.CurrentDomain.GetAssemblies()
+					.Where(a => !a.IsDynamic && !a.FullName.StartsWith("System") && !a.FullName.StartsWith("Microsoft") && !a.FullName.StartsWith("xunit"))
+					.SelectMany(a => { try { return a.GetTypes(); } catch (ReflectionTypeLoadException e) { return e.Types.Where(t => t != null).ToArray(); } })
+					.SelectMany(t => t.GetMethods(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+					.Where(m => m.IsDefined(typeof(RuntimeInitializeOnLoadMethodAttribute), false))
+					.OrderBy(m => m.GetCustomAttribute<RuntimeInitializeOnLoadMethodAttribute>().loadType == RuntimeInitializeLoadType.BeforeSceneLoad ? 0 : 1)
+					.ToList();
+			foreach (MethodInfo m in s_Initializers) m.Invoke(null, null);
+		}
+
 		internal static void Frame(float dt)
 		{
+			if (!s_Started) { s_Started = true; RunInitializers(); }
 			Time.Advance(dt);
 			Input.BeginFrame();
 			while (Time.fixedTime + Time.fixedDeltaTime <= Time.time)
