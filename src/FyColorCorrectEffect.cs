@@ -42,9 +42,9 @@ public class FyColorCorrectEffect : FyPostProcessEffect<FyColorCorrectSettings>
         {
             m_Settings.m_Blend = Mathf.Lerp(fromSettings.m_Blend, toSettings.m_Blend, fAtTime);
         }
-        // The 3D texture is rebuilt and bound only when the target texture reference changes, not
-        // on every blend.
-        if (object.ReferenceEquals(m_CurrentTexture, toSettings.m_Texture) == false)
+        // The 3D texture is rebuilt and bound only when flagged or when the target texture
+        // reference changes, not on every blend.
+        if (SetTexture || object.ReferenceEquals(m_CurrentTexture, toSettings.m_Texture) == false)
         {
             m_CurrentTexture = toSettings.m_Texture;
             // GenerateTexture is called on the incoming profile's settings, not on this effect's

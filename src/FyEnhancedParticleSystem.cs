@@ -75,24 +75,11 @@ public class FyEnhancedParticleSystem : MonoBehaviour
 		}
 		else if (hRateOverTime.mode == ParticleSystemCurveMode.Curve)
 		{
-			// The keys array read from the curve is a copy, so these per-key writes do not reach
-			// the stored curve.
-			for (int i = 0; i < hRateOverTime.curve.keys.Length; i++)
-			{
-				hRateOverTime.curve.keys [i].value = m_DefaultRateOverTime.curve.keys [i].value * nMultiplier;
-			}
+			hRateOverTime.curveMultiplier = m_DefaultRateOverTime.curveMultiplier * nMultiplier;
 		}
 		else if (hRateOverTime.mode == ParticleSystemCurveMode.TwoCurves)
 		{
-			for (int i = 0; i < hRateOverTime.curveMin.keys.Length; i++)
-			{
-				hRateOverTime.curveMin.keys [i].value = m_DefaultRateOverTime.curveMin.keys [i].value * nMultiplier;
-			}
-			
-			for (int i = 0; i < hRateOverTime.curveMax.keys.Length; i++)
-			{
-				hRateOverTime.curveMax.keys [i].value = m_DefaultRateOverTime.curveMax.keys [i].value * nMultiplier;
-			}
+			hRateOverTime.curveMultiplier = m_DefaultRateOverTime.curveMultiplier * nMultiplier;
 		}
 		
 		// Only this assignment applies the changed rate to the particle system.

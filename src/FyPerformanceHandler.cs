@@ -119,6 +119,22 @@ public class FyPerformanceHandler : MonoBehaviour, IFyEventListener
 
 	public void DoOptimizations()
 	{
+		// The first group listing this device applies; off iOS the generation is Unknown (0).
+		int nDevice = (int)UnityEngine.iOS.Device.generation;
+		for (int i = 0; i < m_PerformanceGroups.Length; ++i)
+		{
+			PerformanceGroupInfo hGroup = m_PerformanceGroups [i];
+			if (hGroup.InfluencedIOSDevices.Contains (nDevice))
+			{
+				SetDispensabilityLevel (hGroup.DispensabilityLevel);
+				SetEnhancedParticleSystemsEnabled (hGroup.EnhancedParticleSystems);
+				SetShaderLOD (hGroup.MaxShaderLOD);
+				SetScreenResolution (hGroup.ResolutionFactor);
+				SetTargetFramerate (hGroup.TargetFrameRate);
+				SetPostProcessingGlobalRuntimeSettings (hGroup.PostProcessingSettings);
+				return;
+			}
+		}
 	}
 
 	void RefreshDeviceLists ()

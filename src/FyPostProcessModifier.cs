@@ -273,12 +273,15 @@ public class FyPostProcessModifier : MonoBehaviour
         m_Profile.m_FogSettings.m_Exponent = m_FogExponent;
     }
 
-    /// <summary>
-    /// Only the enabled state is passed on; the threshold and strength fields are not applied here.
-    /// </summary>
     void ApplyBloomValues()
     {
         m_Profile.m_BloomSettings.m_Enabled = m_BloomEnabled;
+        m_Profile.m_BloomSettings.m_SetMinThreshold = m_OverrideBloomMinThreshold;
+        m_Profile.m_BloomSettings.m_MinThreshold = m_MinThreshold;
+        m_Profile.m_BloomSettings.m_SetMaxThreshold = m_OverrideBloomMaxThreshold;
+        m_Profile.m_BloomSettings.m_MaxThreshold = m_BloomMaxThreshold;
+        m_Profile.m_BloomSettings.m_SetStrength = m_OverrideBloomStrength;
+        m_Profile.m_BloomSettings.m_Strength = m_BloomStrength;
     }
 
     void ApplyBlurValues()

@@ -77,16 +77,13 @@ public class FyPostProcessSystemAsset : ScriptableObject
             m_PostProcessSystem.SetProfile(target);
         }
 
-        /// <summary>
-        /// The handle is not cleared here, so IsBlending stays true until a new transition replaces
-        /// it.
-        /// </summary>
         public void CancelCoroutine()
         {
             if (SlaveBehaviour != null)
             {
                 SlaveBehaviour.StopCoroutine(m_Coroutine);
             }
+            m_Coroutine = null;
         }
     }
     #endregion
