@@ -94,6 +94,7 @@ public class FyConnectAnalytics : MonoBehaviour
 			}
 			case EntryType.METHOD:
 			{
+				entry.m_Method.Initialize();
 				Type returnType = entry.m_Method.GetReturnType();
 				if (returnType == typeof(bool))
 				{

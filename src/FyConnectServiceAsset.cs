@@ -142,9 +142,9 @@ public class FyConnectServiceAsset : ScriptableObject
         string sTime = DateTime.UtcNow.ToBinary().ToString();
         string sDevice = String.Empty;
         string sResult =
-            String.Format("ANALYTICS|EVENT|Product:{0}|User:{1}|Session:{2}|Time:{3}|Platform:{4}|Device:{5}|Version:{6}|",
+            String.Format("ANALYTICS|EVENT|Product:{0}|User:{1}|Session:{2}|Time:{3}|Platform:{4}|Device:{5}|Version:{6}|{7}",
                 m_ProductId, m_Configuration.m_ConnectId, m_SessionId,
-                sTime, Application.platform, sDevice, Application.version);
+                sTime, Application.platform, sDevice, Application.version, sParameters);
 
         int nByteStart = 0;
         // Leaves room for the IV and the terminating zero byte: 1500 - IV_SIZE - 1.
@@ -160,11 +160,10 @@ public class FyConnectServiceAsset : ScriptableObject
         int nUsedBytes = Encoding.ASCII.GetBytes(sResult, nByteStart, sResult.Length, m_aPacketBytes, nByteStart);
         // A zero byte terminates the plain text before encryption.
         m_aPacketBytes[nUsedBytes++] = 0;
-        // The buffer is replaced by the encrypted output, so its length becomes the size that is
-        // sent.
-        m_aPacketBytes = m_hAES.Encrypt(m_aPacketBytes, 0, nUsedBytes);
+        // The encrypted output is a new array, so the packet buffer keeps its full size.
+        byte[] aEncryptedBytes = m_hAES.Encrypt(m_aPacketBytes, 0, nUsedBytes);
 
-        return m_hClient.Send(m_aPacketBytes, m_aPacketBytes.Length) > 0;
+        return m_hClient.Send(aEncryptedBytes, aEncryptedBytes.Length) > 0;
     }
 
     public bool Receive()

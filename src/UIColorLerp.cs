@@ -26,14 +26,13 @@ public class UIColorLerp : MonoBehaviour, IFyInvoke
 		float fElapsed = 0.0f;
 		while( fElapsed < m_TransitionTime )
 		{
-			// The last frame is set before fT reaches 1, so the final colour can fall just short
-			// of the target.
 			float fT = Mathf.Clamp01( fElapsed / m_TransitionTime );
 			m_TargetGraphic.color = Color.Lerp( colorFrom, m_TargetColor, fT );
 			fElapsed += Time.deltaTime;
 
 			yield return null;
 		}
+		m_TargetGraphic.color = m_TargetColor;
 	}
 
 

@@ -88,6 +88,7 @@ public class UILevelReel : MonoBehaviour, IFyEventListener
 			// The velocity is a smoothed per-frame change in root x.
 			m_InternalPanVelocity = Mathf.Lerp( m_InternalPanVelocity, m_Root.anchoredPosition.x - m_PreviousRootPosition.x, Time.deltaTime * 10.0f );
 			m_VelocityAsset.Set( m_InternalPanVelocity, true, null );
+			m_PreviousRootPosition = m_Root.anchoredPosition;
 
 			foreach( RectTransform trans in m_LevelTransforms )
 			{

@@ -12,8 +12,7 @@ public class UIOpenURL : MonoBehaviour
 
 	void OpenURL()
 	{
-		// Always opens the Android link on every platform; m_URLIos is not read.
-		Application.OpenURL( m_URLAndroid );
+		Application.OpenURL( Application.platform == RuntimePlatform.IPhonePlayer ? m_URLIos : m_URLAndroid );
 	}
 
 	public Button m_Button;

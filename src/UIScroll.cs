@@ -27,7 +27,7 @@ public class UIScroll : MonoBehaviour
 		Vector3 scrollPos = m_ScrollRect.anchoredPosition;
 		scrollPos.y += m_ScrollSpeed * Time.deltaTime;
 
-		if (scrollPos.y > m_TargetHeight)
+		if (scrollPos.y > m_TargetHeight && m_ScrollRect.anchoredPosition.y <= m_TargetHeight)
 		{
 			m_OnScrollEnded.Invoke();
 		}

@@ -43,7 +43,7 @@ namespace UnityEngine
 				foreach (GameObject go in GameObjects.ToArray()) if (go.transform.m_Parent == null) go.DestroyNow();
 			foreach (ScriptableObject so in Assets.ToArray()) so.DestroyNow();
 			GameObjects.Clear(); Assets.Clear(); Coroutines.Clear(); s_Destroys.Clear(); s_Started = false;
-			Time.Reset(); Input.Reset(); SceneManagement.SceneManager.Reset(); PlayerPrefs.Reset(); Resources.table.Clear(); Application.Reset(); Shader.Reset(); iOS.Device.generation = iOS.DeviceGeneration.Unknown;
+			Time.Reset(); Input.Reset(); SceneManagement.SceneManager.Reset(); PlayerPrefs.Reset(); Resources.table.Clear(); Application.Reset(); Shader.Reset(); Social.reported.Clear(); iOS.Device.generation = iOS.DeviceGeneration.Unknown;
 		}
 
 		internal static MethodInfo Find(Type type, string name)

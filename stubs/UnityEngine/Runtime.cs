@@ -65,7 +65,7 @@ namespace UnityEngine
 		public static bool quitRequested { get; private set; }
 		public static readonly List<string> openedURLs = new List<string>();
 		internal static void Reset() { quitRequested = false; openedURLs.Clear(); targetFrameRate = -1; platform = RuntimePlatform.LinuxPlayer; isPlaying = true; Screen.sleepTimeout = SleepTimeout.SystemSetting; }
-		public static void Quit() { quitRequested = true; Engine.Broadcast("OnApplicationQuit", null); }
+		public static void Quit() { quitRequested = true; Engine.Broadcast("OnApplicationQuit", null); PlayerPrefs.Save(); }
 		public static void OpenURL(string url) { openedURLs.Add(url); }
 	}
 
