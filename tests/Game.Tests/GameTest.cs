@@ -31,4 +31,12 @@ public abstract class GameTest : IDisposable
 	}
 
 	protected static T Add<T>(GameObject go) where T : Component { return go.AddComponent<T>(); }
+
+	/// <summary>An FyEvent in value mode whose UnityEvent calls the action, as a scene wires a listener.</summary>
+	protected static FyEvent Event(UnityEngine.Events.UnityAction call)
+	{
+		var e = new FyEvent { m_UseValue = true, m_Value = new UnityEngine.Events.UnityEvent() };
+		e.m_Value.AddListener(call);
+		return e;
+	}
 }

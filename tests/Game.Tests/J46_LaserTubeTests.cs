@@ -82,13 +82,6 @@ public class J46_LaserTubeTests : GameTest
 		EngineDriver.Step();
 	}
 
-	static FyEvent Event(UnityAction call)
-	{
-		var e = new FyEvent { m_UseValue = true, m_Value = new UnityEvent() };
-		e.m_Value.AddListener(call);
-		return e;
-	}
-
 	static PzObjectSocket Socket(GameObject go)
 	{
 		go.AddComponent<BoxCollider>().size = new Vector3(1f, 1f, 0.1f);

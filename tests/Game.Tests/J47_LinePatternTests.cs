@@ -32,13 +32,6 @@ public class J47_LinePatternTests : GameTest
 		return go.AddComponent<PzObjectSocket>();
 	}
 
-	static FyEvent Event(UnityAction call)
-	{
-		var e = new FyEvent { m_UseValue = true, m_Value = new UnityEvent() };
-		e.m_Value.AddListener(call);
-		return e;
-	}
-
 	void Build(int sockets, int pieces)
 	{
 		m_Sockets = new PzObjectSocket[sockets];

@@ -28,13 +28,6 @@ public class J49_RotatorFlapTests : GameTest
 		m_Checker.SetInput(true);
 	}
 
-	static FyEvent Event(UnityAction call)
-	{
-		var e = new FyEvent { m_UseValue = true, m_Value = new UnityEvent() };
-		e.m_Value.AddListener(call);
-		return e;
-	}
-
 	static FySequence Sequence(GameObject go) { var sequence = go.AddComponent<FySequence>(); sequence.m_Entries = new FySequence.Entry[0]; return sequence; }
 
 	RotatorFlap Flap(int index)

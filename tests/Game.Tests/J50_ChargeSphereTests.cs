@@ -40,13 +40,6 @@ public class J50_ChargeSphereTests : GameTest
 		go.SetActive(true);
 	}
 
-	static FyEvent Event(UnityAction call)
-	{
-		var e = new FyEvent { m_UseValue = true, m_Value = new UnityEvent() };
-		e.m_Value.AddListener(call);
-		return e;
-	}
-
 	float Shown() { return m_Material.GetTextureParams().z; }
 
 	[Fact]

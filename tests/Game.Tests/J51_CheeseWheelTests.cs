@@ -16,13 +16,6 @@ public class J51_CheeseWheelTests : GameTest
 
 	static Vector3 At(int i) { return new Vector3(2f * i, 0f, 5f); }
 
-	static FyEvent Event(UnityAction call)
-	{
-		var e = new FyEvent { m_UseValue = true, m_Value = new UnityEvent() };
-		e.m_Value.AddListener(call);
-		return e;
-	}
-
 	static FySequence Sequence(GameObject go)
 	{
 		var sequence = go.AddComponent<FySequence>();

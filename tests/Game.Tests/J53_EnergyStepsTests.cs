@@ -18,13 +18,6 @@ public class J53_EnergyStepsTests : GameTest
 
 	static Vector3 Button(int i) { return new Vector3(2f * i - 3f, 0f, 5f); }
 
-	static FyEvent Event(UnityAction call)
-	{
-		var e = new FyEvent { m_UseValue = true, m_Value = new UnityEvent() };
-		e.m_Value.AddListener(call);
-		return e;
-	}
-
 	static MeshRenderer Lit(string name, Transform parent)
 	{
 		var go = new GameObject(name);

@@ -19,13 +19,6 @@ public class J58_MirroredPatternTests : GameTest, System.IDisposable
 
 	static Vector3 At(int i) { return new Vector3(2f * i - 3f, 0f, 5f); }
 
-	static FyEvent Event(UnityAction call)
-	{
-		var e = new FyEvent { m_UseValue = true, m_Value = new UnityEvent() };
-		e.m_Value.AddListener(call);
-		return e;
-	}
-
 	static FyAudioPlayer Player(GameObject go, string cue)
 	{
 		var player = go.AddComponent<FyAudioPlayer>();

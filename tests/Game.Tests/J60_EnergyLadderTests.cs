@@ -31,13 +31,6 @@ public class J60_EnergyLadderTests : GameTest
 		return sequence;
 	}
 
-	static FyEvent Event(UnityAction call)
-	{
-		var e = new FyEvent { m_UseValue = true, m_Value = new UnityEvent() };
-		e.m_Value.AddListener(call);
-		return e;
-	}
-
 	/// <summary>Ladders between rails 0-1 at heights 1 and 3, and between rails 1-2 at heights 2 and 3.5.</summary>
 	public J60_EnergyLadderTests()
 	{

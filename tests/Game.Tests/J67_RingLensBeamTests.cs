@@ -15,13 +15,6 @@ public class J67_RingLensBeamTests : GameTest
 	readonly SequenceRotationDirectionIndicator m_Indicator;
 	int m_Solved;
 
-	static FyEvent Event(UnityAction call)
-	{
-		var e = new FyEvent { m_UseValue = true, m_Value = new UnityEvent() };
-		e.m_Value.AddListener(call);
-		return e;
-	}
-
 	static FySequence Sequence(GameObject go) { var s = go.AddComponent<FySequence>(); s.m_Entries = new FySequence.Entry[0]; return s; }
 
 	static Vector3 PressAt(int ring, bool clockwise) { return new Vector3(2f * ring - 2f, clockwise ? 1f : -1f, 6f); }
