@@ -7,7 +7,7 @@ using ParamType = FyAnimationStatesOnEvents.AnimationParameterType;
 public class J24_ActionTests : GameTest
 {
 	/// <summary>A method as the inspector saves it: return type and argument types by assembly-qualified name.</summary>
-	static FyMethod Method(UnityEngine.Object target, string name, params object[] args)
+	internal static FyMethod Method(UnityEngine.Object target, string name, params object[] args)
 	{
 		var method = new FyMethod { m_hObject = target };
 		var properties = new FyMethod.Property[args.Length];
