@@ -107,4 +107,36 @@ public class J83_LevelSelectTests : GameTest
 		for (int i = 0; i < 60; i++) EngineDriver.Step();
 		Assert.InRange(reel.m_VelocityAsset.Get(), -0.5f, 0.5f);
 	}
+
+	[Fact]
+	public void J83_DebugSceneSelector_BuildsAButtonPerLevel_AndThePressedOneLoads()
+	{
+		var buildList = Asset<PzBuildListDefinitionAsset>();
+		BootScene.Set(buildList, "m_LevelDefinitions", new List<PzLevelDefinitionAsset> { m_A, m_B });
+		var prefab = new GameObject("LevelButton");
+		prefab.AddComponent<BoxCollider>();
+		prefab.AddComponent<Text>();
+		var pressed = Asset<FyEventAsset>("LevelButtonPressed");
+		var press = m_Rig.Interaction<FyInteractionPress>("Press", Vector3.zero);
+		press.transform.SetParent(prefab.transform);
+		press.gameObject.SetActive(true);
+
+		var go = new GameObject("DebugSelector");
+		go.SetActive(false);
+		var selector = go.AddComponent<DebugSceneSelector>();
+		selector.m_BuildList = buildList;
+		selector.m_LevelSystem = m_Boot.LevelSystem;
+		selector.m_LevelButtonPressedEvent = pressed;
+		selector.m_LevelButtonPrefab = prefab;
+		selector.m_LayoutParent = go.transform;
+		go.SetActive(true);
+		EngineDriver.Step();
+
+		Assert.Equal(2, go.transform.childCount);
+		Assert.Equal("B", go.transform.GetChild(1).GetComponentInChildren<Text>().text);
+		// The button's press raises the shared event with itself as the trigger, as its completion wiring does.
+		pressed.Invoke(go.transform.GetChild(1).GetComponentInChildren<FyInteractionPress>());
+		Assert.Same(m_B, m_Boot.CurrentLevelDefinition.Get());
+		Assert.True(EngineDriver.RunUntil(() => SceneManager.GetSceneByName("B-Main").isLoaded, 600));
+	}
 }
