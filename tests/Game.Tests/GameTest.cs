@@ -32,6 +32,21 @@ public abstract class GameTest : IDisposable
 
 	protected static T Add<T>(GameObject go) where T : Component { return go.AddComponent<T>(); }
 
+	/// <summary>Writes the name of each event asset it hears into a log.</summary>
+	protected class Recorder : IFyEventListener
+	{
+		public System.Collections.Generic.List<string> Log;
+		public void OnEvent(FyEventAsset hAsset, Component hTriggeredBy) { Log.Add(hAsset.name); }
+	}
+
+	/// <summary>An FyEvent in asset mode whose event asset, named name, is recorded into log.</summary>
+	protected static FyEvent RecordedEvent(string name, System.Collections.Generic.List<string> log)
+	{
+		var asset = Asset<FyEventAsset>(name);
+		asset.Register(new Recorder { Log = log });
+		return new FyEvent { m_Asset = asset };
+	}
+
 	/// <summary>An FyEvent in value mode whose UnityEvent calls the action, as a scene wires a listener.</summary>
 	protected static FyEvent Event(UnityEngine.Events.UnityAction call)
 	{

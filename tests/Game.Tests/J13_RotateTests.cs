@@ -12,18 +12,7 @@ public class J13_RotateTests : GameTest
 
 	public J13_RotateTests() { m_Rig = new InputRig(); }
 
-	class Recorder : IFyEventListener
-	{
-		public List<string> Log;
-		public void OnEvent(FyEventAsset hAsset, Component hTriggeredBy) { Log.Add(hAsset.name); }
-	}
-
-	FyEvent Event(string name)
-	{
-		var asset = Asset<FyEventAsset>(name);
-		asset.Register(new Recorder { Log = m_Events });
-		return new FyEvent { m_Asset = asset };
-	}
+	FyEvent Event(string name) { return RecordedEvent(name, m_Events); }
 
 	/// <summary>A dial facing the camera, turning about its forward axis, wired to value, notch and event assets; still inactive.</summary>
 	FyInteractionRotate Dial(int notches, Vector2 endcaps, FyMath.EndcapBehavior endcap)

@@ -12,18 +12,7 @@ public class J14_TrackballTests : GameTest
 
 	public J14_TrackballTests() { m_Rig = new InputRig(); }
 
-	class Recorder : IFyEventListener
-	{
-		public List<string> Log;
-		public void OnEvent(FyEventAsset hAsset, Component hTriggeredBy) { Log.Add(hAsset.name); }
-	}
-
-	FyEvent Event(string name)
-	{
-		var asset = Asset<FyEventAsset>(name);
-		asset.Register(new Recorder { Log = m_Events });
-		return new FyEvent { m_Asset = asset };
-	}
+	FyEvent Event(string name) { return RecordedEvent(name, m_Events); }
 
 	FyInteractionTrackball Ball()
 	{

@@ -6,12 +6,6 @@ public class J20_BackButtonTests : GameTest
 {
 	readonly List<string> m_Pressed = new List<string>();
 
-	class Recorder : IFyEventListener
-	{
-		public List<string> Log;
-		public void OnEvent(FyEventAsset hAsset, Component hTriggeredBy) { Log.Add(hAsset.name); }
-	}
-
 	/// <summary>A back button whose press raises an event named after it, wired while inactive, then enabled (registering itself).</summary>
 	AndroidRegisterBackButton Button(string name, bool deregisterAutomatically = true)
 	{
