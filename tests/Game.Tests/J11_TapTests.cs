@@ -25,12 +25,7 @@ public class J11_TapTests : GameTest
 		m_Press.gameObject.SetActive(true);
 	}
 
-	FyEvent Event(string name)
-	{
-		var e = new FyEvent { m_UseValue = true, m_Value = new UnityEvent() };
-		e.m_Value.AddListener(() => m_Calls.Add(name));
-		return e;
-	}
+	FyEvent Event(string name) { return Event(() => m_Calls.Add(name)); }
 
 	[Fact]
 	public void J11_DoubleTap_CountsPressesThenCompletes()

@@ -26,12 +26,7 @@ public class J12_HoldTests : GameTest
 		m_Hold.gameObject.SetActive(true);
 	}
 
-	FyEvent Event(string name)
-	{
-		var e = new FyEvent { m_UseValue = true, m_Value = new UnityEvent() };
-		e.m_Value.AddListener(() => { if (m_Calls.Count == 0 || m_Calls[m_Calls.Count - 1] != name) m_Calls.Add(name); });
-		return e;
-	}
+	FyEvent Event(string name) { return Event(() => { if (m_Calls.Count == 0 || m_Calls[m_Calls.Count - 1] != name) m_Calls.Add(name); }); }
 
 	[Fact]
 	public void J12_Hold_RunsItsCyclesThenCompletes()
