@@ -177,6 +177,15 @@ public class FyInteractionPinchZoom : FyInteraction
                 eReturnStatus = FyInputController.EventStatus.COMPLETE;
             }
 
+            // A completed gesture ends its tracking; the completing input is dropped by the
+            // controller and sends no end event, so it leaves the count here.
+            if (eReturnStatus == FyInputController.EventStatus.COMPLETE)
+            {
+                m_bTracking = false;
+                m_nUniqueInputs--;
+                m_fDistanceAnchor = m_fDistanceDelta = 0;
+            }
+
             if (m_CurrentValue != null)
             {
                 m_CurrentValue.Set(m_fDistanceDelta, true);
@@ -207,7 +216,7 @@ public class FyInteractionPinchZoom : FyInteraction
             }
         }
 
-        return FyInputController.EventStatus.MAINTAIN;
+        return eReturnStatus;
     }
 
     private Vector3 GetValueFromEvent(FyInputController.EventData hEvent)

@@ -441,24 +441,14 @@ public class FyInteractionRotate : FyInteraction
     void
     UpdateNotchInstantly()
     {
-        // Notches here are spread over a full 360 rather than the endcap range, so the result only
-        // agrees with the endcap spacing when the endcaps span 360. Example: 4 notches and linear
-        // 100 gives 100/90 ≈ 1.11, which rounds to notch 1 at 90.
-        float fUnit = 360.0f / m_NotchCount;
-        float fCurrent = m_fValueLinear;
+        // Snaps to the nearest notch of the endcap range, as SetInitialNotch counts them: indices
+        // run 0..NotchCount inclusive. Example: endcaps 0..120, 3 notches and linear 70 give notch 2 at 80.
+        float fUnit = ( m_Endcaps.y - m_Endcaps.x ) / m_NotchCount;
 
-        while ( fCurrent > 360.0f )
-            fCurrent -= 360.0f;
-      
-        fCurrent = fCurrent / fUnit;
+        int nNotch = Mathf.Clamp( Mathf.RoundToInt( ( m_fValueLinear - m_Endcaps.x ) / fUnit ), 0, m_NotchCount );
 
-        int nNotch = Mathf.RoundToInt( fCurrent );
-
-        // Rounding up to the last notch wraps to 0, as 360 and 0 are the same angle.
-        if ( nNotch >= m_NotchCount )
-            nNotch = 0;
-
-        m_fValueNotched = nNotch * fUnit;
+        m_fValueLinear = m_fValueNotched = m_Endcaps.x + nNotch * fUnit;
+        UpdateTargetTransform( m_fValueNotched );
 
         if ( m_CurrentValue != null )
             m_CurrentValue.Set( m_fValueNotched, true, this );

@@ -145,7 +145,7 @@ public class FyInteractionHold : FyInteraction
                 m_nTrackedCycle   = 0;
 
                 if (m_CyclesTracked != null)
-                    m_CyclesTracked.Set(m_nTrackedCycle + 1);
+                    m_CyclesTracked.Set(m_nTrackedCycle);
 
                 if (m_CycleProgress != null)
                     m_CycleProgress.Set(0.0f);
@@ -182,7 +182,7 @@ public class FyInteractionHold : FyInteraction
                     m_nTrackedCycle = nCycleCount;
 
                     if (m_CyclesTracked != null)
-                        m_CyclesTracked.Set(m_nTrackedCycle + 1);
+                        m_CyclesTracked.Set(m_nTrackedCycle);
 
                     // Completion returns before the accept check, so the final frame reports
                     // COMPLETE rather than ACCEPT.

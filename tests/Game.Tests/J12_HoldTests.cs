@@ -31,14 +31,20 @@ public class J12_HoldTests : GameTest
 	[Fact]
 	public void J12_Hold_RunsItsCyclesThenCompletes()
 	{
+		m_Hold.m_CycleInterval = 0.3f;
+		m_Hold.m_CycleCount = 3;
+		m_Hold.m_CyclesTracked = Asset<FyIntegerAsset>();
 		m_Rig.MouseDown(m_At);
+		Assert.Equal(0, m_Hold.m_CyclesTracked.Get());
 		EngineDriver.Step(18, 0.02f);
-		Assert.Equal(0.72f, m_Hold.m_CycleProgress.Get(), 3);
+		Assert.Equal(0.2f, m_Hold.m_CycleProgress.Get(), 3);
+		Assert.Equal(1, m_Hold.m_CyclesTracked.Get());
 		Assert.Equal(new Vector3(0f, 0f, 4.5f), m_Hold.m_HoldPosition.Get());
 
 		Assert.True(EngineDriver.RunUntil(() => m_Calls.Contains("Complete"), 100));
-		Assert.Equal(new[] { "Grabbed", "Accepted", "Cycle", "Accepted", "Cycle", "Complete" }, m_Calls);
+		Assert.Equal(new[] { "Grabbed", "Accepted", "Cycle", "Accepted", "Cycle", "Accepted", "Cycle", "Complete" }, m_Calls);
 		Assert.Equal(1f, m_Hold.m_CycleProgress.Get());
+		Assert.Equal(3, m_Hold.m_CyclesTracked.Get());
 	}
 
 	[Fact]

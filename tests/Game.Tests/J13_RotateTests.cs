@@ -40,23 +40,31 @@ public class J13_RotateTests : GameTest
 	[Fact]
 	public void J13_Rotate_DragTurnsTheDial_ReleaseCoastsIntoTheNextNotch()
 	{
-		var dial = Dial(4, new Vector2(0f, 180f), FyMath.EndcapBehavior.CLAMP);
+		var dial = Dial(3, new Vector2(0f, 120f), FyMath.EndcapBehavior.CLAMP);
 		dial.m_AcceptThreshold = 10f;
 		dial.gameObject.SetActive(true);
 
 		m_Rig.MouseDown(Rim(0f));
 		m_Rig.MouseMove(Rim(25f));
 		m_Rig.MouseMove(Rim(50f));
-		Assert.Equal(45f, m_Value.Get(), 3);
+		Assert.Equal(40f, m_Value.Get(), 3);
 		Assert.Equal(1, m_Notch.Get());
-		AssertTurned(45f, dial.transform);
+		AssertTurned(40f, dial.transform);
+
+		// Grabbed again while it coasts: it stops on the nearest notch of its endcap range.
+		m_Rig.MouseUp();
+		EngineDriver.Step(2, 1f / 60f);
+		m_Rig.MouseDown(Rim(0f));
+		Assert.Equal(80f, m_Value.Get(), 3);
+		Assert.Equal(2, m_Notch.Get());
+		AssertTurned(80f, dial.transform);
 
 		m_Rig.MouseUp();
-		Assert.True(EngineDriver.RunUntil(() => m_Events.Contains("Stopped"), 600));
-		Assert.Equal(90f, m_Value.Get(), 3);
+		Assert.True(EngineDriver.RunUntil(() => m_Events.Count == 7, 600));
+		Assert.Equal(80f, m_Value.Get(), 3);
 		Assert.Equal(2, m_Notch.Get());
-		AssertTurned(90f, dial.transform);
-		Assert.Equal(new[] { "Grabbed", "Accepted", "Released", "Stopped" }, m_Events);
+		AssertTurned(80f, dial.transform);
+		Assert.Equal(new[] { "Grabbed", "Accepted", "Released", "Stopped", "Grabbed", "Released", "Stopped" }, m_Events);
 	}
 
 	[Fact]

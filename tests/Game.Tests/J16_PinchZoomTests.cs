@@ -51,6 +51,9 @@ public class J16_PinchZoomTests : GameTest
 		m_Rig.Touches(Fingers(0.25f));
 		Assert.Equal(PixelSpread(0.25f) - PixelSpread(0.2f), m_Pinch.m_CurrentValue.Get(), 3);
 		m_Rig.Touches(Fingers(0.35f));
+		// Held apart past the threshold: the completed gesture fires nothing more.
+		m_Rig.Touches(Fingers(0.35f));
+		m_Rig.Touches(Fingers(0.35f));
 		Assert.Equal(new[] { "Grabbed", "Accepted", "Accepted", "Accepted", "Accepted", "Released", "Pinch" }, m_Calls);
 		Lift();
 
