@@ -224,8 +224,6 @@ public class FySequence : MonoBehaviour, IFyInvoke, IFyEditorHierarchyMessage
 
 	private void InitializeEntry(Entry e)
 	{
-		// The object is fetched before the branch, so EVENT and VARIABLE entries still require
-		// m_Object to be usable here.
 		var hObject = e.m_Object.Get();
 		var bSingleFrameAction = IsSingleFrameAction(e);
 
@@ -576,13 +574,14 @@ public class FySequence : MonoBehaviour, IFyInvoke, IFyEditorHierarchyMessage
 
 	private void UpdateEntry(Entry e)
 	{
+		// Only the entries that move, turn or scale the object's transform need the object.
 		var hObject = e.m_Object.Get();
-		if (hObject == null)
+		if (hObject == null && (e.m_Action == Action.MOVE || e.m_Action == Action.ROTATE || e.m_Action == Action.SCALE))
 		{
 			return;
 		}
 
-		var t = hObject.transform;
+		var t = hObject != null ? hObject.transform : null;
 		// Maps the playback time to 0..1 across the entry; a zero-length entry divides by zero,
 		// and the clamp handles the resulting infinity.
 		var fTime = Mathf.Clamp((m_PlaybackTime - e.m_StartTime) / (e.m_EndTime - e.m_StartTime), 0.0f, 1.0f);

@@ -489,9 +489,9 @@ public class PzWaypointMovementControl : FyInteraction, IFyEventListener {
 
     private void ResetViewAngles() {
         m_PanVelocity = Vector2.zero;
-        // Pitch is wrapped to -180..180 so it fits the vertical clamp; yaw is negated to match the
-        // sign used by pan input.
-        m_ViewAngles = new Vector2(-m_InternalTargetRotation.eulerAngles.y, Wrap180(m_InternalTargetRotation.eulerAngles.x));
+        // Yaw and pitch are wrapped to -180..180 so they fit the clamps; yaw is negated to match
+        // the sign used by pan input.
+        m_ViewAngles = new Vector2(-Wrap180(m_InternalTargetRotation.eulerAngles.y), Wrap180(m_InternalTargetRotation.eulerAngles.x));
     }
 
     private Quaternion GetViewAnglesRotation() {

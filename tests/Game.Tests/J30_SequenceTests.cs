@@ -73,9 +73,9 @@ public class J30_SequenceTests : GameTest
 		var scale = Entry(A.SCALE, box, 1);
 		scale.m_ValueType = FySequence.ValueType.OFFSET;
 		scale.m_TargetValue = new Vector3(2, 2, 2);
-		var variable = Entry(A.VARIABLE, box, 1);
+		var variable = Entry(A.VARIABLE, null, 2);
 		variable.m_Variable = amount;
-		variable.m_TargetFloat = 10;
+		variable.m_TargetFloat = 6;
 		var colour = Entry(A.COLOR, painted.gameObject, 1);
 		colour.m_TargetColor = Color.red;
 		var play = Entry(A.TIMELINE, cutscene, 1);
@@ -96,7 +96,7 @@ public class J30_SequenceTests : GameTest
 		Assert.True(EngineDriver.RunUntil(() => !sequence.IsPlaying(), 30, 0.5f));
 		Near(90, box.transform.localEulerAngles.y);
 		Near(3, box.transform.localScale.x);
-		Near(10, amount.Get());
+		Near(6, amount.Get());
 		Assert.Equal(Color.red, painted.GetColor());
 		Assert.Equal(1, clips);                 // the director entry played its timeline's clip
 

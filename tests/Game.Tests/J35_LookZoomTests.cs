@@ -17,7 +17,8 @@ public class J35_LookZoomTests : GameTest
 		m_Follower = ((GameObject)BootScene.Get(m_Control, "m_PathFollower")).transform;
 		m_Waypoint = J34_WaypointTests.Waypoint("Window", Vector3.zero);
 		var limits = m_Waypoint.GetComponentInChildren<PzWaypointCameraParameters>();
-		limits.m_HorizontalLimits = new Vector2(-30f, 30f);
+		limits.m_HorizontalLimits = new Vector2(-40f, 20f);
+		limits.transform.rotation = Quaternion.Euler(0f, -10f, 0f);     // the camera faces 10 degrees left
 		limits.m_VerticalLimits = new Vector2(-20f, 20f);
 	}
 
@@ -33,14 +34,15 @@ public class J35_LookZoomTests : GameTest
 		m_Control.TeleportTo(m_Waypoint);
 		m_Rig.MouseDown(Drag(0f, 0f));
 		m_Rig.MouseMove(Drag(3f, 0f));
-		Assert.Equal(Vector2.zero, View);                // under the threshold (5% of the width)
+		Assert.Equal(-10f, View.x, 3);                    // as the camera faces; under the threshold (5% of the width)
+		Assert.Equal(0f, View.y, 3);
 		m_Rig.MouseMove(Drag(10f, 0f));
 		float yaw = View.x;
-		Assert.InRange(yaw, -5f, -1f);                    // dragging right turns the view left
+		Assert.InRange(yaw, -15f, -11f);                  // dragging right turns the view left
 		EngineDriver.Step();
 		Assert.Equal(yaw, View.x, 3);                     // held still: no turn
 		m_Rig.MouseMove(Drag(100f, 100f));
-		Assert.Equal(-30f, View.x, 3);                    // the drag turns no further than the limits
+		Assert.Equal(-40f, View.x, 3);                    // the drag turns no further than the limits
 		Assert.Equal(20f, View.y, 3);
 		m_Rig.MouseMove(Drag(90f, 100f));
 		yaw = View.x;
