@@ -61,8 +61,8 @@ public class EnergyStepsButton : MonoBehaviour
         {
             if (isEnergized)
             {
-                // Lights value plus one entries; value 1 lights two.
-                m_ButtonLights[i].material = (i < (m_CurrentValue + 1)) ? m_MaterialON : m_MaterialOFF;
+                // Lights as many entries as the value; value 1 lights one.
+                m_ButtonLights[i].material = (i < m_CurrentValue) ? m_MaterialON : m_MaterialOFF;
             }
             else
             {

@@ -65,9 +65,8 @@ public class HeartMoldCorner : MonoBehaviour
 
       if (hasCurve)
       {
-        // The curve is sampled with seconds, not normalised progress, so its time axis has to span
-        // the duration.
-        progress = m_MoveOnPathCurve.Evaluate(time);
+        // The curve is sampled with the normalised progress, so its time axis spans 0..1.
+        progress = m_MoveOnPathCurve.Evaluate(progress);
       }
 
       Vector3 p = m_AssemblePath.GetPoint(progress);

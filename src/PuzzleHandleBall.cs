@@ -130,13 +130,8 @@ public class PuzzleHandleBall : MonoBehaviour
             if (m_TrackballPentagramIndex.m_Value == tuple.m_CorrectPentagonIndex)
             {
 
-                // Wraps the sum into 0..9 with a single subtraction, e.g. 7 + 5 = 12 becomes 2. A
-                // sum of 20 or more, or a negative one, is not wrapped.
-                int addedIndex = basenotch + m_TrackballPentagramNotch.m_Value;
-                if (addedIndex > 9)
-                {
-                    addedIndex -= 10;
-                }
+                // Wraps any sum into 0..9, e.g. 7 + 5 = 12 becomes 2 and -4 + 2 = -2 becomes 8.
+                int addedIndex = ((basenotch + m_TrackballPentagramNotch.m_Value) % 10 + 10) % 10;
 
                 bool isCorrect = false;
 

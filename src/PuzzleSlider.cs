@@ -253,12 +253,9 @@ public class PuzzleSlider : MonoBehaviour
 			m_AllSlidableTiles[i].m_Renderer = m_AllSlidableTiles[i].m_Interactable.gameObject.GetComponent<MeshRenderer>();
 			m_AllSlidableTiles[i].m_Paths = m_AllSlidableTiles[i].m_Interactable.m_PathNetwork.m_PathCollection;
 			m_AllSlidableTiles[i].ownedPoint = m_AllSlidableTiles[i].m_StartingPlace;
-			if (m_AllSlidableTiles[i].m_Addedtiles.Count > 0)
-			{
-				// For multi-cell tiles the base cell (0,0) is appended to the offsets so that cell
-				// is checked too; adding it only on the first pass keeps it from repeating.
-				m_AllSlidableTiles[i].m_Addedtiles.Add(new Vector2Int(0, 0));
-			}
+			// Every tile's base cell (0,0) is appended to its offsets so that cell is checked too;
+			// adding it only on the first pass keeps it from repeating.
+			m_AllSlidableTiles[i].m_Addedtiles.Add(new Vector2Int(0, 0));
 		}
 		m_SlidersFound = true;
 	}

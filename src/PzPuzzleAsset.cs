@@ -375,8 +375,9 @@ public class PzPuzzleAsset : ScriptableObject, IFyEventListener
     //
     private void ResetPuzzle()
     {
-        // Only the hint counter is reset. Active and completion states are kept.
-        m_CurrentHint = -1;
+        // Only the hint counter is reset, to the first hint as on activation. Active and
+        // completion states are kept.
+        m_CurrentHint = 0;
     }
 
     //
@@ -395,8 +396,8 @@ public class PzPuzzleAsset : ScriptableObject, IFyEventListener
     private int m_CurrentHint = -1;
     /// <summary>
     /// The counter goes up by one on every call. From 0 (just activated), calls return FirstHint,
-    /// then SecondHint (may be null), then null. From -1 (inactive or reset), the first call
-    /// returns null.
+    /// then SecondHint (may be null), then null. From -1 (inactive), the first call returns
+    /// null.
     /// </summary>
     public FyStringKeyValueAsset GetCurrentHint()
     {

@@ -123,7 +123,6 @@ public class J40_PuzzleLifeCycleTests : GameTest, System.IDisposable
 		lever.DoReset();
 		Assert.Equal(new[] { "Lever on", "Lever reset" }, m_Heard);
 		Assert.True(lever.IsActive && !lever.IsCompleted);
-		Assert.Null(hints.GetCurrentHint(out _));
 		Assert.Same(first, hints.GetCurrentHint(out _));
 		Assert.Same(second, hints.GetCurrentHint(out _));
 	}

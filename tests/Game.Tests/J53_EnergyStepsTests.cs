@@ -13,6 +13,7 @@ public class J53_EnergyStepsTests : GameTest
 	readonly EnergyStepsMaster m_Master;
 	readonly EnergyStepsProgressBar[] m_Bars = new EnergyStepsProgressBar[4];
 	readonly MeshRenderer[] m_Crystals = new MeshRenderer[2];
+	readonly MeshRenderer[][] m_Lights = new MeshRenderer[4][];
 	readonly Material m_On;
 	int m_Solved, m_Ended;
 
@@ -48,7 +49,11 @@ public class J53_EnergyStepsTests : GameTest
 			var press = m_Rig.Interaction<FyInteractionPress>("Selector" + i, Button(i));
 			var button = press.gameObject.AddComponent<EnergyStepsButton>();
 			press.m_Complete = Event(button.OnPress);
-			BootScene.Set(button, "m_InputButtonParentModel", Lit("Lights" + i, press.transform).transform);
+			var lights = Lit("Lights" + i, press.transform).transform;
+			for (int light = 1; light < 6; light++)
+				Lit("Light" + light, lights);
+			BootScene.Set(button, "m_InputButtonParentModel", lights);
+			m_Lights[i] = lights.GetComponentsInChildren<MeshRenderer>(true);
 			BootScene.Set(button, "m_MaterialON", m_On);
 			BootScene.Set(button, "audio_OnPress", Asset<FyAudioAsset>());
 			press.gameObject.SetActive(true);
@@ -75,6 +80,8 @@ public class J53_EnergyStepsTests : GameTest
 		EngineDriver.Step();
 	}
 
+	int LightsOn(int button) { return System.Array.FindAll(m_Lights[button], r => r.sharedMaterial == m_On).Length; }
+
 	bool Running() { return !(bool)BootScene.Get(m_Master, "isExecuteButtonEnabled") && m_Solved == 0; }
 
 	/// <summary>A click, then a frame released: the controller swallows a press in the frame right after a completed one.</summary>
@@ -94,8 +101,10 @@ public class J53_EnergyStepsTests : GameTest
 	public void J53_EnergySteps_SettingTheLastSelectorToTwo_FillsEveryBar_Solves()
 	{
 		Click(Button(3));
+		Assert.Equal(1, LightsOn(3));      // a selector lights as many lights as its value
 		m_Master.OnActivatePuzzle();
 		Click(Button(3));
+		Assert.Equal(2, LightsOn(3));
 		Run();
 
 		Assert.Equal(1, m_Solved);

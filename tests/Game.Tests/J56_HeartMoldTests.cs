@@ -106,8 +106,16 @@ public class J56_HeartMoldTests : GameTest
 		}
 		Assert.True(m_Completed[0].Get() && m_Completed[1].Get() && m_Feedback[1].activeSelf);
 
+		for (int i = 0; i < 2; i++)
+		{
+			BootScene.Set(m_Corners[i], "m_MoveOnPathCurve", AnimationCurve.EaseInOut(0f, 0f, 1f, 1f));
+			BootScene.Set(m_Corners[i], "m_MoveOnPathDuration", 2f);
+		}
 		m_Manager.MoveCornersIntoPlace();
-		EngineDriver.Step(40, 1f / 60f);
+		EngineDriver.Step(60, 1f / 60f);
+		for (int i = 0; i < 2; i++)
+			Near(new Vector3(i, 1f, 0f) * 0.5f, m_Corners[i].transform.position);     // half-way in time: the eased midpoint
+		EngineDriver.Step(80, 1f / 60f);
 		for (int i = 0; i < 2; i++)
 			Near(new Vector3(i, 1f, 0f), m_Corners[i].transform.position);
 		m_Manager.ChangeState((int)S.COMPLETED);

@@ -34,7 +34,7 @@ public class J59_HandleBallTests : GameTest
 		for (int i = 0; i < 2; i++) m_Rotators[i] = new GameObject("Rotator" + i).AddComponent<MeshRenderer>();
 		m_Ball.m_allPuzzles = new List<Set>
 		{
-			new Set { m_RotatorCouple = { m_Rotators[0] }, m_allPentagonTuples = { Tuple(3, 2, 7) } },
+			new Set { m_RotatorCouple = { m_Rotators[0] }, m_allPentagonTuples = { Tuple(3, 2, 8) } },
 			new Set { m_RotatorCouple = { m_Rotators[1] }, m_allPentagonTuples = { Tuple(5, 0), Tuple(8, 4) } },
 		};
 		m_Ball.On_Solve = new FyEvent { m_UseValue = true, m_Value = new UnityEvent() };
@@ -63,7 +63,8 @@ public class J59_HandleBallTests : GameTest
 	{
 		Assert.Equal(new[] { m_Ball.m_MatActive, m_Ball.m_MatInactive }, Materials());
 
-		Snap(3, 5, 72f);
+		// Base -144 degrees (notch -4, the position of 216) plus ball notch 2 wraps round to 8.
+		Snap(3, 2, -144f);
 		Assert.Equal(new[] { m_Ball.m_MatSolved, m_Ball.m_MatActive }, Materials());
 		Assert.Equal(0, m_Solved);
 

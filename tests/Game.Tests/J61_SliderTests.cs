@@ -4,16 +4,17 @@ using UnityEngine.Events;
 using Xunit;
 
 /// <summary>
-/// Sliding tiles as a scene wires them: a 2 x 2 grid of notches 2 apart at z 10, a path prefab, and
+/// Sliding tiles as a scene wires them: a 3 x 2 grid of notches 2 apart at z 10, a path prefab, and
 /// two dragged tiles, each with its own path network and its release wired to OnReleased(i): a power
-/// piece at (0, 0) whose correct place is (1, 0), and a blocker sitting there.
+/// piece at (0, 0) whose correct place is (1, 0), and a blocker sitting there (one cell, or the cells
+/// Build is given).
 /// </summary>
 public class J61_SliderTests : GameTest, System.IDisposable
 {
 	readonly InputRig m_Rig;
 	readonly PzPuzzleAsset m_Asset;
 	readonly FyBooleanAsset m_PlaceLit;
-	readonly Transform[] m_Notches = new Transform[4];
+	readonly Transform[] m_Notches = new Transform[6];
 	readonly FyInteractionMovePath[] m_Tiles = new FyInteractionMovePath[2];
 	PuzzleSlider m_Puzzle;
 
@@ -34,18 +35,18 @@ public class J61_SliderTests : GameTest, System.IDisposable
 
 	static Vector3 At(int column, int row) { return new Vector3(2f * column - 1f, 2f * row - 1f, 10f); }
 
-	void Build<T>() where T : PuzzleSlider
+	void Build<T>(params Vector2Int[] blockerCells) where T : PuzzleSlider
 	{
 		var root = new GameObject("Slider");
 		root.SetActive(false);
 		m_Puzzle = root.AddComponent<T>();
 		var points = new GameObject("Points").transform;
 		points.parent = root.transform;
-		for (int i = 0; i < 4; i++)
+		for (int i = 0; i < 6; i++)
 		{
 			m_Notches[i] = new GameObject("Notch" + i).transform;
 			m_Notches[i].parent = points;
-			m_Notches[i].position = At(i % 2, i / 2);
+			m_Notches[i].position = At(i % 3, i / 3);
 		}
 		var prefabs = new GameObject("Prefabs");
 		prefabs.SetActive(false);
@@ -64,12 +65,12 @@ public class J61_SliderTests : GameTest, System.IDisposable
 			m_Tiles[i].m_Released = new FyEvent { m_UseValue = true, m_Value = new UnityEvent() };
 			m_Tiles[i].m_Released.m_Value.AddListener(() => m_Puzzle.OnReleased(tile));
 			m_Tiles[i].gameObject.SetActive(true);
-			tiles.Add(new PuzzleSlider.SlidableTile { m_StartingPlace = m_Notches[i], m_CorrectPlaces = i == 0 ? new[] { m_Notches[1] } : new Transform[0], m_Addedtiles = new List<Vector2Int>() });
+			tiles.Add(new PuzzleSlider.SlidableTile { m_StartingPlace = m_Notches[i], m_CorrectPlaces = i == 0 ? new[] { m_Notches[1] } : new Transform[0], m_Addedtiles = new List<Vector2Int>(i == 1 ? blockerCells : new Vector2Int[0]) });
 		}
 		BootScene.Set(m_Puzzle, "m_PuzzleAsset", m_Asset);
 		BootScene.Set(m_Puzzle, "m_PathPrefab", path);
 		BootScene.Set(m_Puzzle, "m_Rows", 2);
-		BootScene.Set(m_Puzzle, "m_Columns", 2);
+		BootScene.Set(m_Puzzle, "m_Columns", 3);
 		BootScene.Set(m_Puzzle, "m_AllPointsParent", points);
 		BootScene.Set(m_Puzzle, "m_AllSlidableTiles", tiles);
 		BootScene.Set(m_Puzzle, "m_ExcludedPointsFromPath", new List<Transform>());
@@ -106,10 +107,16 @@ public class J61_SliderTests : GameTest, System.IDisposable
 	[Fact]
 	public void J61_ATileCannotSlideOntoAnother_AndAShortDragSnapsBack()
 	{
-		Build<PuzzleSlider>();
+		Build<PuzzleSlider>(new Vector2Int(0, 1));      // the blocker stands two cells tall
 		Drag(0, At(1, 0), 0.8f);
 		Assert.Equal(At(0, 0), m_Tiles[0].transform.position);
-		Drag(1, At(1, 1), 0.3f);
+		Drag(1, At(2, 0), 0.3f);
+		Assert.Equal(At(1, 0), m_Tiles[1].transform.position);
+
+		// Its upper cell may not slide onto the single tile's cell either.
+		Drag(0, At(0, 1), 0.8f);
+		Assert.Equal(At(0, 1), m_Tiles[0].transform.position);
+		Drag(1, At(0, 0), 0.8f);
 		Assert.Equal(At(1, 0), m_Tiles[1].transform.position);
 		Assert.False(m_Asset.IsCompleted);
 	}
