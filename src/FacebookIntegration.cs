@@ -9,19 +9,21 @@ public class FacebookIntegration : MonoBehaviour
 
 	#region MonoBehaviour-Functions
 	/// <summary>
-	/// Android init waits for the licence check event; the receiver must be assigned or this
-	/// throws.
+	/// iOS starts the SDK at once; elsewhere init waits for the licence check event, and the
+	/// receiver must be assigned or this throws.
 	/// </summary>
 	private void Awake()
 	{
+		if (Application.platform == RuntimePlatform.IPhonePlayer)
+		{
+			InitIOS();
+			return;
+		}
 		androidMessageReceiver.OnValidLicence += InitAndroid;
 	}
 	#endregion
 
 	#region Functions
-	/// <summary>
-	/// Nothing in this class calls this.
-	/// </summary>
 	private void InitIOS()
 	{
 		if (!FB.IsInitialized)

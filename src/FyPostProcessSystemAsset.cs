@@ -55,8 +55,7 @@ public class FyPostProcessSystemAsset : ScriptableObject
 
         /// <summary>
         /// Runs one step per frame; t reaches 1 only once elapsed time covers fDuration, so a zero
-        /// duration gives t = 1 on the first step (0/0 is NaN, which Clamp01 turns into 0 here, so
-        /// the loop runs once more before finishing).
+        /// duration gives t = 1 on the first step.
         /// </summary>
         IEnumerator Interpolate(FyPostProcessProfileAsset target, float fDuration)
         {
@@ -66,7 +65,7 @@ public class FyPostProcessSystemAsset : ScriptableObject
             {
                 // Example: fDuration 2 and elapsed 0.5 gives t = 0.25, a quarter of the way from
                 // the current profile to the target.
-                t = Mathf.Clamp01(fElapsed / fDuration);
+                t = fDuration > 0f ? Mathf.Clamp01(fElapsed / fDuration) : 1f;
                 m_PostProcessSystem.ApplyFromProfile(target, t);
                 fElapsed += Time.deltaTime;
                 yield return null;

@@ -285,7 +285,10 @@ public class UILevelReel : MonoBehaviour, IFyEventListener
 
 			yield return null;
 		}
-		// Keeps the pan interaction in line with where the scroll stopped.
+		// The scroll ends at its target, and the pan interaction is kept in line with it.
+		vCurrentPos.x = vNewPos.x;
+		m_CurrentPosition.Set( vCurrentPos, true, null );
+		m_Root.anchoredPosition = vCurrentPos;
 		m_PanInteraction.ForceReset( vCurrentPos );
 
 		// Cleared before OnPanEnded, which returns early while this is set.

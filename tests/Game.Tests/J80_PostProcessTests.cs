@@ -49,6 +49,13 @@ public class J80_PostProcessTests : GameTest
 		Assert.Equal(0.5f, Shader.GetGlobalFloat("_ColorLutBlend"));
 		Assert.True(Shader.IsKeywordEnabled("_FOG"));
 		Assert.Equal(300f, m_Camera.farClipPlane);
+
+		FyPostProcessProfileAsset back = Profile(100f, true, 0f);
+		m_System.BlendToProfile(back, 0f);              // a zero duration lands on its first step
+		Assert.Equal(100f, Shader.GetGlobalVector("_FogParams").y);
+		EngineDriver.Step(0.1f);
+		Assert.Equal(100f, m_Camera.farClipPlane);
+		Assert.Same(back, m_System.CurrentProfile);
 	}
 
 	[Fact]

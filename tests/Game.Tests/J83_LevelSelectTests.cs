@@ -8,7 +8,7 @@ public class J83_LevelSelectTests : GameTest
 {
 	readonly BootScene m_Boot;
 	readonly InputRig m_Rig;
-	readonly PzLevelDefinitionAsset m_A, m_B;
+	readonly PzLevelDefinitionAsset m_A, m_B, m_C;
 	readonly List<string> m_Loaded = new List<string>();
 
 	public J83_LevelSelectTests()
@@ -17,7 +17,8 @@ public class J83_LevelSelectTests : GameTest
 		m_Rig = new InputRig();
 		m_A = BootScene.Level("A", "A-Main");
 		m_B = BootScene.Level("B", "B-Main");
-		m_Boot.GameSerialization.m_LevelAssets.m_Value = new Object[] { m_Boot.IntroSerialization, BootScene.LevelSerialization(m_A), BootScene.LevelSerialization(m_B) };
+		m_C = BootScene.Level("C", "C-Main");
+		m_Boot.GameSerialization.m_LevelAssets.m_Value = new Object[] { m_Boot.IntroSerialization, BootScene.LevelSerialization(m_A), BootScene.LevelSerialization(m_B), BootScene.LevelSerialization(m_C) };
 		SceneManager.sceneLoaded += (scene, mode) => m_Loaded.Add(scene.name);
 		EngineDriver.Step();
 	}
@@ -26,7 +27,7 @@ public class J83_LevelSelectTests : GameTest
 	{
 		var frame = new GameObject("Frame", typeof(RectTransform));
 		frame.SetActive(false);
-		((RectTransform)frame.transform).sizeDelta = new Vector2(300f, 400f);
+		((RectTransform)frame.transform).sizeDelta = new Vector2(250f, 400f);
 		var look = frame.AddComponent<UILevelFrame>();
 		look.m_LevelNumberText = look.m_CollectiblesStatus = frame.AddComponent<Text>();
 		look.m_LevelNameText = look.m_StatusText = frame.AddComponent<FyLocalizationRegistrar>();
@@ -39,11 +40,11 @@ public class J83_LevelSelectTests : GameTest
 		var reel = go.AddComponent<UILevelReel>();
 		reel.m_LevelSystem = m_Boot.LevelSystem;
 		reel.m_CollectiblesSystem = Asset<PzCollectibleSystemAsset>();
-		BootScene.Set(reel.m_CollectiblesSystem, "m_Segments", new[] { new PzCollectibleSystemAsset.CollectiblesSegment() });
-		reel.m_Levels = new[] { m_A, m_B };
+		BootScene.Set(reel.m_CollectiblesSystem, "m_Segments", new[] { new PzCollectibleSystemAsset.CollectiblesSegment(), new PzCollectibleSystemAsset.CollectiblesSegment() });
+		reel.m_Levels = new[] { m_A, m_C, m_B };
 		reel.m_LevelFramePrefab = frame;
 		reel.m_Root = (RectTransform)new GameObject("Root", typeof(RectTransform)).transform;
-		reel.m_Spacing = 40f;
+		reel.m_Spacing = 30f;
 		reel.m_SizeFalloff = AnimationCurve.Linear(0f, 1f, 1f, 0.5f);
 		reel.m_VelocityAsset = Asset<FyFloatAsset>();
 		reel.m_CurrentPosition = Asset<FyVector2Asset>();
@@ -74,13 +75,16 @@ public class J83_LevelSelectTests : GameTest
 		m_Boot.CurrentLevelDefinition.SetValue(m_A);
 		UILevelReel reel = Reel();
 		reel.Refresh();
-		Assert.Equal(2, reel.m_Root.childCount);
+		Assert.Equal(3, reel.m_Root.childCount);
 		Assert.False(reel.m_PlayButton.gameObject.activeSelf); // A is being played
 		Assert.True(reel.m_RestartButton.gameObject.activeSelf);
 
 		reel.DoPanDirection(true);
 		Assert.True(EngineDriver.RunUntil(() => reel.m_PlayButton.gameObject.activeSelf, 120));
-		Assert.InRange(reel.m_Root.anchoredPosition.x, -340f, -300f); // frame 300 + spacing 40
+		reel.DoPanDirection(true);
+		Assert.True(EngineDriver.RunUntil(() => BootScene.Get(reel, "m_ScrollRoutine") == null, 120));
+		Assert.Equal(-560f, reel.m_Root.anchoredPosition.x, 2);     // two frames of 250 + spacing 30
+		Assert.Equal(-560f, reel.m_CurrentPosition.Get().x, 2);
 		Assert.False(reel.m_RestartButton.gameObject.activeSelf);
 
 		reel.m_PlayButton.onClick.Invoke();

@@ -28,5 +28,11 @@ public class J87_LicenceTests : GameTest
 		EngineDriver.ApplicationPause(true);
 		EngineDriver.ApplicationPause(false);
 		Assert.Empty(FB.Calls);
+
+		// On iOS there is no licence check: the SDK starts as the services wake.
+		Application.platform = RuntimePlatform.IPhonePlayer;
+		new GameObject("iOS Services").AddComponent<FacebookIntegration>();
+		Assert.True(FB.IsInitialized);
+		Assert.Equal(new[] { "Init", "ActivateApp" }, FB.Calls);
 	}
 }
