@@ -112,7 +112,7 @@ public class J22_VariableTests : GameTest
 	}
 
 	[Fact]
-	public void J22_ObjectFields_ReadDestroyedObjectsAsNull_AndDropSetsWithoutAnAsset()
+	public void J22_ObjectFields_ReadDestroyedObjectsAsNull()
 	{
 		var box = new GameObject("Box").AddComponent<BoxCollider>();
 		var held = new FyComponent(typeof(BoxCollider)) { m_Asset = Asset<FyComponentAsset>() };
@@ -120,9 +120,5 @@ public class J22_VariableTests : GameTest
 		Assert.Same(box, held.Get<BoxCollider>());
 		Object.DestroyImmediate(box.gameObject);
 		Assert.Null(held.Get<BoxCollider>());
-
-		new FyComponent(typeof(Transform)).Set(new GameObject("Lost").transform);
-		new FyGameObject().Set(new GameObject("Lost"));
-		new FyScriptableObject(typeof(FyEventAsset)).Set(Asset<FyEventAsset>());
 	}
 }

@@ -18,6 +18,10 @@ public class J27_RegistrarTests : GameTest
 		member.AddComponent<FyInvokeOnKey>();
 		member.AddComponent<FyInvokeOnKey>();
 		member.AddComponent<FyCollectionRegistrar>().m_Collection = collection;
+		var renderers = Asset<FyCollectionAsset>();
+		renderers.m_TypeName = "UnityEngine.Renderer";   // an engine type, named as the inspector names it
+		var look = member.AddComponent<MeshRenderer>();
+		member.AddComponent<FyCollectionRegistrar>().m_Collection = renderers;
 		var open = BootScene.Variable<FyBooleanAsset, bool>("Open", false);
 		var go = new GameObject("Switch");
 		go.SetActive(false);
@@ -27,6 +31,7 @@ public class J27_RegistrarTests : GameTest
 		go.SetActive(true);
 
 		member.SetActive(true);
+		Assert.True(renderers.Contains(look));
 		open.SetValue(true);
 		open.SetValue(false);
 		Assert.Equal(new[] { false, false }, System.Array.ConvertAll(member.GetComponents<FyInvokeOnKey>(), k => k.enabled));

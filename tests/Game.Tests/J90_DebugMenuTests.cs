@@ -81,8 +81,15 @@ public class J90_DebugMenuTests : GameTest
 	[Fact]
 	public void J90_SaveActions_WithoutASerializationAsset_DoNothing()
 	{
+		PzLevelDefinitionAsset level = BootScene.Level("Intro", "Intro-Main");
+		BootScene.LevelSerialization(level);
+		string save = Path.Combine(Application.persistentDataPath, "save.json");
+		Directory.CreateDirectory(Application.persistentDataPath);
+		File.WriteAllText(save, "{}");
 		Press("Clear Save Data");
 		Press("Unlock All Levels");
+		Assert.True(File.Exists(save));         // no save file deleted
+		Assert.False(level.GetCompleted());     // no level completed
 	}
 
 	[Fact]
