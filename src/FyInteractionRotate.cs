@@ -442,7 +442,8 @@ public class FyInteractionRotate : FyInteraction
     UpdateNotchInstantly()
     {
         // Snaps to the nearest notch of the endcap range, as SetInitialNotch counts them: indices
-        // run 0..NotchCount inclusive. Example: endcaps 0..120, 3 notches and linear 70 give notch 2 at 80.
+        // run 0..NotchCount inclusive. Example: endcaps 0..120, 3 notches and linear 70 give
+        // notch 2 at 80.
         float fUnit = ( m_Endcaps.y - m_Endcaps.x ) / m_NotchCount;
 
         int nNotch = Mathf.Clamp( Mathf.RoundToInt( ( m_fValueLinear - m_Endcaps.x ) / fUnit ), 0, m_NotchCount );
