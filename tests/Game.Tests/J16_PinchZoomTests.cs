@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using UnityEngine;
-using UnityEngine.Events;
 using Xunit;
 
 public class J16_PinchZoomTests : GameTest
@@ -25,12 +24,7 @@ public class J16_PinchZoomTests : GameTest
 		m_Pinch.m_CurrentValue = Asset<FyFloatAsset>("Value");
 	}
 
-	FyEvent Event(string name)
-	{
-		var e = new FyEvent { m_UseValue = true, m_Value = new UnityEvent() };
-		e.m_Value.AddListener(() => m_Calls.Add(name));
-		return e;
-	}
+	FyEvent Event(string name) { return Event(() => m_Calls.Add(name)); }
 
 	/// <summary>Two fingers on the object's face, a half-spread apart either side of its centre.</summary>
 	static Vector3[] Fingers(float halfSpread) { return new[] { Center + Vector3.left * halfSpread, Center + Vector3.right * halfSpread }; }

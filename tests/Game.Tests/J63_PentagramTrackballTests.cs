@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using UnityEngine;
-using UnityEngine.Events;
 using Xunit;
 
 public class J63_PentagramTrackballTests : GameTest
@@ -26,13 +25,6 @@ public class J63_PentagramTrackballTests : GameTest
 		trackball.m_Stopped = Event(m_Ball.SnaptoNotch);
 		trackball.m_Stopped.m_Value.AddListener(() => m_Rests++);
 		trackball.gameObject.SetActive(true);
-	}
-
-	static FyEvent Event(UnityAction action)
-	{
-		var e = new FyEvent { m_UseValue = true, m_Value = new UnityEvent() };
-		e.m_Value.AddListener(action);
-		return e;
 	}
 
 	void Drag(Vector3 from, Vector3 to)

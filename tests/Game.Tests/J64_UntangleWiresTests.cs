@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using FMODUnity;
 using UnityEngine;
-using UnityEngine.Events;
 using Xunit;
 
 public class J64_UntangleWiresTests : GameTest
@@ -64,13 +63,6 @@ public class J64_UntangleWiresTests : GameTest
 			press.gameObject.SetActive(true);
 		}
 		root.SetActive(true);
-	}
-
-	static FyEvent Event(UnityAction action)
-	{
-		var e = new FyEvent { m_UseValue = true, m_Value = new UnityEvent() };
-		e.m_Value.AddListener(action);
-		return e;
 	}
 
 	Vector3 ButtonAt(int i) { return m_Buttons[i].transform.position; }
