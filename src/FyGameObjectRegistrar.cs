@@ -40,9 +40,8 @@ public class FyGameObjectRegistrar : MonoBehaviour
 
     private void OnDisable()
     {
-        // Clears the asset on disable even if another registrar has set it since. The last one
-        // disabled leaves the asset empty.
-        m_Variable.Set(null);
+        // Clears the asset only while it still holds this registrar's object.
+        if (ReferenceEquals(m_Variable.Get(), (m_Object == null) ? gameObject : m_Object)) { m_Variable.Set(null); }
     }
 
     #endregion //MonoBehaviour Functions

@@ -390,12 +390,6 @@ public class FyMath : MonoBehaviour
         float fDistanceToNextNotch = fMin + fNotch * fDivision;
         float fDistanceFromCurrentNotch = ( fValue - fDistanceToNextNotch ) / fDivision;
 
-
-        if ( fNotch >= nNotches )
-        {
-            fNotch = 0;
-        }
-
         // The curve maps the offset within a notch to a fraction of a division. With fewer than
         // two keys it counts as unset.
         nCurrentNotch = (int)fNotch;

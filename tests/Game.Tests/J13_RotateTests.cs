@@ -88,23 +88,26 @@ public class J13_RotateTests : GameTest
 	}
 
 	[Fact]
-	public void J13_Rotate_ClampEndcap_HoldsWhileDraggingAndCoasting()
+	public void J13_Rotate_ClampEndcap_HoldsWhileDraggingAndCoasting_MaxIsTheLastNotch()
 	{
-		var dial = Dial(0, new Vector2(0f, 90f), FyMath.EndcapBehavior.CLAMP);
+		var dial = Dial(3, new Vector2(0f, 120f), FyMath.EndcapBehavior.CLAMP);
 		dial.gameObject.SetActive(true);
 		m_Rig.MouseDown(Rim(0f));
 		m_Rig.MouseMove(Rim(40f));
-		m_Rig.MouseMove(Rim(80f));
-		m_Rig.MouseMove(Rim(120f));
-		Assert.Equal(90f, m_Value.Get(), 3);
-		m_Rig.MouseMove(Rim(60f));
-		Assert.Equal(30f, m_Value.Get(), 2);
+		m_Rig.MouseMove(Rim(110f));
+		Assert.Equal(3, m_Notch.Get());
+		m_Rig.MouseMove(Rim(160f));
+		Assert.Equal(120f, m_Value.Get(), 3);
+		Assert.Equal(3, m_Notch.Get());
+		m_Rig.MouseMove(Rim(110f));
+		Assert.Equal(80f, m_Value.Get(), 2);
 
-		m_Rig.MouseMove(Rim(80f));
+		m_Rig.MouseMove(Rim(130f));
 		m_Rig.MouseUp();
 		Assert.True(EngineDriver.RunUntil(() => m_Events.Contains("Stopped"), 2000));
-		Assert.Equal(90f, m_Value.Get(), 3);
-		AssertTurned(90f, dial.transform);
+		Assert.Equal(120f, m_Value.Get(), 3);
+		Assert.Equal(3, m_Notch.Get());
+		AssertTurned(120f, dial.transform);
 	}
 
 	[Fact]

@@ -47,18 +47,22 @@ public class J15_PanTests : GameTest
 	public void J15_Pan_DragMovesBothAxes_ReleaseSettlesOnTheNotch()
 	{
 		m_Pan.m_AxisEndcapBehaviorX = FyMath.EndcapBehavior.CLAMP;
-		m_Pan.m_AxisNotchCount = new Vector2Int(4, 0);
+		m_Pan.m_AxisEndcaps = new Vector4(-30f, 30f, -50f, 50f);
+		m_Pan.m_AxisNotchCount = new Vector2Int(6, 0);
 		m_Pan.gameObject.SetActive(true);
 
 		m_Rig.MouseDown(Face(0f, 0f));
-		m_Rig.MouseMove(Face(0.15f, 0.1f));
-		m_Rig.MouseMove(Face(0.3f, 0.2f));
-		AssertNear(new Vector2(25f, 20f), Value);
-		Assert.Equal(new Vector2Int(3, 0), m_Pan.m_CurrentNotch.Get());
+		m_Rig.MouseMove(Face(0.13f, 0.1f));
+		AssertNear(new Vector2(10f, 10f), Value);
+		Assert.Equal(new Vector2Int(4, 0), m_Pan.m_CurrentNotch.Get());
+		m_Rig.MouseMove(Face(0.4f, 0.2f));
+		AssertNear(new Vector2(30f, 20f), Value);
+		Assert.Equal(new Vector2Int(6, 0), m_Pan.m_CurrentNotch.Get());
 
 		HoldThenRelease();
 		Assert.True(EngineDriver.RunUntil(() => m_Calls.Contains("Stopped"), 600));
-		AssertNear(new Vector2(25f, 20f), Value);
+		AssertNear(new Vector2(30f, 20f), Value);
+		Assert.Equal(new Vector2Int(6, 0), m_Pan.m_CurrentNotch.Get());
 		Assert.Equal(new[] { "Grabbed", "Accepted", "Released", "Stopped" }, m_Calls);
 	}
 

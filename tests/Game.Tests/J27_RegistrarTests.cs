@@ -70,21 +70,27 @@ public class J27_RegistrarTests : GameTest
 	}
 
 	[Fact]
-	public void J27_GameObjectRegistrar_RegistersItsObjectOrItselfAndClearsOnDisable()
+	public void J27_GameObjectRegistrar_RegistersItsObjectOrItself_ClearsOnlyItsOwn()
 	{
 		var current = Asset<FyGameObjectAsset>("Current");
-		var other = new GameObject("Other");
-		var go = new GameObject("Registrar");
-		go.SetActive(false);
-		var registrar = go.AddComponent<FyGameObjectRegistrar>();
-		registrar.m_Variable = current;
-		go.SetActive(true);
-		Assert.Same(go, current.Get());
-		registrar.enabled = false;
-		registrar.m_Object = other;
-		registrar.enabled = true;
-		Assert.Same(other, current.Get());
-		registrar.enabled = false;
+		FyGameObjectRegistrar Registrar(GameObject host, GameObject registered)
+		{
+			host.SetActive(false);
+			var r = host.AddComponent<FyGameObjectRegistrar>();
+			r.m_Variable = current;
+			r.m_Object = registered;
+			host.SetActive(true);
+			return r;
+		}
+		var doorA = new GameObject("Door A");
+		var a = Registrar(doorA, null);
+		Assert.Same(doorA, current.Get());
+		var doorB = new GameObject("Door B");
+		var b = Registrar(new GameObject("Switch"), doorB);
+		Assert.Same(doorB, current.Get());
+		a.enabled = false;
+		Assert.Same(doorB, current.Get());
+		b.enabled = false;
 		Assert.Null(current.Get());
 	}
 }
