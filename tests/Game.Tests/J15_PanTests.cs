@@ -26,12 +26,7 @@ public class J15_PanTests : GameTest
 		m_Pan.m_CurrentNotch = Asset<FyVector2IntAsset>("Notch");
 	}
 
-	FyEvent Event(string name)
-	{
-		var e = new FyEvent { m_UseValue = true, m_Value = new UnityEvent() };
-		e.m_Value.AddListener(() => m_Calls.Add(name));
-		return e;
-	}
+	FyEvent Event(string name) { return Event(() => m_Calls.Add(name)); }
 
 	/// <summary>A point on the panel's face facing the camera.</summary>
 	static Vector3 Face(float x, float y) { return new Vector3(x, y, 4.5f); }

@@ -22,12 +22,7 @@ public class J17_MovePathTests : GameTest
 		m_Move.m_CurrentVelocity = Asset<FyFloatAsset>();
 	}
 
-	FyEvent Event(string name)
-	{
-		var e = new FyEvent { m_UseValue = true, m_Value = new UnityEvent() };
-		e.m_Value.AddListener(() => m_Calls.Add(name));
-		return e;
-	}
+	FyEvent Event(string name) { return Event(() => m_Calls.Add(name)); }
 
 	static FyPath Path(string name, Vector3 a, Vector3 b)
 	{

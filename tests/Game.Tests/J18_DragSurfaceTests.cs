@@ -32,12 +32,7 @@ public class J18_DragSurfaceTests : GameTest
 		return go;
 	}
 
-	FyEvent Event(string name)
-	{
-		var e = new FyEvent { m_UseValue = true, m_Value = new UnityEvent() };
-		e.m_Value.AddListener(() => m_Calls.Add(name));
-		return e;
-	}
+	FyEvent Event(string name) { return Event(() => m_Calls.Add(name)); }
 
 	static void AssertNear(Vector3 expected, Vector3 actual) { Assert.True(Vector3.Distance(expected, actual) < 0.001f, "expected " + expected + ", got " + actual); }
 

@@ -22,8 +22,7 @@ public class J19_BlockLockTests : GameTest
 		m_Blocker.gameObject.SetActive(true);
 
 		var press = m_Rig.Interaction<FyInteractionPress>("Button", m_At);
-		press.m_Complete = new FyEvent { m_UseValue = true, m_Value = new UnityEvent() };
-		press.m_Complete.m_Value.AddListener(() => m_Presses++);
+		press.m_Complete = Event(() => m_Presses++);
 		press.gameObject.SetActive(true);
 
 		m_LockEvent = Asset<FyEventAsset>("Lock");

@@ -56,8 +56,7 @@ public class J31_PathTests : GameTest
 		pathEvent.m_Path = bc;
 		pathEvent.m_PathLocation = 0.5f;
 		int fired = 0;
-		pathEvent.m_Event = new FyEvent { m_UseValue = true, m_Value = new UnityEvent() };
-		pathEvent.m_Event.m_Value.AddListener(() => fired++);
+		pathEvent.m_Event = Event(() => fired++);
 		follower.m_PathNetwork.m_EventCollection = Asset<FyCollectionAsset>();
 		follower.m_PathNetwork.m_EventCollection.m_TypeName = "FyPathEvent";
 		follower.m_PathNetwork.m_EventCollection.Register(pathEvent.gameObject);

@@ -88,8 +88,7 @@ public class J35_LookZoomTests : GameTest
 		closeUp.m_PinchOutTarget = m_Waypoint;
 		var pinch = m_Rig.Interaction<FyInteractionPinchZoom>("Pinch", new Vector3(0f, 0f, 5f));
 		pinch.m_PinchThreshold = 40f;
-		pinch.m_PinchComplete = new FyEvent { m_UseValue = true, m_Value = new UnityEvent() };
-		pinch.m_PinchComplete.m_Value.AddListener(m_Control.PinchOut);
+		pinch.m_PinchComplete = Event(m_Control.PinchOut);
 		pinch.gameObject.SetActive(true);
 		m_Control.TeleportTo(closeUp);
 		m_Rig.MouseMove(new Vector3(0f, 0f, 5f));

@@ -56,8 +56,7 @@ public class J42_FlowerFlipperTests : GameTest, System.IDisposable
 			BootScene.Set(m_Tiles[i], "m_SolutionCoordinate", new Vector2Int(flowers[i].solution, 0));
 			press.gameObject.AddComponent<MeshRenderer>();
 			press.gameObject.AddComponent<FyMaterialModifier>();
-			press.m_Complete = new FyEvent { m_UseValue = true, m_Value = new UnityEvent() };
-			press.m_Complete.m_Value.AddListener(m_Tiles[i].OnPressed);
+			press.m_Complete = Event(m_Tiles[i].OnPressed);
 			press.gameObject.SetActive(true);
 		}
 		for (int i = 0; i < slots.Length; i++)

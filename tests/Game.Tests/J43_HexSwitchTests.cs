@@ -90,8 +90,7 @@ public class J43_HexSwitchTests : GameTest, System.IDisposable
 			BootScene.Set(m_Tiles[i], "m_BorderPointsPrefab", points);
 			BootScene.Set(m_Tiles[i], "m_CenterPiecePrefab", centre);
 			if (cells[i].open != null) BootScene.Set(m_Tiles[i], "m_Borders", new FyFlags(typeof(B), true, cells[i].open));
-			press.m_Complete = new FyEvent { m_UseValue = true, m_Value = new UnityEvent() };
-			press.m_Complete.m_Value.AddListener(m_Tiles[i].OnPressed);
+			press.m_Complete = Event(m_Tiles[i].OnPressed);
 			press.gameObject.SetActive(true);
 		}
 		var puzzle = root.AddComponent<HexSwitchPuzzle>();

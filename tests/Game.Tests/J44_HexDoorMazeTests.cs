@@ -42,8 +42,7 @@ public class J44_HexDoorMazeTests : GameTest
 		m_Follower = new GameObject("Follower").transform;
 		var walker = new GameObject("Walker");
 		walker.transform.parent = m_Follower;
-		var reached = new FyEvent { m_UseValue = true, m_Value = new UnityEvent() };
-		reached.m_Value.AddListener(m_Maze.OnFollowerReachedTarget);
+		var reached = Event(m_Maze.OnFollowerReachedTarget);
 		m_Maze.m_FollowerSequence = walker.AddComponent<FySequence>();
 		m_Maze.m_FollowerSequence.m_Entries = new[] { Entry(A.SCALE, Vector3.one), Entry(A.MOVE, Vector3.zero), Entry(A.EVENT, Vector3.zero, reached) };
 		m_Maze.m_FollowerTeleportSequence = walker.AddComponent<FySequence>();
@@ -73,8 +72,7 @@ public class J44_HexDoorMazeTests : GameTest
 		hex.m_OnHighlight.m_Object = Heard(name + " highlight");
 		hex.m_OnUnhighlight.m_Object = Heard(name + " unhighlight");
 		hex.m_OnIncorrect.m_Object = Heard(name + " incorrect");
-		press.m_Complete = new FyEvent { m_UseValue = true, m_Value = new UnityEvent() };
-		press.m_Complete.m_Value.AddListener(() => selected.Invoke(hex));
+		press.m_Complete = Event(() => selected.Invoke(hex));
 		press.gameObject.SetActive(true);
 		return hex;
 	}

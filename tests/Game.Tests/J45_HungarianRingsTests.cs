@@ -14,13 +14,6 @@ public class J45_HungarianRingsTests : GameTest
 
 	Vector3 Ring(int i) { return m_Pivot + Quaternion.Euler(0f, 0f, 60f * i) * Vector3.right; }
 
-	static FyEvent Calls(UnityAction action)
-	{
-		var e = new FyEvent { m_UseValue = true, m_Value = new UnityEvent() };
-		e.m_Value.AddListener(action);
-		return e;
-	}
-
 	static FySequence.Entry Entry(A action, GameObject target, float duration)
 	{
 		var e = new FySequence.Entry { m_Action = action, m_DurationSpeedTime = duration, m_Curve = new AnimationCurve() };
@@ -59,20 +52,20 @@ public class J45_HungarianRingsTests : GameTest
 		turn.m_ValueType = FySequence.ValueType.OFFSET;
 		turn.m_TargetValue = new Vector3(0f, 0f, 60f);
 		var done = Entry(A.EVENT, null, 0f);
-		done.m_Event = Calls(rings.TurnRotationFinished);
+		done.m_Event = Event(rings.TurnRotationFinished);
 		rings.m_TurnSequence = turner.AddComponent<FySequence>();
 		rings.m_TurnSequence.m_Entries = new[] { turn, done };
 		rings.m_ButtonRenderers = new[] { new GameObject("Button0Light") };
 		rings.m_SequenceHighglightButton = new GameObject("Highlight").AddComponent<FySequence>();
 		rings.m_SequenceHighglightButton.m_Entries = new[] { Entry(A.ENABLE, null, 0f) };
 		rings.audio_Turn = puzzle.AddComponent<FyAudioPlayer>();
-		BootScene.Set(rings, "m_EventOnSolve", Calls(() => m_Solved++));
+		BootScene.Set(rings, "m_EventOnSolve", Event(() => m_Solved++));
 
 		var colliders = new GameObject("InputColliders");
 		colliders.SetActive(false);
 		var button = m_Rig.Interaction<FyInteractionPress>("Button0", m_Button);
 		button.transform.parent = colliders.transform;
-		button.m_Complete = Calls(() => rings.PlayerPressedButton(0));
+		button.m_Complete = Event(() => rings.PlayerPressedButton(0));
 		button.gameObject.SetActive(true);
 		rings.m_InputCollidersParent = colliders.transform;
 		puzzle.SetActive(true);

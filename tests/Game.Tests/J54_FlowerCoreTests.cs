@@ -38,8 +38,7 @@ public class J54_FlowerCoreTests : GameTest
 			int id = i;
 			petals[i] = new Vector3(2f * i - 5f, 0f, 10f);
 			var press = rig.Interaction<FyInteractionPress>("Petal" + i, petals[i]);
-			press.m_Complete = new FyEvent { m_UseValue = true, m_Value = new UnityEvent() };
-			press.m_Complete.m_Value.AddListener(() => core.OnOuterPetalOpened(id));
+			press.m_Complete = Event(() => core.OnOuterPetalOpened(id));
 			press.gameObject.SetActive(true);
 		}
 		Assert.False(m_Opener.activeSelf);

@@ -46,8 +46,7 @@ public class J55_SegmentAlignmentTests : GameTest
 			dial.m_RotationAxis = FyMath.Axis.FORWARD;
 			dial.m_NotchCount = 4;
 			dial.m_Endcaps = new Vector2(0f, 180f);
-			dial.m_Stopped = new FyEvent { m_UseValue = true, m_Value = new UnityEvent() };
-			dial.m_Stopped.m_Value.AddListener(m_Controller.CheckSolved);
+			dial.m_Stopped = Event(m_Controller.CheckSolved);
 			Segment(dial.gameObject, -90f, states[i] = Asset<FyBooleanAsset>());
 			dial.gameObject.SetActive(true);
 		}

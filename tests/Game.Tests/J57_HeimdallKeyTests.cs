@@ -26,8 +26,7 @@ public class J57_HeimdallKeyTests : GameTest
 		m_Puzzle = go.AddComponent<HeimdallInsertKeyPuzzle>();
 		m_Puzzle.audio_CorrectNotch = Asset<FyAudioAsset>();
 		m_Puzzle.audio_CorrectNotch.m_Event = Click;
-		var solve = new FyEvent { m_UseValue = true, m_Value = new UnityEvent() };
-		solve.m_Value.AddListener(() => m_Solved++);
+		var solve = Event(() => m_Solved++);
 		BootScene.Set(m_Puzzle, "m_EventOnSolve", solve);
 		m_Puzzle.m_AllSwordParts = new System.Collections.Generic.List<HeimdallInsertKeyPuzzle.SwordPart>();
 		m_Puzzle.m_SequenceRewards = new FySequence[3];
@@ -40,8 +39,7 @@ public class J57_HeimdallKeyTests : GameTest
 			dial.m_Endcaps = new Vector2(0f, 180f);
 			dial.m_EndcapBehavior = FyMath.EndcapBehavior.CLAMP;
 			dial.m_CurrentNotch = Asset<FyIntegerAsset>("Notch" + i);
-			dial.m_Released = new FyEvent { m_UseValue = true, m_Value = new UnityEvent() };
-			dial.m_Released.m_Value.AddListener(m_Puzzle.OnNotchReleased);
+			dial.m_Released = Event(m_Puzzle.OnNotchReleased);
 			dial.gameObject.SetActive(true);
 			m_Puzzle.m_AllSwordParts.Add(new HeimdallInsertKeyPuzzle.SwordPart
 			{

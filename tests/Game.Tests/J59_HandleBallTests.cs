@@ -37,8 +37,7 @@ public class J59_HandleBallTests : GameTest
 			new Set { m_RotatorCouple = { m_Rotators[0] }, m_allPentagonTuples = { Tuple(3, 2, 8) } },
 			new Set { m_RotatorCouple = { m_Rotators[1] }, m_allPentagonTuples = { Tuple(5, 0), Tuple(8, 4) } },
 		};
-		m_Ball.On_Solve = new FyEvent { m_UseValue = true, m_Value = new UnityEvent() };
-		m_Ball.On_Solve.m_Value.AddListener(() => m_Solved++);
+		m_Ball.On_Solve = Event(() => m_Solved++);
 		m_Ball.a_EnableInput = go.AddComponent<FyAction>();
 		m_Ball.a_DisableInput = go.AddComponent<FyAction>();
 		m_Ball.audio_CorrectPosition = Asset<FyAudioAsset>();

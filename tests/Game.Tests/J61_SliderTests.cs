@@ -62,8 +62,7 @@ public class J61_SliderTests : GameTest, System.IDisposable
 			m_Tiles[i].m_PathNetwork = Asset<FyPathNetworkAsset>();
 			m_Tiles[i].m_PathNetwork.m_PathCollection = Asset<FyCollectionAsset>();
 			m_Tiles[i].m_PathNetwork.m_PathCollection.m_TypeName = "FyPath";
-			m_Tiles[i].m_Released = new FyEvent { m_UseValue = true, m_Value = new UnityEvent() };
-			m_Tiles[i].m_Released.m_Value.AddListener(() => m_Puzzle.OnReleased(tile));
+			m_Tiles[i].m_Released = Event(() => m_Puzzle.OnReleased(tile));
 			m_Tiles[i].gameObject.SetActive(true);
 			tiles.Add(new PuzzleSlider.SlidableTile { m_StartingPlace = m_Notches[i], m_CorrectPlaces = i == 0 ? new[] { m_Notches[1] } : new Transform[0], m_Addedtiles = new List<Vector2Int>(i == 1 ? blockerCells : new Vector2Int[0]) });
 		}

@@ -66,8 +66,7 @@ public class J65_ReliefSymbolTests : GameTest, System.IDisposable
 			move.gameObject.SetActive(true);
 		}
 		var confirm = m_Rig.Interaction<FyInteractionPress>("Confirm", Confirm);
-		confirm.m_Complete = new FyEvent { m_UseValue = true, m_Value = new UnityEvent() };
-		confirm.m_Complete.m_Value.AddListener(puzzle.ConfirmInput);
+		confirm.m_Complete = Event(puzzle.ConfirmInput);
 		confirm.gameObject.SetActive(true);
 		BootScene.Set(puzzle, "m_CorrectSymbols", correct);
 		BootScene.Set(puzzle, "m_Puzzle", m_Asset);

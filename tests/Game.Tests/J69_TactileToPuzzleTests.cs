@@ -57,8 +57,7 @@ public class J69_TactileToPuzzleTests : GameTest
 		BootScene.Set(m_Transition, "m_DelayBeforeTactileDisappears", 0.5f);
 		BootScene.Set(m_Transition, "m_DelayBeforeScreenDisappears", 0.5f);
 		m_Transition.m_DissolveSound = go.AddComponent<FyAudioPlayer>();
-		var finished = new FyEvent { m_UseValue = true, m_Value = new UnityEvent() };
-		finished.m_Value.AddListener(() => m_Finished++);
+		var finished = Event(() => m_Finished++);
 		BootScene.Set(m_Transition, "m_TriggerOnFinished", finished);
 		go.SetActive(true);
 		EngineDriver.Step();

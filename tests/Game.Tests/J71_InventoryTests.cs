@@ -51,8 +51,7 @@ public class J71_InventoryTests : GameTest
 
 	FyEvent Heard(string label)
 	{
-		var e = new FyEvent { m_UseValue = true, m_Value = new UnityEvent() };
-		e.m_Value.AddListener(() => m_Heard.Add(label));
+		var e = Event(() => m_Heard.Add(label));
 		return e;
 	}
 

@@ -30,10 +30,8 @@ public class J72_SocketTests : GameTest
 		m_Drag.m_CollisionObject.SetToValue(table);
 		m_Piece = m_Drag.gameObject.AddComponent<PzSocketableObject>();
 		m_Piece.m_SourceCollider = m_Drag.GetComponent<BoxCollider>();
-		m_Drag.m_Grabbed = new FyEvent { m_UseValue = true, m_Value = new UnityEvent() };
-		m_Drag.m_Grabbed.m_Value.AddListener(m_Piece.RemoveFromCurrentSocket);
-		m_Drag.m_Released = new FyEvent { m_UseValue = true, m_Value = new UnityEvent() };
-		m_Drag.m_Released.m_Value.AddListener(() => m_Piece.AttachIfOverlap(true));
+		m_Drag.m_Grabbed = Event(m_Piece.RemoveFromCurrentSocket);
+		m_Drag.m_Released = Event(() => m_Piece.AttachIfOverlap(true));
 		m_Drag.m_Accepted = new FyEvent { m_UseValue = true, m_Value = new UnityEvent() };
 
 		m_A = Socket("A", 0f);

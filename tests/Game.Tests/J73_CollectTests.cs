@@ -92,8 +92,7 @@ public class J73_CollectTests : GameTest
 		BootScene.Set(audioObject, "m_AudioVisualizer", visualizer);
 		audioObject.gameObject.SetActive(true);
 		var press = rig.Interaction<FyInteractionPress>("Press", new Vector3(0f, 0f, 5f));
-		press.m_Complete = new FyEvent { m_UseValue = true, m_Value = new UnityEvent() };
-		press.m_Complete.m_Value.AddListener(audioObject.OnPressed);
+		press.m_Complete = Event(audioObject.OnPressed);
 		press.gameObject.SetActive(true);
 		Assert.True(RuntimeManager.IsPlaying("event:/AudioObject-ambience"));
 
