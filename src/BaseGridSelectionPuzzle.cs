@@ -315,7 +315,7 @@ public class BaseGridSelectionPuzzle : PzPuzzle
 
 		// The target rotation is computed once and the transform is restored, so the loop can
 		// animate from the start and snap to an exact end pose.
-		targetTransform.RotateAround(targetTransform.position, axis, degress);
+		targetTransform.RotateAround(point, axis, degress);
 
 		Vector3 newPosition = targetTransform.localPosition;
 		Quaternion newRotation = targetTransform.localRotation;
@@ -331,7 +331,7 @@ public class BaseGridSelectionPuzzle : PzPuzzle
 			// Each frame rotates by its share of the total. For example, 90 degrees over 0.5 s at
 			// 0.1 s per frame turns 18 degrees per step.
 			var stepSize = Time.deltaTime / duration;
-			targetTransform.RotateAround(targetTransform.position, axis, degress * stepSize);
+			targetTransform.RotateAround(point, axis, degress * stepSize);
 
 			yield return null;
 		}
