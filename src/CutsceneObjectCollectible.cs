@@ -76,9 +76,13 @@ public class CutsceneObjectCollectible : BaseObjectCollectible, IFyEventListener
 		// Other media is stopped before this cutscene starts.
 		m_StopMediaEvent.Invoke(this);
 
-		CachedPlayableDirector.Play();
-		// Removing before adding keeps exactly one handler even after repeated presses.
-		CachedPlayableDirector.stopped -= OnCutsceneStopped;
-		CachedPlayableDirector.stopped += OnCutsceneStopped;
+		PlayableDirector director = CachedPlayableDirector;
+		if (director != null)
+		{
+			director.Play();
+			// Removing before adding keeps exactly one handler even after repeated presses.
+			director.stopped -= OnCutsceneStopped;
+			director.stopped += OnCutsceneStopped;
+		}
 	}
 }
