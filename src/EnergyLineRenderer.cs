@@ -97,7 +97,7 @@ public class EnergyLineRenderer : MonoBehaviour
         }
 
         //setup m_points
-        if (m_points == null)
+        if (m_points == null || m_points.Length == 0)
         {
             m_points = new Transform[transform.childCount];
             for (int i = 0; i < transform.childCount; i++)
