@@ -66,8 +66,11 @@ public class FyAudioPlayableBehaviour : PlayableBehaviour
             }
 
             // A direct event reference plays through its own event instance instead of an audio
-            // asset.
-            m_EventInstance = new FyAudioEventInstance(m_EventReference, m_Target.transform);
+            // asset; it is kept, as its Play releases the previous event before starting a new one.
+            if (m_EventInstance == null)
+            {
+                m_EventInstance = new FyAudioEventInstance(m_EventReference, m_Target.transform);
+            }
             m_EventInstance.Play();
 
 
