@@ -313,9 +313,14 @@ public class FyAudioPlayer : MonoBehaviour, IFyEventListener, IFyInvoke
 
     public static FyAudioPlayer CreateNew(GameObject target, FyAudioAsset asset)
     {
-        // Only the asset is assigned; Setup runs later when Unity calls OnEnable.
+        // The asset is assigned; on an active object OnEnable already ran during AddComponent, so
+        // Setup runs here, otherwise it runs later when Unity calls OnEnable.
         FyAudioPlayer hPlayer = target.AddComponent<FyAudioPlayer>();
         hPlayer.m_AudioAsset = asset;
+        if (hPlayer.isActiveAndEnabled)
+        {
+            hPlayer.Setup(asset);
+        }
 
         return hPlayer;
     }
