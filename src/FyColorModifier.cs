@@ -48,10 +48,10 @@ public class FyColorModifier : FyMaterialPropertyModifier<Color>
 		if (m_Mode == ModifierMode.VERTEX && bOptimized)
 		{
 			m_VertexColor = m_InitialColor;
-			m_Mesh = new Mesh();
+			m_Mesh = m_MeshFilter.mesh;
 			m_Mesh.vertices = m_MeshFilter.sharedMesh.vertices;
 
-			// m_Mesh is new and only vertices are assigned, so colors is empty here and the white
+			// m_Mesh is a copy of the source mesh; if it has no colors, the white
 			// mask is used.
 			if (m_Mesh.colors.Length == 0)
 			{
@@ -82,7 +82,7 @@ public class FyColorModifier : FyMaterialPropertyModifier<Color>
 	/// </summary>
 	public override void SetPropertyValue(Color value)
 	{
-		if (m_Mode == ModifierMode.MATERIAL)
+		if (m_Mode == ModifierMode.MATERIAL || m_Mesh == null)
 		{
 			m_MeshRenderer.GetPropertyBlock(s_PropertyBlock);
 			s_PropertyBlock.SetColor(m_PropertyId, value);
@@ -97,7 +97,7 @@ public class FyColorModifier : FyMaterialPropertyModifier<Color>
 
 	public override Color GetPropertyValue()
 	{
-		if (m_Mode == ModifierMode.MATERIAL)
+		if (m_Mode == ModifierMode.MATERIAL || m_Mesh == null)
 		{
 			m_MeshRenderer.GetPropertyBlock(s_PropertyBlock);
 			return s_PropertyBlock.GetColor(m_PropertyId);

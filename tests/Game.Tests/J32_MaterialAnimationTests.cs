@@ -139,6 +139,9 @@ public class J32_MaterialAnimationTests : GameTest
 		Assert.Empty(shared.colors);
 		Assert.Equal(new Color(0f, 0f, 0f, 0f), Block(small).GetColor(Tint));
 		Assert.Equal(Authored, Block(large).GetColor(Tint));
+		large.SetColor(Color.red);
+		Assert.Equal(Color.red, Block(large).GetColor(Tint));
+		Assert.Equal(Color.red, large.GetColor());
 	}
 
 	[Fact]

@@ -126,5 +126,16 @@ namespace UnityEngine
 	{
 		[SerializeField] Mesh m_Mesh;
 		public Mesh sharedMesh { get { return m_Mesh; } set { m_Mesh = value; } }
+		Mesh m_Instance;
+		/// <summary>The filter's own copy of the shared mesh, made on the first read and drawn from then on, as Unity's.</summary>
+		public Mesh mesh
+		{
+			get
+			{
+				if (m_Instance == null || m_Mesh != m_Instance)
+					m_Mesh = m_Instance = new Mesh { name = m_Mesh.name + " (Instance)", vertices = m_Mesh.vertices, colors = m_Mesh.colors };
+				return m_Instance;
+			}
+		}
 	}
 }
