@@ -41,10 +41,13 @@ public class FyFadeEffect : FyPostProcessEffect<FyFadeSettings>
         if (m_Enabled == false)
             return;
 
-        // The colour is sent only together with the strength; m_SetFadeColor alone pushes nothing.
+        // The strength and the colour are each sent when their own flag is set.
         if (m_Settings.m_SetFadeStrength)
         {
             Shader.SetGlobalFloat(c_FadeAmount, m_Settings.m_Strength);
+        }
+        if (m_Settings.m_SetFadeColor)
+        {
             Shader.SetGlobalColor(c_FadeColor, m_Settings.m_Color);
         }
     }
