@@ -305,6 +305,7 @@ public class FyInputController : MonoBehaviour
                         CancelCollisions(iSource, m_hEventData, 0, int.MaxValue, nCollision);
                         iSource.m_aCollisions[0] = iSource.m_aCollisions[nCollision];
                         iSource.m_nCollisions = 1;
+                        nCollision = 0;
                     }
                 }
 
@@ -424,8 +425,8 @@ public class FyInputController : MonoBehaviour
             Debug.LogWarningFormat(this, "The camera component must be valid in our to process user input!");
             return false;
         }
-        // m_vPosition is treated as a screen position here. The same vector is also passed
-        // directly to the 2D overlap test below as if it were a world point.
+        // m_vPosition is treated as a screen position here. The 2D overlap tests below convert it
+        // to a world point first.
         ti.m_hCameraRay = iCamera.ScreenPointToRay(ti.m_vPosition);
         ti.m_vCameraRayLocal = iCamera.transform.InverseTransformDirection(ti.m_hCameraRay.direction);
 
@@ -436,7 +437,7 @@ public class FyInputController : MonoBehaviour
             bool bCollisions = false;
             ti.m_nCollisions = 0;
 
-            int nCount = Physics2D.OverlapPointNonAlloc(ti.m_vPosition, m_aOverlapHits2D);
+            int nCount = Physics2D.OverlapPointNonAlloc(iCamera.ScreenToWorldPoint(ti.m_vPosition), m_aOverlapHits2D);
             foreach(KeyValuePair<ulong, FyInteractableSystemAsset.Interactable> iInteractable in m_InteractableSystem.m_aRegistry)
             {
                 FyInteractableSystemAsset.Interactable iObject = iInteractable.Value;
@@ -546,7 +547,7 @@ public class FyInputController : MonoBehaviour
                     object iPreferred = (iInteractable.m_hInteractionSpace == null) ? iInteractable.m_hObject : iInteractable.m_hInteractionSpace;
                     if((cHit2D = iPreferred as Collider2D) != null)
                     {
-                        int nCount = Physics2D.OverlapPointNonAlloc(ti.m_vPosition, m_aOverlapHits2D);
+                        int nCount = Physics2D.OverlapPointNonAlloc(iCamera.ScreenToWorldPoint(ti.m_vPosition), m_aOverlapHits2D);
                         int nHit = System.Array.IndexOf(m_aOverlapHits2D, cHit2D, 0, nCount);
                         if(nHit < 0)
                         {

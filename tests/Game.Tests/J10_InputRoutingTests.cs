@@ -85,6 +85,31 @@ public class J10_InputRoutingTests : GameTest
 		m_Rig.MouseMove(new Vector3(0f, 0.1f, 5f));
 		m_Rig.MouseUp();
 		Assert.Equal(new[] { "done:BEGAN" }, m_Calls);
+		m_Rig.MouseUp();
+
+		// An exclusive entry below the top that blocks is left alone on the stack.
+		m_Rig.System.m_aRegistry.Clear();
+		m_Calls.Clear();
+		Target("top", 10f, Behavior.MULTIPLE, 1, Maintain);
+		Target("lower", 5f, Behavior.EXCLUSIVE, 0, s => Status.BLOCK);
+		m_Rig.MouseDown(new Vector3(0f, 0f, 5f));
+		m_Rig.MouseMove(new Vector3(0f, 0.1f, 5f));
+		Assert.Equal(new[] { "top:BEGAN", "lower:BEGAN", "lower:MOVED" }, m_Calls);
+	}
+
+	[Fact]
+	public void J10_Press_ReachesA2DColliderUnderThePointer()
+	{
+		m_Rig.Camera.orthographic = true;
+		var flat = new GameObject("flat");
+		flat.transform.position = new Vector3(2f, 1f, 0f);
+		flat.AddComponent<BoxCollider2D>();
+		m_Rig.System.Register(flat, e => { m_Calls.Add("flat:" + e.m_eState); return Status.MAINTAIN; });
+		m_Rig.MouseDown(new Vector3(-2f, 1f, 5f));
+		m_Rig.MouseUp();
+		m_Rig.MouseDown(new Vector3(2f, 1f, 5f));
+		m_Rig.MouseUp();
+		Assert.Equal(new[] { "flat:BEGAN", "flat:ENDED" }, m_Calls);
 	}
 
 	[Fact]
