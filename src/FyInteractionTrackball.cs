@@ -80,6 +80,7 @@ public class FyInteractionTrackball : FyInteraction
     FyMath.QueuedAverageFloat m_hVelocityAverage = new FyMath.QueuedAverageFloat();
     WaitForEndOfFrame m_iWaitForFrame = new WaitForEndOfFrame();
     Coroutine m_UpdateRoutine = null;
+    bool m_bAccepted = false;
 
 
 
@@ -149,6 +150,7 @@ public class FyInteractionTrackball : FyInteraction
 
                 m_hRotationAxisAverage.Clear();
                 m_hVelocityAverage.Clear();
+                m_bAccepted = false;
 
                 m_Interacting = true;
                 m_Grabbed.Invoke( this );
@@ -191,13 +193,21 @@ public class FyInteractionTrackball : FyInteraction
                 if ( m_CurrentVelocity != null )
                     m_CurrentVelocity.Set( m_hVelocityAverage.Get(), true, this );
 
-                // Unlike the single-axis rotate interaction, nothing stops 'Accepted' from firing
-                // on every move event while the angle stays above the threshold.
+                // 'Accepted' fires once each time the angle reaches the threshold, as in the
+                // single-axis rotate interaction.
                 if ( fRotationAngle >= m_AcceptThreshold )
                 {
                     eReturnStatus = FyInputController.EventStatus.ACCEPT;
 
-                    m_Accepted.Invoke( this );
+                    if ( ! m_bAccepted )
+                    {
+                        m_bAccepted = true;
+                        m_Accepted.Invoke( this );
+                    }
+                }
+                else
+                {
+                    m_bAccepted = false;
                 }
             }
             break;
@@ -218,7 +228,8 @@ public class FyInteractionTrackball : FyInteraction
         bool bContinueUpdating = true;
  
         Vector3 vRotationAxis = m_hRotationAxisAverage.Get();
-        float fVelocity = m_hVelocityAverage.Get();
+        float fDirection = Mathf.Sign( m_hVelocityAverage.Get() );
+        float fVelocity = Mathf.Abs( m_hVelocityAverage.Get() );
         float fStartingVelocity = fVelocity;
 
         while ( bContinueUpdating && m_Interacting == false )
@@ -232,13 +243,13 @@ public class FyInteractionTrackball : FyInteraction
             Transform hTransform = m_TargetTransform.Get<Transform>();
             // Applied on top of the current rotation, about the averaged axis, at the dampened
             // speed for this frame.
-            hTransform.localRotation = Quaternion.AngleAxis( fVelocity * Time.deltaTime, vRotationAxis ) * hTransform.localRotation;
+            hTransform.localRotation = Quaternion.AngleAxis( fDirection * fVelocity * Time.deltaTime, vRotationAxis ) * hTransform.localRotation;
 
             if ( m_CurrentValue != null )
                 m_CurrentValue.Set( hTransform.forward, true, this );
 
             if ( m_CurrentVelocity != null )
-                m_CurrentVelocity.Set( fVelocity, true, this );
+                m_CurrentVelocity.Set( fDirection * fVelocity, true, this );
 
             yield return m_iWaitForFrame;
         }

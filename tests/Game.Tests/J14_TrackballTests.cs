@@ -49,7 +49,23 @@ public class J14_TrackballTests : GameTest
 		Vector3 rested = m_Facing.Get();
 		Assert.True(rested.x < dragged.x && Mathf.Abs(rested.y) < 1e-4f, "facing " + rested);
 		Assert.Equal(0f, m_Velocity.Get());
-		Assert.Equal(new[] { "Grabbed", "Accepted", "Accepted", "Released", "Stopped" }, m_Events);
+		Assert.Equal(new[] { "Grabbed", "Accepted", "Released", "Stopped" }, m_Events);
+	}
+
+	[Fact]
+	public void J14_Trackball_ReleasedWhileDraggingBack_CoastsOnBackward()
+	{
+		Ball();
+		m_Rig.MouseDown(At(0f, 0f));
+		m_Rig.MouseMove(At(0.3f, 0f));
+		for (float x = 0.25f; x > 0.05f; x -= 0.05f)
+			m_Rig.MouseMove(At(x, 0f));
+		Vector3 dragged = m_Facing.Get();
+		Assert.True(m_Velocity.Get() < 0f);
+		m_Rig.MouseUp();
+		EngineDriver.Step(5, 1f / 60f);
+		Assert.DoesNotContain("Stopped", m_Events);
+		Assert.True(m_Facing.Get().x > dragged.x, "facing " + m_Facing.Get());
 	}
 
 	[Fact]
