@@ -53,8 +53,9 @@ public class FyLocalizationRegistrar : MonoBehaviour, IFyLocalize
     void IFyLocalize.OnLocalized( string sLocalizedText )
     {
         Text LocalizedText = m_Text.Get<Text>();
-        // Expects a Text to be assigned; the supplied text is written straight into it.
-        LocalizedText.text = sLocalizedText;
+        // When a Text is assigned, the supplied text is written straight into it.
+        if ( LocalizedText != null )
+            LocalizedText.text = sLocalizedText;
     }
 
     //------------------------------------------------------------------------
@@ -64,10 +65,10 @@ public class FyLocalizationRegistrar : MonoBehaviour, IFyLocalize
         // sees the new key.
         m_LocalizationAsset = hKey;
         
-        if ( m_LocalizationAsset == null )
+        if ( m_LocalizationAsset == null && m_Text.Get<Text>() != null )
         {
-            // A null key clears the text immediately; Localize is still called afterwards when a
-            // system is set.
+            // A null key clears an assigned text immediately; Localize is still called afterwards
+            // when a system is set.
             m_Text.Get<Text>().text = string.Empty;
         }
 
