@@ -67,6 +67,7 @@ public class FyPathFollower : MonoBehaviour
     private float m_fCurrentPathLocation = 0.0f;
     private float m_fCurrentMovementSpeed = 0.0f;
     private bool m_bFollowing = false;
+    private int m_nFollowRun = 0;
 
     public enum FollowMethod
     {
@@ -422,7 +423,10 @@ public class FyPathFollower : MonoBehaviour
     public void Teleport(FyPath hPath, Transform hEndpoint)
     {
         m_StartingPathLocation = (hEndpoint == hPath.m_EndPointA) ? 0.0f : 1.0f;
-        m_StartingPath.m_Asset.SetValue(hPath);
+        if(m_StartingPath.m_Asset != null)
+        {
+            m_StartingPath.m_Asset.SetValue(hPath);
+        }
 
         m_hCurrentPath = hPath;
         m_fCurrentPathLocation = m_StartingPathLocation;
@@ -563,7 +567,8 @@ public class FyPathFollower : MonoBehaviour
 
     private IEnumerator FollowUpdate()
     {
-        while(m_bFollowing == true)
+        int nRun = ++m_nFollowRun;
+        while(m_bFollowing == true && nRun == m_nFollowRun)
         {
             float fDistanceToTarget = 0.0f;
             float fDecelerationDistanceNeeded = 0.0f;
@@ -680,7 +685,11 @@ public class FyPathFollower : MonoBehaviour
             }
             yield return m_iWaitForFrame;
         }
-        // Reached only after following stops, so the next run accelerates from rest.
-        m_fCurrentMovementSpeed = 0.0f;
+        // Reached only after following stops, so the next run accelerates from rest; a run that a
+        // newer one replaced leaves the speed to it.
+        if(nRun == m_nFollowRun)
+        {
+            m_fCurrentMovementSpeed = 0.0f;
+        }
     }
 }

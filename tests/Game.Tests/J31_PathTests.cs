@@ -91,6 +91,22 @@ public class J31_PathTests : GameTest
 	}
 
 	[Fact]
+	public void J31_StopThenGotoInOneFrame_StillMovesOnceAFrame()
+	{
+		FyPath path = Path(Point("A", Vector3.zero), Point("B", new Vector3(10f, 0f, 0f)));
+		FyPathFollower follower = Follower(path, null);
+		EngineDriver.Step();
+		follower.Goto(path.m_EndPointB);
+		EngineDriver.Step(10, 0.1f);
+
+		follower.Stop();
+		follower.Goto(path.m_EndPointB);
+		float x = follower.transform.position.x;
+		EngineDriver.Step(0.1f);
+		Assert.InRange(follower.transform.position.x - x, 0.2f, 0.26f);
+	}
+
+	[Fact]
 	public void J31_IntersectClip_EvaluatesAndMeasuresTheClippedCurve()
 	{
 		FyPath path = Path(Point("A", Vector3.zero), Point("B", new Vector3(10f, 0f, 0f)));
