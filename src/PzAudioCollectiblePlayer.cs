@@ -145,19 +145,25 @@ public class PzAudioCollectiblePlayer : MonoBehaviour
 
     private void OnAudioEnded()
     {
-        // Call callback
-        if (m_OnEndedCallback != null && m_AudioCollectible != null)
-        {
-            m_OnEndedCallback(m_AudioCollectible);
-        }
-        // The callback is cleared after use, so it runs at most once per Play.
+        // The callback is cleared before use, so it runs at most once per Play and a Play it makes
+        // keeps its own.
+        Action<AudioCollectible> onEnded = m_OnEndedCallback;
         m_OnEndedCallback = null;
 
         m_EventInstance = null;
         m_SubtitlesAsset = null;
 
         // Remove subtitle
-        SubtitleManager.Instance.SetSubtitle(null);
+        if (SubtitleManager.Instance != null)
+        {
+            SubtitleManager.Instance.SetSubtitle(null);
+        }
+
+        // Call callback
+        if (onEnded != null && m_AudioCollectible != null)
+        {
+            onEnded(m_AudioCollectible);
+        }
     }
 
     /// <summary>

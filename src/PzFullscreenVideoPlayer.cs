@@ -126,7 +126,8 @@ public class PzFullscreenVideoPlayer : MonoBehaviour
         
         OnVideoEnd();
 
-        SubtitleManager.Instance.SetSubtitle(null);
+        if (SubtitleManager.Instance != null)
+            SubtitleManager.Instance.SetSubtitle(null);
 
         if (m_AndroidRegisterBackButton != null)
         {
