@@ -136,7 +136,7 @@ public class PzFullscreenVideoPlayer : MonoBehaviour
     }
 
     /// <summary>
-    /// Clears the callback and collectible after calling it, so each callback runs at most once per
+    /// Clears the callback and collectible before calling it, so each callback runs at most once per
     /// video.
     /// </summary>
     public void OnVideoEnd()
@@ -145,12 +145,14 @@ public class PzFullscreenVideoPlayer : MonoBehaviour
         m_ViewerCanvas.enabled = false;
         m_HudVisibilityAsset.SetValue(true);
 
-        if (m_OnEndedCallback != null)
-            if (m_videoCollectible != null)
-                m_OnEndedCallback(m_videoCollectible);
-
+        Action<VideoCollectible> onEnded = m_OnEndedCallback;
+        VideoCollectible endedCollectible = m_videoCollectible;
         m_OnEndedCallback = null;
         m_videoCollectible = null;
+
+        if (onEnded != null)
+            if (endedCollectible != null)
+                onEnded(endedCollectible);
     }
 
     /// <summary>
