@@ -114,7 +114,10 @@ public class PzGameSerializationAsset : FySerializationAsset, IFyEventListener
 
     public void ForceReload()
     {
-        m_CurrentLevel.ResetLevelData();
+        if (m_CurrentLevel != null)
+        {
+            m_CurrentLevel.ResetLevelData();
+        }
     }
 
     //
@@ -123,7 +126,10 @@ public class PzGameSerializationAsset : FySerializationAsset, IFyEventListener
     //
     public void LevelReady()
     {
-        m_CurrentLevel.ApplySceneData();
+        if (m_CurrentLevel != null)
+        {
+            m_CurrentLevel.ApplySceneData();
+        }
     }
 
     //---
@@ -171,6 +177,7 @@ public class PzGameSerializationAsset : FySerializationAsset, IFyEventListener
         {
             m_CurrentLevel.OnLeavingLevel();
             m_CurrentLevel.LoadProgress();
+            m_CurrentLevel = null;
         }
 
         //---
