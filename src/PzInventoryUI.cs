@@ -29,6 +29,7 @@ public class PzInventoryUI : MonoBehaviour, IFyEventListener
         // Slots must exist before subscribing, since any inventory update redraws every slot.
         Initialize();
         m_Inventory.OnUpdated += OnInventoryUpdated;
+        UpdateUI();
     }
 
     private void OnDestroy()

@@ -189,6 +189,15 @@ public class J71_InventoryTests : GameTest
 	}
 
 	[Fact]
+	public void J71_InventoryUI_ShowsTheItemsHeldBeforeItLoads()
+	{
+		m_Inventory.AddItem(m_Key);
+		InventoryUI();
+		Transform slots = GameObject.Find("InventoryUI").transform;
+		Assert.Equal(new[] { true, false }, new[] { 0, 1 }.Select(i => slots.GetChild(i).GetChild(0).gameObject.activeSelf));
+	}
+
+	[Fact]
 	public void J71_CursorAndInspector_StillFollowTheCameraAfterADisable()
 	{
 		m_Inventory.AddItem(m_Key);
