@@ -44,6 +44,13 @@ public class PzWaypointScannerUIObject : MonoBehaviour, IFyEventListener
         {
             m_StopOnEvent[i].Deregister(this);
         }
+
+        // Deactivating the GameObject ends the sequence coroutine, so the marker is freed here.
+        if (!gameObject.activeInHierarchy)
+        {
+            IsOccupied = false;
+            m_RequestStop = false;
+        }
     }
 
     public void Begin(Vector3 vWorldTarget, float fDistance, Vector2 vCanvasSize, Vector2 vScreenOffset, Camera camera)
