@@ -22,6 +22,11 @@ public class DebugSceneSelector : MonoBehaviour, IFyEventListener
         GenerateLevelSelect();
     }
 
+    private void OnDestroy()
+    {
+        m_LevelButtonPressedEvent.Deregister(this);
+    }
+
     private void GenerateLevelSelect()
     {
 

@@ -93,6 +93,13 @@ public class PzPlayerPreferences : MonoBehaviour
     m_VolumeAsset.Register( SaveVolume );
   }
 
+  void OnDestroy()
+  {
+    m_LanguageAsset.Deregister( SaveLanguage );
+    m_SubtitlesEnabledAsset.Deregister( SaveSubtitles );
+    m_VolumeAsset.Deregister( SaveVolume );
+  }
+
   void SaveLanguage( object newValue, object oldValue, Object changedBy )
   {
     string language = (string)newValue;

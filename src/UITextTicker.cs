@@ -34,6 +34,11 @@ public class UITextTicker : MonoBehaviour, IFyLocalize
 		m_LocalizationSystem.Register(this);
 	}
 
+	void OnDisable()
+	{
+		m_LocalizationSystem.Deregister(this);
+	}
+
 	void Reset()
 	{
 		m_LocalizationSystem = FyTypes.FindFirstAsset<FyLocalizationSystemAsset>();

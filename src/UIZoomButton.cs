@@ -41,6 +41,13 @@ public class UIZoomButton : MonoBehaviour
 		m_MovementControlInternal = m_MovementController.Get() as PzWaypointMovementControl;
 	}
 
+	void OnDestroy()
+	{
+		// Unregister variables
+		m_MovementController.Deregister(OnMovementControllerChanged);
+		m_IsZoomed.Deregister(OnZoomStateChanged);
+	}
+
 	void StartZoom()
 	{	
 		m_MovementControlInternal.EnableZoom();

@@ -82,6 +82,11 @@ public class J35_LookZoomTests : GameTest
 		button.m_IsZoomed.Set(false);
 		EngineDriver.Step(61, 1f / 60f);
 		Assert.Equal(60f, lens.m_Lens.FieldOfView, 3);
+		Object.Destroy(go);
+		EngineDriver.Step();
+		button.m_IsZoomed.Set(true);
+		EngineDriver.Step(61, 1f / 60f);
+		Assert.Equal(60f, lens.m_Lens.FieldOfView, 3);
 
 		// A pinch (the wheel turned down) at a close-up goes back to its pinch-out waypoint.
 		PzWaypoint closeUp = J34_WaypointTests.Waypoint("CloseUp", new Vector3(0f, 0f, 1f));
