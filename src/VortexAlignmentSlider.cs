@@ -12,12 +12,17 @@ public class VortexAlignmentSlider : MonoBehaviour
     [SerializeField] private float m_ResetSpeed = 1;
 
     private Quaternion m_DefaultRotation;
+    private bool m_HasDefaultRotation;
 
     private void OnEnable()
     {
-        // Captures the rotation each time the slider is enabled, and the slider angle is added to
-        // this base every frame.
-        m_DefaultRotation = transform.localRotation;
+        // Captures the rotation the first time the slider is enabled, and the slider angle is added
+        // to this base every frame.
+        if (!m_HasDefaultRotation)
+        {
+            m_DefaultRotation = transform.localRotation;
+            m_HasDefaultRotation = true;
+        }
     }
 
     private void Update()

@@ -101,6 +101,10 @@ public class J68_VortexAlignmentTests : GameTest
 		Assert.Equal(45f, m_Angle.Get(), 1);
 		Assert.Equal(-1f, m_Aim.position.x, 2);
 		Assert.Equal(45f, Vector3.SignedAngle(Vector3.forward, m_Slider.transform.forward, Vector3.up), 1);
+		m_Slider.enabled = false;
+		m_Slider.enabled = true;
+		EngineDriver.Step();
+		Assert.Equal(45f, Vector3.SignedAngle(Vector3.forward, m_Slider.transform.forward, Vector3.up), 1);
 		Assert.True(m_Dots[0].Collected);
 		Assert.False(m_Dots[0].GetComponent<Renderer>().enabled);
 		Assert.Equal(0, m_Solved);
