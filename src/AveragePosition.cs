@@ -19,16 +19,16 @@ public class AveragePosition : MonoBehaviour
         // zero.
         if (m_Blending > 0.0f && m_Transforms.Length > 0)
         {
-            Vector3 position = Vector3.zero; // Store the position used for the average.
+            Vector3 positionSum = Vector3.zero; // Store the position used for the average.
 
             for (int t = 0; t < m_Transforms.Length; t++)
             {
-                position += m_Transforms[t].position; // Sum the positions of the transforms,
+                positionSum += m_Transforms[t].position; // Sum the positions of the transforms,
             }
 
             // Moves a fraction of the way toward the average each frame; below 1 this eases in
             // gradually rather than a fixed mix.
-            transform.position = Vector3.Lerp(transform.position, position / m_Transforms.Length, m_Blending); // Set the position based on the averaged sum.
+            transform.position = Vector3.Lerp(transform.position, positionSum / m_Transforms.Length, m_Blending); // Set the position based on the averaged sum.
         }
     }
 }
