@@ -10,7 +10,7 @@ public class BillboardTransform : MonoBehaviour
 	public float m_MaxDistance;
 	public AnimationCurve m_DistanceCurve;
 
-	private Transform m_Transform;
+	private Transform m_CameraTarget;
 
 	void OnEnable()
 	{
@@ -19,13 +19,13 @@ public class BillboardTransform : MonoBehaviour
 
 	void Update()
 	{
-		if( m_Transform != null )
+		if( m_CameraTarget != null )
 		{
 			//Do scaling first because calling LookAt messes with the scaling.
 			if( m_DistanceScaling )
 			{
 				//Scale using distance curve
-				float dist = Vector3.Distance( transform.position, m_Transform.position );
+				float dist = Vector3.Distance( transform.position, m_CameraTarget.position );
 				// Distance is mapped to 0..1 between the min and max distances, clamped, and that
 				// value is read from the curve. Equal min and max make the mapped value 0.
 				float scale = m_DistanceCurve.Evaluate( Mathf.InverseLerp( m_MinDistance, m_MaxDistance, dist ) );
@@ -33,7 +33,7 @@ public class BillboardTransform : MonoBehaviour
 			}
 
 			// Points the forward axis at the camera each frame after scaling.
-			transform.LookAt( m_Transform );
+			transform.LookAt( m_CameraTarget );
 		}
 		else
 		{
@@ -46,7 +46,7 @@ public class BillboardTransform : MonoBehaviour
 	{
 		if( m_CameraTransform.Get() != null )
 		{
-			m_Transform = m_CameraTransform.Get().transform;
+			m_CameraTarget = m_CameraTransform.Get().transform;
 		}
 	}
 }
