@@ -61,9 +61,9 @@ public class CheeseWheelPiece : MonoBehaviour
         }
     }
 
-    public void EnableInteraction(bool enabled)
+    public void EnableInteraction(bool isEnabled)
     {
-        m_InteractionPress.enabled = enabled;
+        m_InteractionPress.enabled = isEnabled;
     }
 
     public void SetLocalRotation(Quaternion localRotation)
