@@ -13,8 +13,8 @@ public class EnergyStepsProgressBar : MonoBehaviour
 
     public int m_displayedCharge;
 
-    private Vector4 originalParamsNotch;
-    private Vector4 originalParamsFill;
+    private Vector4 notchParams;
+    private Vector4 fillParams;
 
     public float m_FillTime = 0.1f;
 
@@ -28,9 +28,9 @@ public class EnergyStepsProgressBar : MonoBehaviour
 
     public void CustomAwake()
     {
-        originalParamsNotch = m_MaterialModifierNotches.GetTextureParams();
+        notchParams = m_MaterialModifierNotches.GetTextureParams();
         m_MaterialModifierProgress = m_MaterialModifierNotches.transform.GetChild(0).GetComponent<FyMaterialModifier>();
-        originalParamsFill = m_MaterialModifierProgress.GetTextureParams();
+        fillParams = m_MaterialModifierProgress.GetTextureParams();
         SetProgressBarTo(0);
     }
 
@@ -42,8 +42,8 @@ public class EnergyStepsProgressBar : MonoBehaviour
 
     public void UpdateNotchTiling()
     {
-        originalParamsNotch.x = m_Notches;
-        m_MaterialModifierNotches.SetTextureParams(originalParamsNotch);
+        notchParams.x = m_Notches;
+        m_MaterialModifierNotches.SetTextureParams(notchParams);
     }
 
     public void AdvanceChargeTest()
@@ -81,7 +81,7 @@ public class EnergyStepsProgressBar : MonoBehaviour
     void SetProgressBarTo(float t)
     {
         // Maps 0..1 onto the caps; 0.5 gives -5.
-        originalParamsFill.z = t * (m_FillBarCaps.y - m_FillBarCaps.x) + m_FillBarCaps.x;
-        m_MaterialModifierProgress.SetTextureParams(originalParamsFill);
+        fillParams.z = t * (m_FillBarCaps.y - m_FillBarCaps.x) + m_FillBarCaps.x;
+        m_MaterialModifierProgress.SetTextureParams(fillParams);
     }
 }
