@@ -34,10 +34,10 @@ public class FlowerFlipperPuzzle : BaseGridSelectionPuzzle
         StartCoroutine(DeselectAll());
 
         Vector3 averagePos = (tileA.GetTransform().position + tileB.GetTransform().position) * 0.5f;
-        Vector3 aToB = (tileA.GetTransform().position - tileB.GetTransform().position).normalized;
+        Vector3 bToA = (tileA.GetTransform().position - tileB.GetTransform().position).normalized;
         // The axis lies in the tiles' plane, perpendicular to the line between them, so the
         // half-turn swaps their positions and flips their faces.
-        Vector3 axis = Vector3.Cross(aToB, tileA.GetTransform().forward);
+        Vector3 axis = Vector3.Cross(bToA, tileA.GetTransform().forward);
 
         m_RotationPivotTransform.position = averagePos;
         // Both tiles are parented to the shared pivot so one rotation moves them together; they
