@@ -135,13 +135,13 @@ public class FyAudioEventInstance
 
     public void UpdateParameters()
     {
-        float tmp = new float();
+        float currentValue = new float();
         for (int i = 0; i < m_ParameterInstances.Length; ++i)
         {
             // Reads the live value so the damped update continues from where the event currently
             // is.
-            m_EventInstance.getParameterValue(m_ParameterInstances[i].Name, out tmp, out tmp);
-            m_ParameterInstances[i].UpdateValue(tmp);
+            m_EventInstance.getParameterValue(m_ParameterInstances[i].Name, out currentValue, out currentValue);
+            m_ParameterInstances[i].UpdateValue(currentValue);
             m_EventInstance.setParameterValue(m_ParameterInstances[i].Name, m_ParameterInstances[i].Value);
         }
     }
