@@ -16,8 +16,7 @@ public class FyCharacterSeparatedDataParser
 
     public static void LoadFromFile( string sFileName, char cSeparator, ReadLineDelegate onLineRead )
     {
-        string sCsvFile = File.ReadAllText(sFileName);
-        ParseFile(sCsvFile, cSeparator, onLineRead);
+        ParseFile(File.ReadAllText(sFileName), cSeparator, onLineRead);
     }
 
     public static void ParseFile( string sFile, char cSeparator, ReadLineDelegate onLineRead )
@@ -34,7 +33,7 @@ public class FyCharacterSeparatedDataParser
 			char cCurrent = sFile[nCursor++];
 			// The original character is kept so that a real newline can be told apart from a
 			// separator after the substitution below.
-			char cPrevious = cCurrent;
+			char cOriginal = cCurrent;
 			if( !bStringStart && cCurrent == cSeparator )
 			{
 				cCurrent = '\n'; //Kind of hacky, but we'll interpret the separator as a newline
@@ -88,7 +87,7 @@ public class FyCharacterSeparatedDataParser
 
 						// Only a real newline, or the end of input, completes a record. A
 						// separator only completes a field.
-						if( cPrevious == '\n' || nCursor == nLength )
+						if( cOriginal == '\n' || nCursor == nLength )
 						{
                             onLineRead(nLine++, aLineEntries);
 							aLineEntries.Clear();
