@@ -158,8 +158,7 @@ public class FyCondition : FyMath, IFyInvoke, IFyEditorHierarchyMessage
 	{
 		// Clears anything left over from a previous evaluation that ended unbalanced.
 		m_EvaluationStack.Clear();
-		Entry[] entries = m_Entries;
-		foreach (Entry entry in entries)
+		foreach (Entry entry in m_Entries)
 		{
 			switch (entry.m_eOperation)
 			{
@@ -192,22 +191,22 @@ public class FyCondition : FyMath, IFyInvoke, IFyEditorHierarchyMessage
 		// A final reduction in case the last entry left an operator pending; an empty entry list
 		// leaves nothing here to pop and evaluates as false.
 		EvaluateStack();
-		bool flag = m_EvaluationStack.Count > 0 && m_EvaluationStack.Pop() == EvaluationState.TRUE;
+		bool bResult = m_EvaluationStack.Count > 0 && m_EvaluationStack.Pop() == EvaluationState.TRUE;
 		// With ON_RESULT_CHANGED the events fire only when the result differs from the stored
 		// m_Result, which starts at its serialized value.
-		if (m_EventsTrigger == EventsTrigger.ON_EACH_EVALUATION || flag != m_Result)
+		if (m_EventsTrigger == EventsTrigger.ON_EACH_EVALUATION || bResult != m_Result)
 		{
-			if (flag)
+			if (bResult)
 			{
 				m_OnTrue.Invoke(this);
 			}
-			else if (!flag)
+			else if (!bResult)
 			{
 				m_OnFalse.Invoke(this);
 			}
 		}
-		m_Result = flag;
-		return flag;
+		m_Result = bResult;
+		return bResult;
 	}
 
 	/// <summary>
@@ -215,8 +214,7 @@ public class FyCondition : FyMath, IFyInvoke, IFyEditorHierarchyMessage
 	/// </summary>
 	private void Awake()
 	{
-		Entry[] entries = m_Entries;
-		foreach (Entry entry in entries)
+		foreach (Entry entry in m_Entries)
 		{
 			if (entry.m_eOperation == Operation.COMPARE)
 			{
@@ -579,46 +577,46 @@ public class FyCondition : FyMath, IFyInvoke, IFyEditorHierarchyMessage
 	{
 		if (m_EvaluationStack.Count >= 2)
 		{
-			EvaluationState evaluationState = m_EvaluationStack.Pop();
-			EvaluationState evaluationState2 = m_EvaluationStack.Pop();
+			EvaluationState eOperand = m_EvaluationStack.Pop();
+			EvaluationState eBelow = m_EvaluationStack.Pop();
 			// NOT negates the operand above it, then reduction continues so that the negated value
 			// can finish an AND or OR below it.
-			if (evaluationState2 == EvaluationState.NOT)
+			if (eBelow == EvaluationState.NOT)
 			{
-				m_EvaluationStack.Push((evaluationState == EvaluationState.TRUE) ? EvaluationState.FALSE : EvaluationState.TRUE);
+				m_EvaluationStack.Push((eOperand == EvaluationState.TRUE) ? EvaluationState.FALSE : EvaluationState.TRUE);
 				EvaluateStack(bClearPreviousStop);
 			}
 			else if (m_EvaluationStack.Count == 0)
 			{
-				m_EvaluationStack.Push(evaluationState2);
-				m_EvaluationStack.Push(evaluationState);
+				m_EvaluationStack.Push(eBelow);
+				m_EvaluationStack.Push(eOperand);
 			}
-			else if (evaluationState2 == EvaluationState.STOP)
+			else if (eBelow == EvaluationState.STOP)
 			{
 				// Without a CLOSE, the STOP is put back so the operand stays inside its
 				// parenthesis. With a CLOSE, the STOP is dropped and the operand can combine with
 				// what lies below.
 				if (!bClearPreviousStop)
 				{
-					m_EvaluationStack.Push(evaluationState2);
+					m_EvaluationStack.Push(eBelow);
 				}
-				m_EvaluationStack.Push(evaluationState);
+				m_EvaluationStack.Push(eOperand);
 				if (bClearPreviousStop)
 				{
 					EvaluateStack();
 				}
 			}
-			else if (evaluationState2 == EvaluationState.AND)
+			else if (eBelow == EvaluationState.AND)
 			{
 				// Pops the left operand under the operator; with "TRUE AND FALSE" the stack
 				// becomes FALSE.
-				EvaluationState evaluationState3 = m_EvaluationStack.Pop();
-				m_EvaluationStack.Push((evaluationState == EvaluationState.TRUE && evaluationState3 == EvaluationState.TRUE) ? EvaluationState.TRUE : EvaluationState.FALSE);
+				EvaluationState eLeft = m_EvaluationStack.Pop();
+				m_EvaluationStack.Push((eOperand == EvaluationState.TRUE && eLeft == EvaluationState.TRUE) ? EvaluationState.TRUE : EvaluationState.FALSE);
 			}
-			else if (evaluationState2 == EvaluationState.OR)
+			else if (eBelow == EvaluationState.OR)
 			{
-				EvaluationState evaluationState4 = m_EvaluationStack.Pop();
-				m_EvaluationStack.Push((evaluationState == EvaluationState.TRUE || evaluationState4 == EvaluationState.TRUE) ? EvaluationState.TRUE : EvaluationState.FALSE);
+				EvaluationState eLeft = m_EvaluationStack.Pop();
+				m_EvaluationStack.Push((eOperand == EvaluationState.TRUE || eLeft == EvaluationState.TRUE) ? EvaluationState.TRUE : EvaluationState.FALSE);
 			}
 			else
 			{
