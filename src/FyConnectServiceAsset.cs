@@ -52,7 +52,7 @@ public class FyConnectServiceAsset : ScriptableObject
     private IPEndPoint m_hServerEndPoint;
     private FyAES m_hAES;
     private UdpClient m_hClient = new UdpClient();
-    private byte[] m_aPacketBytes = new byte[1500];
+    private byte[] m_aPacketBytes = new byte[MAX_PACKET_SIZE];
     private ulong m_SessionId;
     private Configuration m_Configuration;
     private Dictionary<ulong,Job> m_Jobs = new Dictionary<ulong, Job>();
@@ -97,34 +97,34 @@ public class FyConnectServiceAsset : ScriptableObject
         // Eight random bytes become a 64-bit session id that is new on each enable.
         m_SessionId = BitConverter.ToUInt64(aSessionIdBuffer, 0);
 
-        IPAddress[] m_Addresses = Dns.GetHostAddresses(m_Server);
+        IPAddress[] aAddresses = Dns.GetHostAddresses(m_Server);
 
-        if (m_Addresses.Length == 0)
+        if (aAddresses.Length == 0)
         {
             UnityEngine.Debug.LogError("FyConnectService server could not be resolved!");
             return;
         }
 
-        string sOutputMessage = "'" + m_Addresses[0] + "'";
-        if (m_Addresses.Length > 1)
+        string sOutputMessage = "'" + aAddresses[0] + "'";
+        if (aAddresses.Length > 1)
         {
             sOutputMessage += " [";
             
-            for (int ii = 1; ii < m_Addresses.Length; ++ii)
+            for (int ii = 1; ii < aAddresses.Length; ++ii)
             {
                 if (ii != 1)
                 {
                     sOutputMessage += ", ";
                 }
 
-                sOutputMessage += m_Addresses[ii];
+                sOutputMessage += aAddresses[ii];
             }
             
             sOutputMessage += "]";
         }
 
         // Only the first resolved address is used as the endpoint; any others are just logged.
-        m_hServerEndPoint = new IPEndPoint(m_Addresses[0], m_Port);
+        m_hServerEndPoint = new IPEndPoint(aAddresses[0], m_Port);
 
         m_hClient = new UdpClient();
 
@@ -199,8 +199,8 @@ public class FyConnectServiceAsset : ScriptableObject
         string sFilePath = Path.Combine(sDirPath, "Jobs.json");
         if (File.Exists(sFilePath))
         {
-            string sConfigurationText = File.ReadAllText(sFilePath);
-            m_Jobs = JsonUtility.FromJson<Dictionary<ulong,Job>>(sConfigurationText);
+            string sJobsText = File.ReadAllText(sFilePath);
+            m_Jobs = JsonUtility.FromJson<Dictionary<ulong,Job>>(sJobsText);
         }
     }
 
