@@ -76,9 +76,9 @@ public class FyEnableDisableOnBooleans : MonoBehaviour, IFyInvoke
 		{
 			component.enabled = m_InternalState;
 		}
-		foreach (GameObject gameObject in m_GameObjects)
+		foreach (GameObject hGameObject in m_GameObjects)
 		{
-			gameObject.SetActive(m_InternalState);
+			hGameObject.SetActive(m_InternalState);
 		}
 	}
 
