@@ -121,9 +121,7 @@ public class AndroidBackButtonHandler : MonoBehaviour
         }
 
         // Get the top/last button in the stack.
-        var currentButtonOnTop = m_ButtonStack[m_ButtonStack.Count - 1];
-
-        return currentButtonOnTop;
+        return m_ButtonStack[m_ButtonStack.Count - 1];
     }
 
 }
