@@ -35,14 +35,14 @@ public class FlowerFlipperPuzzleSlot : MonoBehaviour, IBaseGridSelectionPuzzleSl
     // moved it here.
     this.GetCurrentTile().GetTransform().parent = this.GetTransform();
     this.GetCurrentTile().GetTransform().localPosition = Vector3.zero;
-    this.GetCurrentTile().SetCurrentSlot((IBaseGridSelectionPuzzleSlot) this);
+    this.GetCurrentTile().SetCurrentSlot(this);
   }
 
   public bool IsCurrentTileCorrect()
   {
     // A tile counts as correct only when it has reached its solution coordinate and also faces the
     // slot's forward within 1 degree, so a flipped tile on the right spot still fails.
-    return (this.GetCurrentTile() as FlowerFlipperPuzzleTile).SolutionCoordinate == this.m_Coordinate && (double) Vector3.Angle(this.GetTransform().forward, this.GetCurrentTile().GetTransform().forward) < 1.0;
+    return (this.GetCurrentTile() as FlowerFlipperPuzzleTile).SolutionCoordinate == this.m_Coordinate && Vector3.Angle(this.GetTransform().forward, this.GetCurrentTile().GetTransform().forward) < 1f;
   }
 
   public void TilePressed(IBaseGridSelectionPuzzleTile tile)
@@ -58,17 +58,17 @@ public class FlowerFlipperPuzzleSlot : MonoBehaviour, IBaseGridSelectionPuzzleSl
   {
     // Adjacency comes only from the serialized neighbour list, so a link must be set up on both
     // slots for it to work in both directions.
-    return ((IEnumerable<IBaseGridSelectionPuzzleSlot>) this.GetAllNeighbours()).Contains<IBaseGridSelectionPuzzleSlot>(slot);
+    return this.GetAllNeighbours().Contains(slot);
   }
 
   public List<IBaseGridSelectionPuzzleSlot> GetAllNeighbours()
   {
-    return ((IEnumerable<FlowerFlipperPuzzleSlot>) this.m_Neighbours).Select<FlowerFlipperPuzzleSlot, IBaseGridSelectionPuzzleSlot>((System.Func<FlowerFlipperPuzzleSlot, IBaseGridSelectionPuzzleSlot>) (x => (IBaseGridSelectionPuzzleSlot) x)).ToList<IBaseGridSelectionPuzzleSlot>();
+    return this.m_Neighbours.Select(x => (IBaseGridSelectionPuzzleSlot) x).ToList();
   }
 
   public Transform GetTransform()
   {
-    if ((Object) this.m_CachedTransform == (Object) null)
+    if (this.m_CachedTransform == null)
       this.m_CachedTransform = this.transform;
     return this.m_CachedTransform;
   }
