@@ -17,20 +17,20 @@ public class FlowerFlipperPuzzleTile : MonoBehaviour, IBaseGridSelectionPuzzleTi
   public void SetCurrentSlot(IBaseGridSelectionPuzzleSlot slot) => this.m_CurrentSlot = slot;
 
   [ContextMenu("Simulate Press")]
-  public void OnPressed() => this.m_CurrentSlot.TilePressed((IBaseGridSelectionPuzzleTile) this);
+  public void OnPressed() => this.m_CurrentSlot.TilePressed(this);
 
   public GameObject GetMaterialModifierGameObject()
   {
     // This assumes a FyMaterialModifier exists somewhere under the tile. The lookup is repeated
     // while none is found.
-    if ((Object) this.m_MaterialModifier == (Object) null)
+    if (this.m_MaterialModifier == null)
       this.m_MaterialModifier = this.GetComponentInChildren<FyMaterialModifier>();
     return this.m_MaterialModifier.gameObject;
   }
 
   public Transform GetTransform()
   {
-    if ((Object) this.m_CachedTransform == (Object) null)
+    if (this.m_CachedTransform == null)
       this.m_CachedTransform = this.transform;
     return this.m_CachedTransform;
   }
