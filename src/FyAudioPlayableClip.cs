@@ -9,7 +9,6 @@ public class FyAudioPlayableClip : PlayableAsset
     public override Playable CreatePlayable(PlayableGraph graph, GameObject owner)
     {
         // Every playable gets a copy of this clip's behaviour settings.
-        Playable playable = ScriptPlayable<FyAudioPlayableBehaviour>.Create(graph, m_Behaviour);
-        return playable;
+        return ScriptPlayable<FyAudioPlayableBehaviour>.Create(graph, m_Behaviour);
     }
 }
