@@ -15,8 +15,7 @@ public class FyEventPlayableClip : PlayableAsset
     {
         // The clip's own behaviour instance serves as the template, so its event list is what the
         // playable gets.
-        var playable = ScriptPlayable<FyEventPlayableBehaviour>.Create(graph, m_Behaviour);
-        return playable;
+        return ScriptPlayable<FyEventPlayableBehaviour>.Create(graph, m_Behaviour);
     }
 
     /// <summary>
