@@ -34,9 +34,9 @@ public class FyColorModifier : FyMaterialPropertyModifier<Color>
 		{
 			s_PropertyBlock = new MaterialPropertyBlock();
 		}
-		m_MeshRenderer = (Renderer)renderer;
+		m_MeshRenderer = renderer;
 		m_PropertyId = FyMaterialPropertyID.GetColorPropertyID(m_ColorProperty);
-		m_MeshFilter = ((Component)renderer).GetComponent<MeshFilter>();
+		m_MeshFilter = renderer.GetComponent<MeshFilter>();
 
 		if ((m_MeshRenderer == null) || (m_MeshFilter == null))
 			return block;
