@@ -20,14 +20,14 @@ public struct FyComponent
     public  void            SetToValue(Component v)    { m_Value = v; m_UseValue = true; }
     
     // Get data value type agnostic
-    public  Component       Get()                   { return m_UseValue ? m_Value : (m_Asset ? (Component)m_Asset.Get() : null); }
+    public  Component       Get()                   { return m_UseValue ? m_Value : (m_Asset ? m_Asset.Get() : null); }
     
     // Get data value with casting
     public  T               Get<T>() where T : Component
     {
         // Asset fields are tested with Unity's bool conversion, so destroyed objects count as
         // absent and give null.
-        var component = m_UseValue ? m_Value : (m_Asset ? (Component)m_Asset.Get() : null);
+        var component = m_UseValue ? m_Value : (m_Asset ? m_Asset.Get() : null);
         return component ? (T)component : null;
     }
 
