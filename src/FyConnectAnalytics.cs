@@ -54,8 +54,7 @@ public class FyConnectAnalytics : MonoBehaviour
 			return;
 		}
 		string text = "Category:" + m_EventCategory;
-		Entry[] entries = m_Entries;
-		foreach (Entry entry in entries)
+		foreach (Entry entry in m_Entries)
 		{
 			// Entries without a label are skipped. STRING, NAME and PATH entries are also left out
 			// when their value or object is empty.
