@@ -167,25 +167,25 @@ public class FyInteractionTrackball : FyInteraction
                                         Quaternion.Inverse( hTransform.parent.rotation )
                                       * ( hEvent.m_vCollisionPosition - hTransform.parent.position );
 
-                Vector3 vToPreviousOffset = ( vCursorOffset - hTransform.localPosition );
+                Vector3 vCurrentOffset = ( vCursorOffset - hTransform.localPosition );
                 // The cross product is zero when the offsets are parallel, for example on the
                 // first frame with no movement; the normalized axis is then zero and that frame
                 // adds no rotation.
-                Vector3 vRotationAxis = Vector3.Cross( m_vAnchorOffset, vToPreviousOffset );
+                Vector3 vRotationAxis = Vector3.Cross( m_vAnchorOffset, vCurrentOffset );
 
                 Vector3 vUnitLengthAxis = vRotationAxis.normalized;
 
-                float fRotationAngle = Vector3.Angle( m_vAnchorOffset, vToPreviousOffset ) * m_RotationScalar;
+                float fRotationAngle = Vector3.Angle( m_vAnchorOffset, vCurrentOffset ) * m_RotationScalar;
 
                 // The axis is divided by deltaTime before averaging, which weights short frames
                 // more; only its direction matters once it is used in AngleAxis.
                 m_hRotationAxisAverage.Apply( vUnitLengthAxis / Time.deltaTime );
                 // Speed is taken from the previous frame to this one, while the applied angle is
                 // taken from the anchor.
-                m_hVelocityAverage.Apply( Vector3.SignedAngle( m_vPreviousOffset, vToPreviousOffset, vUnitLengthAxis ) * m_RotationScalar / Time.deltaTime );
+                m_hVelocityAverage.Apply( Vector3.SignedAngle( m_vPreviousOffset, vCurrentOffset, vUnitLengthAxis ) * m_RotationScalar / Time.deltaTime );
                 hTransform.localRotation = Quaternion.AngleAxis( fRotationAngle, vUnitLengthAxis ) * m_qAnchorRotation;
 
-                m_vPreviousOffset = vToPreviousOffset;
+                m_vPreviousOffset = vCurrentOffset;
 
                 if ( m_CurrentValue != null )
                     m_CurrentValue.Set( hTransform.forward, true, this );
