@@ -353,23 +353,23 @@ public class FyMath : MonoBehaviour
         // 4.
         float fDivision = ( fMax - fMin ) / nNotches;
         float fNotch = Mathf.Round( ( fValue - fMin ) / fDivision );
-        float fDistanceToNextNotch = fMin + fNotch * fDivision;
-        float fDistanceFromCurrentNotch = ( fValue - fDistanceToNextNotch ) / fDivision;
+        float fNotchValue = fMin + fNotch * fDivision;
+        float fDistanceFromCurrentNotch = ( fValue - fNotchValue ) / fDivision;
 
         // get the next notch in order to counter friction
         if ( fDistanceFromCurrentNotch > 0.5f )
         {
-            fDistanceToNextNotch += fDivision;
+            fNotchValue += fDivision;
         }
 
         // A velocity above half a division pushes the target one notch further in its direction;
         // with velocity 1.5 the example above targets 6.
         if ( Mathf.Abs( fVelocity ) > fDivision * 0.5f )
         {
-            fDistanceToNextNotch += fVelocity > 0f ? fDivision : -fDivision;
+            fNotchValue += fVelocity > 0f ? fDivision : -fDivision;
         }
 
-        fTarget = Mathf.Clamp( fDistanceToNextNotch, fMin, fMax );
+        fTarget = Mathf.Clamp( fNotchValue, fMin, fMax );
         return true;
     }
 
@@ -387,8 +387,8 @@ public class FyMath : MonoBehaviour
         float fDivision = ( fMax - fMin ) / nNotches;
         // Floor picks the notch at or below the value, so the offset lies in [0, 1).
         float fNotch = Mathf.Floor( ( fValue - fMin ) / fDivision );
-        float fDistanceToNextNotch = fMin + fNotch * fDivision;
-        float fDistanceFromCurrentNotch = ( fValue - fDistanceToNextNotch ) / fDivision;
+        float fNotchValue = fMin + fNotch * fDivision;
+        float fDistanceFromCurrentNotch = ( fValue - fNotchValue ) / fDivision;
 
         // The curve maps the offset within a notch to a fraction of a division. With fewer than
         // two keys it counts as unset.
@@ -401,16 +401,16 @@ public class FyMath : MonoBehaviour
             // 5.2 has offset 0.6 and returns 6 as notch 3.
             if ( fDistanceFromCurrentNotch > 0.5f && fDistanceFromCurrentNotch < 1f )
             {
-                fDistanceToNextNotch += fDivision;
+                fNotchValue += fDivision;
                 ++nCurrentNotch;
             }
 
-            return fDistanceToNextNotch;
+            return fNotchValue;
         }
 
 
         // point of transition between notches
-        return fDistanceToNextNotch + hNotchTransition.Evaluate( fDistanceFromCurrentNotch ) * fDivision;
+        return fNotchValue + hNotchTransition.Evaluate( fDistanceFromCurrentNotch ) * fDivision;
     }
 
     //------------------------------------------------------------------------
@@ -563,14 +563,14 @@ public class FyMath : MonoBehaviour
     {
         // Both rays are treated as infinite lines. The parameters are not clamped, so closest
         // points behind either origin count.
-        Vector3 vPlaneA = hRayA.direction;
-        Vector3 vPlaneB = hRayB.direction;
+        Vector3 vDirectionA = hRayA.direction;
+        Vector3 vDirectionB = hRayB.direction;
         Vector3 w0 = hRayA.origin - hRayB.origin;
-        float fDotAA = Vector3.Dot( vPlaneA, vPlaneA );
-        float fDotAB = Vector3.Dot( vPlaneA, vPlaneB );
-        float fDotBB = Vector3.Dot( vPlaneB, vPlaneB );
-        float fDotAW = Vector3.Dot( vPlaneA, w0 );
-        float fDotBW = Vector3.Dot( vPlaneB, w0 );
+        float fDotAA = Vector3.Dot( vDirectionA, vDirectionA );
+        float fDotAB = Vector3.Dot( vDirectionA, vDirectionB );
+        float fDotBB = Vector3.Dot( vDirectionB, vDirectionB );
+        float fDotAW = Vector3.Dot( vDirectionA, w0 );
+        float fDotBW = Vector3.Dot( vDirectionB, w0 );
 
         float fDeterminant = fDotAA * fDotBB - fDotAB * fDotAB;
 
@@ -589,18 +589,18 @@ public class FyMath : MonoBehaviour
             fTB = ( fDotAA * fDotBW - fDotAB * fDotAW ) / fDeterminant;
         }
 
-        return ( w0 + vPlaneA * fSA - vPlaneB * fTB ).sqrMagnitude;
+        return ( w0 + vDirectionA * fSA - vDirectionB * fTB ).sqrMagnitude;
     }
 
     //------------------------------------------------------------------------
     public static Intersection  SegmentSphereIntersect( Vector3 vSegmentA, Vector3 vSegmentB, Vector3 vPoint, float fRadius, out float fT1, out float fT2 )
     {
-        Vector3 vPlane = vSegmentB - vSegmentA; // plane dot product
+        Vector3 vSegmentAB = vSegmentB - vSegmentA;
         Vector3 vPAMinusO = vPoint - vSegmentA; // point vector minus line origin
 
         // Parameter of the center's projection onto the segment line, 0 at A and 1 at B.
-        float fProjectedPointDistanceFromOrigin = Vector3.Dot( vPAMinusO, vPlane ) / Vector3.Dot( vPlane, vPlane );
-        Vector3 vProjectedPointToLine = vSegmentA + vPlane * fProjectedPointDistanceFromOrigin;
+        float fProjectedPointDistanceFromOrigin = Vector3.Dot( vPAMinusO, vSegmentAB ) / Vector3.Dot( vSegmentAB, vSegmentAB );
+        Vector3 vProjectedPointToLine = vSegmentA + vSegmentAB * fProjectedPointDistanceFromOrigin;
 
         // squared distance from projected point to p
         float fDistanceSquared = ( vProjectedPointToLine - vPoint ).sqrMagnitude;
@@ -614,7 +614,7 @@ public class FyMath : MonoBehaviour
             // The half-chord is converted to segment parameters; a line that only touches the
             // sphere is NONE. Segment (0,0,0)–(10,0,0), center (5,0,0) and radius 2 give t 0.3 and
             // 0.7, an OVERLAP.
-            float fRelativeDistance = Mathf.Sqrt( fRadiusSquared - fDistanceSquared ) / vPlane.magnitude;
+            float fRelativeDistance = Mathf.Sqrt( fRadiusSquared - fDistanceSquared ) / vSegmentAB.magnitude;
 
             fT1 = fProjectedPointDistanceFromOrigin - fRelativeDistance;
             fT2 = fProjectedPointDistanceFromOrigin + fRelativeDistance;
