@@ -417,18 +417,18 @@ public class FyPath : MonoBehaviour
 			}
 
 			bool bClipOccurred = false;
-			float nClipT1 = 0.0f;
+			float fClipT1 = 0.0f;
 			// Defaults cover the whole curve, so an end that does not clip keeps its original end.
-			float nClipT2 = 1.0f;
+			float fClipT2 = 1.0f;
 			if (m_ClipStyleA == ClipStyle.INTERSECT)
-				bClipOccurred |= IntersectsSphere(ref nClipT1, m_vPt1, m_ClipRadii.x);
+				bClipOccurred |= IntersectsSphere(ref fClipT1, m_vPt1, m_ClipRadii.x);
 
 			if (m_ClipStyleB == ClipStyle.INTERSECT)
-				bClipOccurred |= IntersectsSphere(ref nClipT2, m_vPt4, m_ClipRadii.y);
+				bClipOccurred |= IntersectsSphere(ref fClipT2, m_vPt4, m_ClipRadii.y);
 
 			if (bClipOccurred)
 			{
-				GetSlice(out m_vPt1, out m_vPt2, out m_vPt3, out m_vPt4, out m_eRoute, nClipT1, nClipT2);
+				GetSlice(out m_vPt1, out m_vPt2, out m_vPt3, out m_vPt4, out m_eRoute, fClipT1, fClipT2);
 				m_nValidFlags = 0; // the factors were built from the unclipped curve
 			}
 		}
