@@ -213,7 +213,7 @@ public class FyVideoPlayer : MonoBehaviour, IFyInvoke
 		if (m_hVideoPlayer == null || m_Subtitles == null || m_Subtitles.m_Entries.Length == 0 || SubtitleManager.Instance == null)
 			return;
 			
-		double nTimePosition = m_hVideoPlayer.time;
+		double dTimePosition = m_hVideoPlayer.time;
 		
 		var aEntries = m_Subtitles.m_Entries;
 		// When the index runs past the last entry it wraps to 0, so a looping video shows its
@@ -223,14 +223,14 @@ public class FyVideoPlayer : MonoBehaviour, IFyInvoke
 		
 		// The entry is shown only once per pass through its window. The refresh flag is raised
 		// again only after the entry's hide time has passed.
-		if (m_bRefreshSubtitles && nTimePosition >= aEntries[m_nSubtitleIndex].m_TimeShow && nTimePosition < aEntries[m_nSubtitleIndex].m_TimeHide)
+		if (m_bRefreshSubtitles && dTimePosition >= aEntries[m_nSubtitleIndex].m_TimeShow && dTimePosition < aEntries[m_nSubtitleIndex].m_TimeHide)
 		{
 			SubtitleManager.Instance.SetSubtitle(aEntries[m_nSubtitleIndex].m_KeyValueAsset);
 			m_bRefreshSubtitles = false;
 			
 			m_OnSubtitleChanged.Invoke(null);
 		}
-		else if (nTimePosition >= aEntries[m_nSubtitleIndex].m_TimeHide)
+		else if (dTimePosition >= aEntries[m_nSubtitleIndex].m_TimeHide)
 		{
 			SubtitleManager.Instance.SetSubtitle(null);
 			m_bRefreshSubtitles = true;
