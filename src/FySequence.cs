@@ -552,11 +552,11 @@ public class FySequence : MonoBehaviour, IFyInvoke, IFyEditorHierarchyMessage
 			}
 			else if (e.m_Action == Action.COLOR)
 			{
-				var at = new Vector3(e.m_InterpolateColorB.r - e.m_InterpolateColorA.r,
+				var vColorDelta = new Vector3(e.m_InterpolateColorB.r - e.m_InterpolateColorA.r,
 									e.m_InterpolateColorB.g - e.m_InterpolateColorA.g,
 									e.m_InterpolateColorB.b - e.m_InterpolateColorA.b);
 				// Alpha is left out, so a change in alpha alone gives a zero duration.
-				e.m_EndTime = e.m_StartTime + at.magnitude / e.m_DurationSpeedTime;
+				e.m_EndTime = e.m_StartTime + vColorDelta.magnitude / e.m_DurationSpeedTime;
 			}
 			else
 			{
