@@ -40,9 +40,9 @@ public sealed class FyJSONObject : IEnumerable
             String
         }
 
-        static private Token GetToken(char nToken)
+        static private Token GetToken(char cCharacter)
         {
-            switch (nToken)
+            switch (cCharacter)
             {
                 case '{': return Token.BeginObject;
                 case '}': return Token.EndObject;
@@ -616,16 +616,12 @@ public sealed class FyJSONObject : IEnumerable
     public string Serialize(bool prettyPrint = true)
     {
         Serializer serializer = new Serializer(prettyPrint);
-        string sResult = serializer.Execute(this);
-
-        return sResult;
+        return serializer.Execute(this);
     }
     public static FyJSONObject Deserialize(string data)
     {
         Deserializer deserializer = new Deserializer();
-        FyJSONObject result = deserializer.Execute(data);
-
-        return result;
+        return deserializer.Execute(data);
     }
 
     /// <summary>
