@@ -257,7 +257,7 @@ public class FyInteractionLockOnEvent : MonoBehaviour, IFyEventListener
     //--------------------------------------------------------------------
     // PRIVATE VARIABLES
 
-    private HashSet<GameObject> m_aComponents = new HashSet<GameObject>();
+    private HashSet<GameObject> m_aLockHolders = new HashSet<GameObject>();
 
     //--------------------------------------------------------------------
     // EDITOR CALLBACKS
@@ -268,7 +268,7 @@ public class FyInteractionLockOnEvent : MonoBehaviour, IFyEventListener
         m_UnlockEvent.Register(this);
 
         // Restores the blocker to match locks still held from before a disable.
-        m_InteractionBlocker.enabled = m_aComponents.Count > 0;
+        m_InteractionBlocker.enabled = m_aLockHolders.Count > 0;
     }
 
     private void OnDisable()
@@ -285,18 +285,18 @@ public class FyInteractionLockOnEvent : MonoBehaviour, IFyEventListener
         GameObject hHolder = (hTriggeredBy != null) ? hTriggeredBy.gameObject : null;
         if (object.ReferenceEquals(hAsset, m_LockEvent))
         {
-            m_aComponents.Add(hHolder);
+            m_aLockHolders.Add(hHolder);
         }
         else if (object.ReferenceEquals(hAsset, m_UnlockEvent))
         {
             // An unlock without a matching lock only warns; removal is then a no-op.
-            if (!m_aComponents.Contains(hHolder))
+            if (!m_aLockHolders.Contains(hHolder))
                 Debug.LogWarning("Interaction unlock: No lock for component: " + hTriggeredBy);
 
-            m_aComponents.Remove(hHolder);
+            m_aLockHolders.Remove(hHolder);
         }
 
-        m_InteractionBlocker.enabled = m_aComponents.Count > 0;
+        m_InteractionBlocker.enabled = m_aLockHolders.Count > 0;
     }
 }
 public class FyInteractionMovePath : FyInteraction
