@@ -80,34 +80,34 @@ public class FyPathNetworkAsset : ScriptableObject
             return false;
 
         Vector3   vTarget = hFromPath.GetPoint(fFromPathLocation);
-        NodeData hInitialData = null;
-        NodeData hFinalData = null;
+        NodeData hSeedA = null;
+        NodeData hSeedB = null;
 
         // Marking the destination as visited stops the search from re-entering it through a
         // connector.
         m_aVisited.Add(hToPath);
 
         // Setup seeds...
-        hInitialData = TakeNodeData();
-        hInitialData.hPath      = hToPath;
-        hInitialData.hConnector = hToPath.m_EndPointA;
-        hInitialData.hPrevious  = null;
+        hSeedA = TakeNodeData();
+        hSeedA.hPath      = hToPath;
+        hSeedA.hConnector = hToPath.m_EndPointA;
+        hSeedA.hPrevious  = null;
         // Seed towards endpoint A, costing the part of the destination path between A and the
         // location. For example, length 10 at location 0.3 gives 3.
-        hInitialData.fLength    = hToPath.GetLength() * fToPathLocation;
-        hInitialData.fHeuristic = hInitialData.fLength + Vector3.Distance(hInitialData.hConnector.position, vTarget);
-        hInitialData.nDepth     = 1;
-        m_aConsider.Add(hInitialData);
+        hSeedA.fLength    = hToPath.GetLength() * fToPathLocation;
+        hSeedA.fHeuristic = hSeedA.fLength + Vector3.Distance(hSeedA.hConnector.position, vTarget);
+        hSeedA.nDepth     = 1;
+        m_aConsider.Add(hSeedA);
 
-        hFinalData = TakeNodeData();
-        hFinalData.hPath        = hToPath;
-        hFinalData.hConnector   = hToPath.m_EndPointB;
-        hFinalData.hPrevious    = null;
+        hSeedB = TakeNodeData();
+        hSeedB.hPath      = hToPath;
+        hSeedB.hConnector = hToPath.m_EndPointB;
+        hSeedB.hPrevious  = null;
         // Seed towards endpoint B, costing the remaining share, here 10 * 0.7 = 7.
-        hFinalData.fLength      = hToPath.GetLength() * (1f - fToPathLocation);
-        hFinalData.fHeuristic   = hFinalData.fLength + Vector3.Distance(hFinalData.hConnector.position, vTarget);
-        hFinalData.nDepth       = 1;
-        m_aConsider.Add(hFinalData);
+        hSeedB.fLength    = hToPath.GetLength() * (1f - fToPathLocation);
+        hSeedB.fHeuristic = hSeedB.fLength + Vector3.Distance(hSeedB.hConnector.position, vTarget);
+        hSeedB.nDepth     = 1;
+        m_aConsider.Add(hSeedB);
 
         return TraverseConnections(hFromPath, fFromPathLocation, aConnections, ref nConnections);
     }
