@@ -34,7 +34,7 @@ public class FyInvokeOnEvent : MonoBehaviour, IFyEventListener, IFyEditorHierarc
     }
 
     //------------------------------------------------------------------------
-    public void InvokeIndex( IFyInvoke hEvent )
+    public void InvokeIndex( IFyInvoke hInvokeObject )
     {
 
     }
