@@ -11,9 +11,9 @@ public class FySubtitlesAsset : ScriptableObject
         public string                   m_Key;
         public FyStringKeyValueAsset    m_KeyValueAsset;
 
-        public Entry(double fTimeShow, double fTimeHide, string sText)
+        public Entry(double fTimeShow, double fTimeHide, string sKey)
         {
-            m_TimeShow = fTimeShow; m_TimeHide = fTimeHide; m_Key = sText;
+            m_TimeShow = fTimeShow; m_TimeHide = fTimeHide; m_Key = sKey;
         }
     }
 
