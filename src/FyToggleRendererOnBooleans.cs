@@ -44,9 +44,9 @@ public class FyToggleRendererOnBooleans : MonoBehaviour, IFyInvoke
 		// Renderers are gathered again on each enable, including those on inactive children, so
 		// hierarchy changes made while disabled are picked up.
 		m_CachedRenderers = new List<Renderer>();
-		foreach (GameObject i in m_RendererParents)
+		foreach (GameObject hParent in m_RendererParents)
 		{
-			m_CachedRenderers.AddRange(i.GetComponentsInChildren<Renderer>(true));
+			m_CachedRenderers.AddRange(hParent.GetComponentsInChildren<Renderer>(true));
 		}
 
 		m_Booleans.RegisterToAssets();
@@ -73,9 +73,9 @@ public class FyToggleRendererOnBooleans : MonoBehaviour, IFyInvoke
 
 	void SetObjectStates()
 	{
-		foreach (var p in m_CachedRenderers)
+		foreach (var hRenderer in m_CachedRenderers)
 		{
-			p.enabled = m_InternalState;
+			hRenderer.enabled = m_InternalState;
 		}
 	}
 
