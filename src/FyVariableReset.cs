@@ -9,9 +9,9 @@ public class FyVariableReset : MonoBehaviour, IFyInvoke
 
 	public void ResetVariables()
 	{
-		foreach (IFyVariable i in m_VariableAssets)
+		foreach (IFyVariable iVariable in m_VariableAssets)
 		{
-			i.ResetVariable();
+			iVariable.ResetVariable();
 		}
 	}
 
