@@ -124,12 +124,12 @@ public class FyPostProcessor : MonoBehaviour
 
         if(FyPostProcessGlobalRuntimeSettings.CurrentSettings.SharpeningEnabled)
         {
-            RenderTexture temp = RenderTexture.GetTemporary(m_Source.width, m_Source.height);
+            RenderTexture sharpened = RenderTexture.GetTemporary(m_Source.width, m_Source.height);
             m_PostProcessingSystem.Material.SetFloat(m_SharpenOffsetId, m_SharpenOffset);
             // Pass 3 sharpens into a temporary target, then pass 2 composites it to the screen.
-            Graphics.Blit(m_Source, temp, m_PostProcessingSystem.Material, 3);
-            Graphics.Blit(temp, null, m_PostProcessingSystem.Material, 2);
-            RenderTexture.ReleaseTemporary(temp);
+            Graphics.Blit(m_Source, sharpened, m_PostProcessingSystem.Material, 3);
+            Graphics.Blit(sharpened, null, m_PostProcessingSystem.Material, 2);
+            RenderTexture.ReleaseTemporary(sharpened);
             RenderTexture.ReleaseTemporary(m_Source);
         }
         else
