@@ -20,7 +20,7 @@ public struct FyScriptableObject
     public  void            SetToValue(ScriptableObject v)  { m_Value = v; m_UseValue = true; }
     
     // Get data value type agnostic
-    public  ScriptableObject Get()                          { return m_UseValue ? m_Value : (m_Asset ? (ScriptableObject)m_Asset.Get() : null); }
+    public  ScriptableObject Get()                          { return m_UseValue ? m_Value : (m_Asset ? m_Asset.Get() : null); }
 
     // Get data value with casting
     public  T               Get<T>() where T : ScriptableObject
