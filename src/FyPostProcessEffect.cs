@@ -28,8 +28,7 @@ public abstract class FyPostProcessEffect<T> where T : FyPostProcessSetting, new
     {
         // Starts from fresh defaults instead of the passed settings, so subclasses copy over only
         // the fields they need.
-        var gen = new T();
-        m_Settings = gen;
+        m_Settings = new T();
         m_Keyword = sKeyword;
 
         // settings must not be null here; its enabled state decides the keyword right away.
