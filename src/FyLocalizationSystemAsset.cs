@@ -42,8 +42,7 @@ public class FyLocalizationSystemAsset : ScriptableObject
         if(localizationAsset == null)
             return null;
 
-        string value = Find(localizationAsset);
-        return (value != null) ? value : null;
+        return Find(localizationAsset);
     }
     public void Localize(IFyLocalize l)
     {
