@@ -30,8 +30,7 @@ public class FySerializationAsset : ScriptableObject
 
     protected void WriteData(FyJSONObject data)
     {
-        string path = GetPath();
-        File.WriteAllText(path, data.Serialize(true));
+        File.WriteAllText(GetPath(), data.Serialize(true));
     }
 
     /// <summary>
@@ -43,9 +42,7 @@ public class FySerializationAsset : ScriptableObject
         string path = GetPath();
         if (File.Exists(path))
         {
-            string sData = File.ReadAllText(path);
-
-            jsonObject = FyJSONObject.Deserialize(sData);
+            jsonObject = FyJSONObject.Deserialize(File.ReadAllText(path));
 
             m_HasSaveData = true;
         }
