@@ -12,7 +12,6 @@ public class FySubtitlesPlayableClip : PlayableAsset
     public override Playable CreatePlayable(PlayableGraph graph, GameObject owner)
     {
         // Create copies the serialized template, so each playable gets its own runtime state.
-        var playable = ScriptPlayable<FySubtitlesPlayableBehaviour>.Create(graph, m_Behaviour);
-        return playable;
+        return ScriptPlayable<FySubtitlesPlayableBehaviour>.Create(graph, m_Behaviour);
     }
 }
