@@ -40,8 +40,7 @@ public class FyTextureModifier : FyMaterialPropertyModifier<Vector4>
 
 		// The material's own value seeds the block, so animation starts from the authored tiling
 		// and offset.
-		Vector4 orignalParams = m_MeshRenderer.sharedMaterial.GetVector(m_PropertyId);
-		block.SetVector(m_PropertyId, orignalParams);
+		block.SetVector(m_PropertyId, m_MeshRenderer.sharedMaterial.GetVector(m_PropertyId));
 
 		return block;
 	}
