@@ -44,10 +44,8 @@ public static class FyTypes
     
     public static UnityEngine.Object[] GetSubAssets(ScriptableObject asset)
     {
-        UnityEngine.Object[] subAssets;
         string assetPath = AssetDatabase.GetAssetPath(asset);
-        subAssets = AssetDatabase.LoadAllAssetRepresentationsAtPath(assetPath);
-        return subAssets;
+        return AssetDatabase.LoadAllAssetRepresentationsAtPath(assetPath);
     }
     
     public static T AddSubAsset<T>(UnityEngine.Object addTo, string sSubAssetName) where T : ScriptableObject
@@ -66,26 +64,22 @@ public static class FyTypes
 
     public static T[] FindAllAssets<T>() where T : UnityEngine.Object
     {
-        var aObjects = new T[0];
-        return aObjects;
+        return new T[0];
     }
 
     public static T FindAssetWithName<T>(string sName) where T : UnityEngine.Object
     {
-        T hAsset = null;
-        return hAsset;
+        return null;
     }
 
     public static UnityEngine.Object[] GetSubAssets(ScriptableObject asset)
     {
-        var subAssets = new UnityEngine.Object[0];
-        return subAssets;
+        return new UnityEngine.Object[0];
     }
 
     public static T AddSubAsset<T>(UnityEngine.Object addTo, string sSubAssetName) where T : ScriptableObject
     {
-        T pSubAsset = null;
-        return pSubAsset;
+        return null;
     }
 #endif
 
