@@ -145,9 +145,9 @@ public class FyPathFollower : MonoBehaviour
         m_fCurrentPathLocation = Mathf.Clamp(fT, 0.0f, 1.0f);
         if(m_hCurrentPath != null)
         {
-            // Cast 1 stands in for MOVEMENT, since no movement direction exists yet when placing
+            // TANGENT stands in for MOVEMENT, since no movement direction exists yet when placing
             // the follower.
-            FyPath.Facing eFacing = (FyPath.Facing)(m_FacingMethod == FyPath.Facing.MOVEMENT ? 1 : (int)m_FacingMethod);
+            FyPath.Facing eFacing = (m_FacingMethod == FyPath.Facing.MOVEMENT) ? FyPath.Facing.TANGENT : m_FacingMethod;
             m_hCurrentPath.AlignTransform(
                 transform,
                 m_fCurrentPathLocation,
