@@ -6,7 +6,7 @@ using UnityEngine;
 /// </summary>
 public class FyPlatformAction : MonoBehaviour
 {
-    public FyFlags m_Platforms = new FyFlags(typeof(FyPlatform), false, 63);
+    public FyFlags m_Platforms = new FyFlags(typeof(FyPlatform), false, (int)FyPlatform.Editor);
     public FyFlags m_Environment = new FyFlags(typeof(FyEnvironment), true);
 
     [FyToggle]
@@ -32,7 +32,7 @@ public class FyPlatformAction : MonoBehaviour
     public void Invoke()
     {
         bool bGameEnvironment = false;
-        bGameEnvironment |= m_Environment.IsOn(1);
+        bGameEnvironment |= m_Environment.IsOn((int)FyEnvironment.Release);
 
         // Uses the RuntimePlatform enum value as the flag index.
         int nPlatform = (int)Application.platform;
