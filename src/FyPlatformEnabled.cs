@@ -9,7 +9,7 @@ public class FyPlatformEnabled : MonoBehaviour
     [FyRequired]
     public Object m_Object = null;
     public State m_State = State.ENABLE_OR_DISABLE;
-    public FyFlags m_Platforms = new FyFlags(typeof(FyPlatform), false, 63);
+    public FyFlags m_Platforms = new FyFlags(typeof(FyPlatform), false, (int)FyPlatform.Editor);
     public FyFlags m_Environment = new FyFlags(typeof(FyEnvironment), true);
 
     public enum State
@@ -45,7 +45,7 @@ public class FyPlatformEnabled : MonoBehaviour
         }
 
         bool bGameEnvironment = false;
-        bGameEnvironment |= m_Environment.IsOn(1);
+        bGameEnvironment |= m_Environment.IsOn((int)FyEnvironment.Release);
 
         int nPlatform = (int)Application.platform;
         bool bEnable = bGameEnvironment && m_Platforms.IsOn(nPlatform);
