@@ -78,7 +78,7 @@ public class FyInteractionPinchZoom : FyInteraction
         // Input id 110 is treated as a one-shot wheel event: a downward delta fires pinch and an
         // upward one fires zoom, each only when its threshold is nonzero, before any two-input
         // tracking.
-        if (hEvent.m_eState == FyInputController.InputState.BEGAN && hEvent.m_nId == 110)
+        if (hEvent.m_eState == FyInputController.InputState.BEGAN && hEvent.m_nId == FyInputProviderMouse.ID_WHEEL)
         {
             if (m_PinchThreshold != 0 && hEvent.m_vInputDelta.y < 0)
             {
