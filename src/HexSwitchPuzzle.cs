@@ -153,10 +153,10 @@ public class HexSwitchPuzzle : BaseGridSelectionPuzzle
 
       // Set up a pivot object for shared rotation
       Vector3 averagePos = (tileA.GetTransform().position + tileB.GetTransform().position) * 0.5f;
-      Vector3 aToB = (tileA.GetTransform().position - tileB.GetTransform().position).normalized;
+      Vector3 bToA = (tileA.GetTransform().position - tileB.GetTransform().position).normalized;
       // The axis is perpendicular to the line between the tiles and to tile A's up, so the half
       // turn swaps their positions.
-      Vector3 axis = Vector3.Cross(aToB, tileA.GetTransform().up);
+      Vector3 axis = Vector3.Cross(bToA, tileA.GetTransform().up);
       m_RotationPivotTransform.position = averagePos;
 
       // Both tiles are parented to the pivot so that rotating it carries them. SetNewCurrentTile
