@@ -4,7 +4,7 @@ using UnityEngine;
 using System.Linq;
 /// <summary>
 /// Rotates groups of hex tiles around fixed pivots; solved when every solution tile sits within
-/// minDistance of a slot taken from the authored layout.
+/// maxSqrDistance of a slot taken from the authored layout.
 /// </summary>
 public class HungarianHexManager : CustomPuzzle {
     [System.Serializable]
@@ -34,11 +34,11 @@ public class HungarianHexManager : CustomPuzzle {
 
     public FySequence m_SequenceHighglightButton;
 
-    private List<HungarianHexTile> tempClosestTiles;
+    private List<HungarianHexTile> turningTiles;
 
     private bool isBusy;
 
-    private float minDistance;
+    private float maxSqrDistance;
 
     [SerializeField]
     private List<HexSlot> m_AllHexSlots;
@@ -59,47 +59,47 @@ public class HungarianHexManager : CustomPuzzle {
         m_AllHexSlots = new List<HexSlot> ();
         List<Vector3> startPositions = new List<Vector3> ();
         List<Vector3> gameplayPositions = new List<Vector3> ();
-        foreach (HungarianHexTile o in m_Tiles) {
-            if (o.m_IsSolution) {
-                HexSlot slot = new HexSlot (o.transform.position);
+        foreach (HungarianHexTile tile in m_Tiles) {
+            if (tile.m_IsSolution) {
+                HexSlot slot = new HexSlot (tile.transform.position);
                 m_AllHexSlots.Add (slot);
                 Debug.Log(slot + " added!");
-                GameObject g = Instantiate (m_SolutionIndicatorPrefab, this.transform);
-                g.transform.position = o.transform.position;
-                g.transform.rotation = o.transform.rotation;
+                GameObject indicator = Instantiate (m_SolutionIndicatorPrefab, this.transform);
+                indicator.transform.position = tile.transform.position;
+                indicator.transform.rotation = tile.transform.rotation;
 
             } else {
                 // Non-solution tiles stay as rotatable filler but are never drawn.
-                o.GetComponent<MeshRenderer> ().enabled = false;
+                tile.GetComponent<MeshRenderer> ().enabled = false;
             }
 
             // Tiles flagged as starting positions donate their positions to the solution tiles;
             // the rest donate theirs to the non-solution tiles.
-            if (o.m_IsStartingPosition) {
-                startPositions.Add (o.transform.position);
+            if (tile.m_IsStartingPosition) {
+                startPositions.Add (tile.transform.position);
             } else {
-                gameplayPositions.Add (o.transform.position);
+                gameplayPositions.Add (tile.transform.position);
             }
         }
 
         // Squared distance threshold, a tenth of the squared spacing of the first two pivots.
         // Example: pivots 2 units apart give 4 * 0.1 = 0.4, so a tile counts as in a slot within
         // about 0.63 units. Needs at least two pivots.
-        minDistance = Vector3.SqrMagnitude (m_RotatorPivots[0].transform.position - m_RotatorPivots[1].transform.position) * 0.1f;
+        maxSqrDistance = Vector3.SqrMagnitude (m_RotatorPivots[0].transform.position - m_RotatorPivots[1].transform.position) * 0.1f;
 
-        int k = 0;
-        int f = 0;
+        int startIndex = 0;
+        int gameplayIndex = 0;
         // Requires as many starting-position tiles as solution tiles, and as many other tiles as
         // non-solution tiles; otherwise the index runs past the list.
         for (int i = 0; i < m_Tiles.Count; i++) {
             if (m_Tiles[i].m_IsSolution) {
-                m_Tiles[i].transform.position = startPositions[k];
+                m_Tiles[i].transform.position = startPositions[startIndex];
                 Debug.Log("set position to "+ m_Tiles[i].transform.position.ToString());
-                k++;
+                startIndex++;
             } else {
-                m_Tiles[i].transform.position = gameplayPositions[f];
+                m_Tiles[i].transform.position = gameplayPositions[gameplayIndex];
                 Debug.Log ("set position to " + m_Tiles[i].transform.position.ToString ());
-                f++;
+                gameplayIndex++;
             }
 
         }
@@ -133,16 +133,16 @@ public class HungarianHexManager : CustomPuzzle {
     /// Waits a frame, then parents the six tiles nearest the pivot under the turn sequence so its
     /// animation carries them around.
     /// </summary>
-    private IEnumerator ExecuteHungarialRotation (Transform t) {
+    private IEnumerator ExecuteHungarialRotation (Transform pivot) {
         isBusy = true;
 
         yield return 0;
-        Debug.Log (t.gameObject.name);
-        tempClosestTiles = FindClosestTiles (t.position);
-        m_TurnSequence.transform.position = t.transform.position;
+        Debug.Log (pivot.gameObject.name);
+        turningTiles = FindClosestTiles (pivot.position);
+        m_TurnSequence.transform.position = pivot.transform.position;
         m_TurnSequence.transform.localRotation = Quaternion.identity;
 
-        ParentTilesInList (tempClosestTiles, m_TurnSequence.transform, true);
+        ParentTilesInList (turningTiles, m_TurnSequence.transform, true);
 
         m_TurnSequence.Replay ();
         audio_Turn.Play ();
@@ -152,7 +152,7 @@ public class HungarianHexManager : CustomPuzzle {
     /// parented to the turner.
     /// </summary>
     public void TurnRotationFinished () {
-        ParentTilesInList (tempClosestTiles, m_TileParent, false);
+        ParentTilesInList (turningTiles, m_TileParent, false);
         isBusy = false;
         if (CheckConnectedTiles () && !thisPuzzleWasSolved) {
             OnSolvedByPlayer ();
@@ -174,13 +174,13 @@ public class HungarianHexManager : CustomPuzzle {
             }
         }
             foreach (HexSlot hexSlot in m_AllHexSlots) {
-            HungarianHexTile t = ReturnTileInSlot (hexSlot);
-            if (t == null) {
+            HungarianHexTile tile = ReturnTileInSlot (hexSlot);
+            if (tile == null) {
                 hexSlot.m_IsConnected = false;
                 continue;
             } else {
                 hexSlot.m_IsConnected = true;
-                t.SetConnectionStatus (true);
+                tile.SetConnectionStatus (true);
                 count++;
             }
         }
@@ -205,10 +205,10 @@ public class HungarianHexManager : CustomPuzzle {
     }
 
     private HungarianHexTile ReturnTileInSlot (HexSlot slot) {
-        foreach (HungarianHexTile h in m_Tiles) {
+        foreach (HungarianHexTile tile in m_Tiles) {
             // Any solution tile fills any slot; slots are not tied to a particular tile.
-            if (h.m_IsSolution && Vector3.SqrMagnitude(h.transform.position - slot.m_position) < minDistance ){
-                return h;
+            if (tile.m_IsSolution && Vector3.SqrMagnitude(tile.transform.position - slot.m_position) < maxSqrDistance ){
+                return tile;
                 
             }
         }
@@ -217,18 +217,17 @@ public class HungarianHexManager : CustomPuzzle {
     }
 
     private void ParentTilesInList (List<HungarianHexTile> tiles, Transform parent, bool setScriptTo) {
-        foreach (HungarianHexTile i in tiles) {
-            i.transform.parent = parent;
+        foreach (HungarianHexTile tile in tiles) {
+            tile.transform.parent = parent;
             // Tile scripts run only while being turned, so their LateUpdate holds their world
             // rotation during the spin.
-            i.enabled = setScriptTo;
+            tile.enabled = setScriptTo;
         }
     }
 
     private List<HungarianHexTile> FindClosestTiles (Vector3 position) {
         // Takes six tiles, the ring around a pivot; fewer if the list is shorter.
-        List<HungarianHexTile> closestHexTiles = m_Tiles.OrderBy (i => (i.transform.position - position).sqrMagnitude).Take (6).ToList ();
-        return closestHexTiles;
+        return m_Tiles.OrderBy (tile => (tile.transform.position - position).sqrMagnitude).Take (6).ToList ();
     }
 
 }
