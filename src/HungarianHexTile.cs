@@ -36,12 +36,12 @@ public class HungarianHexTile : MonoBehaviour {
     /// <summary>
     /// wasSet forces the first call through even when the value matches the default false.
     /// </summary>
-    public void SetConnectionStatus (bool v) {
-        if (status == v && wasSet) {
+    public void SetConnectionStatus (bool connected) {
+        if (status == connected && wasSet) {
             return;
         }
         wasSet = true;
-        status = v;
+        status = connected;
         if (statusCO != null) {
             StopCoroutine (statusCO);
         }
