@@ -270,45 +270,45 @@ public class PuzzleSlider : MonoBehaviour
 		}
 		slidable.m_PathGameObjectAttached.Clear();
 
-		foreach (var item in point.Paths)
+		foreach (var path in point.Paths)
 		{
 			var isOtherPresent = false;
-			foreach (var item1 in m_AllSlidableTiles)
+			foreach (var otherTile in m_AllSlidableTiles)
 			{
 				// A path is blocked if another tile's base sits at its far end or any of its cells
 				// would overlap this tile's cells there.
-				if (item1.ownedPoint == item.m_EndPointB && item1 != slidable)
+				if (otherTile.ownedPoint == path.m_EndPointB && otherTile != slidable)
 				{
 					isOtherPresent = true;
 				}
 			}
 
 			var isOutOfBounds = false;
-			foreach (var item1 in slidable.m_Addedtiles)
+			foreach (var offset in slidable.m_Addedtiles)
 			{
-				var notch = FromTransformToNotch(item.m_EndPointB);
-				var addedTileCorrect = new Vector2Int(notch.Index.x + item1.x, notch.Index.y + item1.y);
+				var notch = FromTransformToNotch(path.m_EndPointB);
+				var cell = new Vector2Int(notch.Index.x + offset.x, notch.Index.y + offset.y);
 				// Every cell of the tile must stay on the grid and off excluded points at the
 				// destination.
-				if (addedTileCorrect.x < 0 || addedTileCorrect.x > m_Columns - 1 || addedTileCorrect.y < 0 || addedTileCorrect.y > m_Rows -1)
+				if (cell.x < 0 || cell.x > m_Columns - 1 || cell.y < 0 || cell.y > m_Rows -1)
 				{
 					isOutOfBounds = true;
 				}
-				else if (m_ExcludedPointsFromPath.Contains(m_notchMatrix[addedTileCorrect.x, addedTileCorrect.y].Transform))
+				else if (m_ExcludedPointsFromPath.Contains(m_notchMatrix[cell.x, cell.y].Transform))
 				{
 					isOutOfBounds = true;
 				}
 				else
 				{
-					foreach (var item2 in m_AllSlidableTiles)
+					foreach (var otherTile in m_AllSlidableTiles)
 					{
-						if (item2 != slidable)
+						if (otherTile != slidable)
 						{
-							foreach (var item3 in item2.m_Addedtiles)
+							foreach (var otherOffset in otherTile.m_Addedtiles)
 							{
-								var notch2 = FromTransformToNotch(item2.ownedPoint);
-								var addedTileOther = new Vector2Int(notch2.Index.x + item3.x, notch2.Index.y + item3.y);
-								if (addedTileCorrect == addedTileOther)
+								var otherNotch = FromTransformToNotch(otherTile.ownedPoint);
+								var otherCell = new Vector2Int(otherNotch.Index.x + otherOffset.x, otherNotch.Index.y + otherOffset.y);
+								if (cell == otherCell)
 								{
 									isOtherPresent = true;
 								}
@@ -322,8 +322,8 @@ public class PuzzleSlider : MonoBehaviour
 
 			if (!isOtherPresent && !isOutOfBounds)
 			{
-				slidable.m_Paths.Register(item.gameObject);
-				slidable.m_PathGameObjectAttached.Add(item.gameObject);
+				slidable.m_Paths.Register(path.gameObject);
+				slidable.m_PathGameObjectAttached.Add(path.gameObject);
 			}
 		}
 
@@ -342,11 +342,11 @@ public class PuzzleSlider : MonoBehaviour
 	{
 		Notch notch;
 		Notch[,] notchs = m_notchMatrix;
-		int lengthRows = notchs.GetLength(0);
-		int lengthCols = notchs.GetLength(1);
-		for (int i = 0; i < lengthRows; i++)
+		int columnCount = notchs.GetLength(0);
+		int rowCount = notchs.GetLength(1);
+		for (int i = 0; i < columnCount; i++)
 		{
-			for (int j = 0; j < lengthCols; j++)
+			for (int j = 0; j < rowCount; j++)
 			{
 				notch = notchs[i, j];
 				if (notch.Transform == t)
@@ -409,21 +409,21 @@ public class PuzzleSlider : MonoBehaviour
 		m_PathsInitialized = true;
 	}
 
-	private void CreatePathIfNotExcluded(Notch notch, Notch notch1)
+	private void CreatePathIfNotExcluded(Notch from, Notch to)
 	{
 		// No path starts or ends at an excluded point.
-		if (m_ExcludedPointsFromPath.Contains(notch.Transform))
+		if (m_ExcludedPointsFromPath.Contains(from.Transform))
 		{
 			return;
 		}
-		if (m_ExcludedPointsFromPath.Contains(notch1.Transform))
+		if (m_ExcludedPointsFromPath.Contains(to.Transform))
 		{
 			return;
 		}
 		var path = Instantiate(m_PathPrefab, transform);
-		path.m_EndPointA = notch.Transform;
-		path.m_EndPointB = notch1.Transform;
-		path.gameObject.name = "Path" + notch.Transform.gameObject.name + "x" + notch1.Transform.gameObject.name;
-		notch.Paths.Add(path);
+		path.m_EndPointA = from.Transform;
+		path.m_EndPointB = to.Transform;
+		path.gameObject.name = "Path" + from.Transform.gameObject.name + "x" + to.Transform.gameObject.name;
+		from.Paths.Add(path);
 	}
 }
