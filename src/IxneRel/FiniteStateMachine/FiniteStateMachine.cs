@@ -93,7 +93,7 @@ namespace IxneRel.FiniteStateMachine
 		protected virtual void ChangeState(FSMState state)
 		{
 			StopAllUpdates();
-			FSMState currentState = m_CurrentState;
+			FSMState previousState = m_CurrentState;
 			if (m_CurrentState != null)
 			{
 				m_CurrentState.Exit(state);
@@ -103,7 +103,7 @@ namespace IxneRel.FiniteStateMachine
 			m_CurrentStateEnterTime = Time.time;
 			if (m_CurrentState != null)
 			{
-				m_CurrentState.Enter(currentState);
+				m_CurrentState.Enter(previousState);
 				if (m_CurrentState.HasUpdateMethod)
 				{
 					StartUpdate();
