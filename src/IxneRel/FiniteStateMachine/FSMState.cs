@@ -135,8 +135,7 @@ namespace IxneRel.FiniteStateMachine
 		}
 
 		/// <summary>
-		/// Its argument is the state being entered next, even though the delegate names it
-		/// fromState.
+		/// Its argument is the state being entered next.
 		/// </summary>
 		public void Exit(FSMState toState)
 		{
@@ -164,7 +163,7 @@ namespace IxneRel.FiniteStateMachine
 
 		public delegate void OnEnterDelegate(FSMState fromState);
 
-		public delegate void OnExitDelegate(FSMState fromState);
+		public delegate void OnExitDelegate(FSMState toState);
 
 		public delegate void OnFixedUpdateDelegate();
 
