@@ -21,7 +21,7 @@ namespace PrisonTutorial
         [FyToggle]
         public bool m_ForceCloseOnComplete;
 
-        private bool m_AlreadyCompleted;
+        private bool m_AlreadyStarted;
 
         private void Awake()
         {
@@ -78,9 +78,9 @@ namespace PrisonTutorial
         {
             // Later invokes are ignored, so a step begins at most once even if its trigger
             // repeats.
-            if (!m_AlreadyCompleted)
+            if (!m_AlreadyStarted)
             {
-                m_AlreadyCompleted = true;
+                m_AlreadyStarted = true;
                 BeginTutorialStep();
             }
         }
