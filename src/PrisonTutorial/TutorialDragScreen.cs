@@ -4,7 +4,7 @@ namespace PrisonTutorial
 {
   public class TutorialDragScreen : TutorialStep
   {
-    private Quaternion m_originalAngles;
+    private Quaternion m_originalRotation;
     private Camera mainCamera;
 
     public float m_magnitudeTrigger = 50;
@@ -15,7 +15,7 @@ namespace PrisonTutorial
       base.BeginTutorialStep();
       // The starting rotation is taken after base setup, so any camera change made by the base
       // step counts as part of the start.
-      m_originalAngles = mainCamera.transform.rotation;
+      m_originalRotation = mainCamera.transform.rotation;
 
       StartCoroutine(CheckCameraAngles());
     }
@@ -37,7 +37,7 @@ namespace PrisonTutorial
         if (mainCamera == null)
           break;
 
-        difference = Quaternion.Angle(m_originalAngles, mainCamera.transform.rotation);
+        difference = Quaternion.Angle(m_originalRotation, mainCamera.transform.rotation);
           
         if(difference > m_magnitudeTrigger)
           stayInLoop = false;
