@@ -32,7 +32,7 @@ public class InteractionDragSurface : FyInteraction
     public FyEvent m_Accepted;
 
     #region Privates
-    private Vector3 m_InputPosition;
+    private Vector3 m_GrabPosition;
     private Vector3 m_GrabOffset;
     private Collider m_SurfaceCollider;
     #endregion
@@ -75,8 +75,8 @@ public class InteractionDragSurface : FyInteraction
             case FyInputController.InputState.BEGAN:
                 // The grab position is the reference for the accept threshold; the offset keeps
                 // the object from snapping its centre onto the pointer.
-                m_InputPosition = TargetTransform.position;
-                m_GrabOffset = m_InputPosition - hEvent.m_vCollisionPosition;
+                m_GrabPosition = TargetTransform.position;
+                m_GrabOffset = m_GrabPosition - hEvent.m_vCollisionPosition;
                 m_Interacting = true;
                 m_Grabbed.Invoke(this);
                 break;
@@ -93,7 +93,7 @@ public class InteractionDragSurface : FyInteraction
                 }
                 // Accept fires on every move event while the object stays further than the
                 // threshold from its grab position, not just the first time.
-                if (Vector3.Distance(m_InputPosition, TargetTransform.position) > m_AcceptThreshold)
+                if (Vector3.Distance(m_GrabPosition, TargetTransform.position) > m_AcceptThreshold)
                 {
                     m_Accepted.Invoke(this);
                     return FyInputController.EventStatus.ACCEPT;
