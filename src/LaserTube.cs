@@ -132,13 +132,13 @@ public class LaserTube : PzSquare {
         }
 
         if (m_Type == ReflectorType.NORMAL) {
-            bool checker = false;
+            bool hasAnyInput = false;
             for (int i = 0; i < m_HasInput.Length; ++i) {
                 if (m_HasInput[i] == true) {
-                    checker = true;
+                    hasAnyInput = true;
                 }
             }
-            if (checker) {
+            if (hasAnyInput) {
                 TurnOnAllReflectors ();
             } else {
                 TurnOffAllReflectors ();
