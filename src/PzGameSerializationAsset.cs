@@ -161,8 +161,7 @@ public class PzGameSerializationAsset : FySerializationAsset, IFyEventListener
     public void OnGameFinished()
     {
         m_CurrentLevel.OnLevelCompleted();
-        FyJSONObject hLevelData = m_Data.Acquire(k_LevelsKey);
-        m_CurrentLevel.Serialize(hLevelData);
+        m_CurrentLevel.Serialize(m_Data.Acquire(k_LevelsKey));
 
         // With no current level, Save writes an empty current level, and GetMostRecentLevel then
         // returns m_IntroLevel.
@@ -253,18 +252,18 @@ public class PzGameSerializationAsset : FySerializationAsset, IFyEventListener
         }
 
         // Read current and last level information
-        FyJSONObject currentLevelKey = m_Data[k_CurrentLevelKey];
-        FyJSONObject levelsKey = m_Data.Acquire(k_LevelsKey);
+        FyJSONObject currentLevelGuid = m_Data[k_CurrentLevelKey];
+        FyJSONObject levels = m_Data.Acquire(k_LevelsKey);
 
         foreach (PzLevelSerializationAsset levelAsset in m_LevelAssets)
         {
-            if (levelAsset.GUID == (string)currentLevelKey)
+            if (levelAsset.GUID == (string)currentLevelGuid)
             {
                 m_CurrentLevel = levelAsset;
             }
 
             // Every level reads its stored data, not only the current one.
-            levelAsset.Deserialize(levelsKey);
+            levelAsset.Deserialize(levels);
         }
     }
 
