@@ -191,7 +191,7 @@ public class PzLevelSerializationAsset : ScriptableObject, IFySerializable
     FyJSONObject itemHoldersObject = new FyJSONObject();
     foreach( var holder in m_ItemHoldersOccupied )
     {
-      string itemHolder = holder.Key;
+      string itemHolderGUID = holder.Key;
       bool occupied = holder.Value;
 
       FyJSONObject holderObject = new FyJSONObject();
@@ -201,11 +201,11 @@ public class PzLevelSerializationAsset : ScriptableObject, IFySerializable
       // m_ItemHolderItems, or the indexer throws.
       if( occupied )
       {
-        string item = m_ItemHolderItems[ itemHolder ];
-        holderObject.Add( k_ItemHolderItemKey, item );
+        string itemGUID = m_ItemHolderItems[ itemHolderGUID ];
+        holderObject.Add( k_ItemHolderItemKey, itemGUID );
       }
 
-      itemHoldersObject.Add( itemHolder, holderObject );
+      itemHoldersObject.Add( itemHolderGUID, holderObject );
     }
 
     FyJSONObject variablesArray = new FyJSONObject();
@@ -298,10 +298,10 @@ public class PzLevelSerializationAsset : ScriptableObject, IFySerializable
 
     // Dictionary.Add throws if a holder GUID is already present, for example when this runs twice
     // without a reset.
-    foreach( var holders in itemHoldersObject.ObjectValue )
+    foreach( var holderEntry in itemHoldersObject.ObjectValue )
     {
-      string itemHolderGUID = holders.Key;
-      var itemHolderObject = holders.Value;
+      string itemHolderGUID = holderEntry.Key;
+      var itemHolderObject = holderEntry.Value;
       bool occupied = (bool)itemHolderObject[ k_ItemHolderOccupiedKey ];
 
       m_ItemHoldersOccupied.Add( itemHolderGUID, occupied );
@@ -444,14 +444,14 @@ public class PzLevelSerializationAsset : ScriptableObject, IFySerializable
     }
 
     // Load inventory
-    foreach( string item in m_Inventory )
+    foreach( string itemGUID in m_Inventory )
     {
-      if( items.ContainsKey( item ) == false )
+      if( items.ContainsKey( itemGUID ) == false )
       {
         continue;
       }
 
-      var inventoryItem = items[ item ];
+      var inventoryItem = items[ itemGUID ];
       if( inventoryItem != null )
       {
         m_InventoryAsset.AddItem( inventoryItem );
@@ -473,10 +473,10 @@ public class PzLevelSerializationAsset : ScriptableObject, IFySerializable
       itemHolder.m_Occupied.Set( occupiedState, false, this );
       if( occupiedState )
       {
-        string item = m_ItemHolderItems[ itemHolder.GUID ];
+        string itemGUID = m_ItemHolderItems[ itemHolder.GUID ];
         // Here a missing item GUID throws; unlike the inventory loop, there is no ContainsKey
         // check.
-        var itemHolderItem = items[ item ];
+        var itemHolderItem = items[ itemGUID ];
         itemHolder.ResumeWithItem( itemHolderItem );
       }
       else
