@@ -277,17 +277,16 @@ public class PzLevelSystemAsset : ScriptableObject, IFyEventListener
         m_bUpdatesRequired = true;
     }
 
-    public void DereferenceSceneData(PzLevelDefinitionAsset.SceneDefinition sd)
+    public void DereferenceSceneData(PzLevelDefinitionAsset.SceneDefinition sceneDefinition)
     {
-        if (!m_aSceneData.ContainsKey(sd.m_Scene))
+        if (!m_aSceneData.ContainsKey(sceneDefinition.m_Scene))
         {
             return;
         }
 
-        SceneData sceneData = m_aSceneData[sd.m_Scene];
         // The count can go below zero when releases outnumber adds; only exactly zero triggers an
         // unload.
-        sceneData.m_nReferences -= 1;
+        m_aSceneData[sceneDefinition.m_Scene].m_nReferences -= 1;
     }
 
     public void Update()
@@ -357,7 +356,6 @@ public class PzLevelSystemAsset : ScriptableObject, IFyEventListener
         foreach (var pair in m_aSceneData)
         {
             // 1) New scene data
-            var sceneName = pair.Key;
             var sceneData = pair.Value;
 
             if (sceneData.m_eState == SceneState.PENDING && sceneData.m_nReferences > 0)
