@@ -118,15 +118,15 @@ public class MemoryUsageDebugging : MonoBehaviour
     /// Reports the change as a positive amount with a direction word, e.g. 120 to 100 reads
     /// "decreased by 20".
     /// </summary>
-    private static string GetDifferenceString(long a, long b, string label)
+    private static string GetDifferenceString(long oldValue, long newValue, string label)
     {
-        if (a > b)
+        if (oldValue > newValue)
         {
-            return label + " decreased by " + (a - b) + ". ";
+            return label + " decreased by " + (oldValue - newValue) + ". ";
         }
-        else if (b > a)
+        else if (newValue > oldValue)
         {
-            return label + " increased by " + (b - a) + ". ";
+            return label + " increased by " + (newValue - oldValue) + ". ";
         }
         return label + " is unchanged. ";
     }
