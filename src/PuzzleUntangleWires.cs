@@ -100,11 +100,11 @@ public class PuzzleUntangleWires : MonoBehaviour
 
     void SetInitialPosition ()
     {
-        foreach (var itemID in m_InitialButtonsToPress)
+        foreach (var buttonIndex in m_InitialButtonsToPress)
         {
             // Indices refer to the order in which the button components are found among the
             // children.
-            ShadowPressButton(m_allButtonManagers[itemID]);
+            ShadowPressButton(m_allButtonManagers[buttonIndex]);
         }
     }
 
