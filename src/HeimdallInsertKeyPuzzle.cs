@@ -32,10 +32,10 @@ public class HeimdallInsertKeyPuzzle : CustomPuzzle
     }
     public void OnNotchReleased()
     {
-        SwordPart currentSword = m_AllSwordParts[currentActivePart];
+        SwordPart currentPart = m_AllSwordParts[currentActivePart];
         // Only an exact notch match advances; a wrong notch leaves everything enabled for another
         // try.
-        if (currentSword.m_currentNotch.Get() == currentSword.m_targetNotch)
+        if (currentPart.m_currentNotch.Get() == currentPart.m_targetNotch)
         {
             audio_CorrectNotch.Play(this.gameObject);
             OnDeactivatePuzzle();
