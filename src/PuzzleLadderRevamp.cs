@@ -63,7 +63,7 @@ public class PuzzleLadderLadder : MonoBehaviour
     [SerializeField] FySequence m_GetCharge;
     [SerializeField] FySequence m_GetReady;
 
-    private bool m_CurrentStatus;
+    private bool m_IsCharged;
 
     // INIT
 
@@ -96,10 +96,10 @@ public class PuzzleLadderLadder : MonoBehaviour
     /// A charged ladder disables its collider, so path raycasts pass through it until
     /// ResetLadderState.
     /// </summary>
-    public void SetCharge(bool status)
+    public void SetCharge(bool charged)
     {
-        m_CurrentStatus = status;
-        if (status)
+        m_IsCharged = charged;
+        if (charged)
         {
             m_GetReady.Stop();
             m_GetCharge.Replay();
@@ -115,7 +115,7 @@ public class PuzzleLadderLadder : MonoBehaviour
 
     public void ResetLadderState()
     {
-        if (m_CurrentStatus)
+        if (m_IsCharged)
         {
             SetCharge(false);
         }
@@ -340,7 +340,6 @@ public class PuzzleLadderManager : MonoBehaviour
 
         path.EndingColumn = m_Columns[currentRail];
 
-        var last = newPathPoints[newPathPoints.Count - 1];
         // The path always ends at the end cap of the last rail reached.
         newPathPoints.Add(m_Columns[currentRail].EndCap.position);
 
