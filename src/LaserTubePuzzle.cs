@@ -192,7 +192,6 @@ public class LaserTubePuzzle : MonoBehaviour, IFyEventListener {
     }
 
     public void UpdatePuzzleState (bool bSolutionCheck) {
-        int connectionCount = m_Connections.Count;
         List<LaserTube> queue = new List<LaserTube> ();
 
         ClearPuzzleState ();
@@ -212,7 +211,7 @@ public class LaserTubePuzzle : MonoBehaviour, IFyEventListener {
                             continue;
                         }
 
-                        if (!otherTube.ReceiveInput ((PzSquare.Direction) i)) {
+                        if (!otherTube.ReceiveInput (direction)) {
                             continue;
                         }
 
@@ -267,9 +266,9 @@ public class LaserTubePuzzle : MonoBehaviour, IFyEventListener {
 
         while (m_GridPointCollection.Get (pos + offset) != null) {
             pos += offset;
-            LaserTube ret = m_LaserTubeCollection.Get (pos) as LaserTube;
-            if (ret != null) {
-                return ret;
+            LaserTube target = m_LaserTubeCollection.Get (pos) as LaserTube;
+            if (target != null) {
+                return target;
             }
         }
         return null;
