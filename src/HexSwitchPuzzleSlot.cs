@@ -129,7 +129,7 @@ public class HexSwitchPuzzleSlot : PzHexagon, IBaseGridSelectionPuzzleSlot
   {
     if (m_CachedTransform == null)
     {
-      m_CachedTransform = (transform as Transform);
+      m_CachedTransform = transform;
     }
     return m_CachedTransform;
   }
