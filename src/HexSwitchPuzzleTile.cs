@@ -108,7 +108,7 @@ public class HexSwitchPuzzleTile : MonoBehaviour, IBaseGridSelectionPuzzleTile
   {
     if (m_CachedTransform == null)
     {
-      m_CachedTransform = (transform as Transform);
+      m_CachedTransform = transform;
     }
     return m_CachedTransform;
   }
