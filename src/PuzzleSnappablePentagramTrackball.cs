@@ -39,17 +39,15 @@ public class PuzzleSnappablePentagramTrackball : MonoBehaviour
 
         for (int i = 0; i < 5; i++)
         {
-            Vector3 add = new Vector3(Mathf.Sin(Mathf.Deg2Rad*i*360/5), 0.5f, Mathf.Cos(Mathf.Deg2Rad * i * 360f / 5));
-            NotchList.Add(add);
+            NotchList.Add(new Vector3(Mathf.Sin(Mathf.Deg2Rad*i*360/5), 0.5f, Mathf.Cos(Mathf.Deg2Rad * i * 360f / 5)));
         }
 
         float angletoadd = 36f;
         for (int i = 0; i < 5; i++)
         {
-            Vector3 add = new Vector3(Mathf.Sin(Mathf.Deg2Rad * i * 360 / 5 + angletoadd * Mathf.Deg2Rad),
+            NotchList.Add(new Vector3(Mathf.Sin(Mathf.Deg2Rad * i * 360 / 5 + angletoadd * Mathf.Deg2Rad),
                                     -0.5f,
-                                    Mathf.Cos(Mathf.Deg2Rad * i * 360f / 5 + angletoadd * Mathf.Deg2Rad));
-            NotchList.Add(add);
+                                    Mathf.Cos(Mathf.Deg2Rad * i * 360f / 5 + angletoadd * Mathf.Deg2Rad)));
         }
 
         //south pole
@@ -104,7 +102,6 @@ public class PuzzleSnappablePentagramTrackball : MonoBehaviour
 
         angletosnap = angletosnap + hardcodedOffsets[index];
 
-        Quaternion initialQuatHoriz = transform.rotation;
         Quaternion deltaQuatHoriz = Quaternion.AngleAxis(-angletosnap, VUP);
         Quaternion targetQuatHoriz = Quaternion.Inverse(deltaQuatHoriz) * transform.rotation;
         transform.rotation = initialRot;
