@@ -69,8 +69,7 @@ public class HeartMoldCorner : MonoBehaviour
         progress = m_MoveOnPathCurve.Evaluate(progress);
       }
 
-      Vector3 p = m_AssemblePath.GetPoint(progress);
-      t.position = p;
+      t.position = m_AssemblePath.GetPoint(progress);
 
       time += Time.deltaTime;
       yield return null;
