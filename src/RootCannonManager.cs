@@ -122,10 +122,10 @@ public class RootCannonManager : MonoBehaviour
     }
 
     /// <summary>
-    /// clockwise is true when velocity is negative. Once the first charge is full its branch never
-    /// runs again, so the stages only move forward here.
+    /// counterClockwise is true when velocity is negative. Once the first charge is full its branch
+    /// never runs again, so the stages only move forward here.
     /// </summary>
-    void UpdateChargeProgress(bool clockwise)
+    void UpdateChargeProgress(bool counterClockwise)
     {
         float firstChargeProgress = m_FirstChargeProgress.Get();
         float secondChargeProgress = m_SecondChargeProgress.Get();
@@ -134,7 +134,7 @@ public class RootCannonManager : MonoBehaviour
         if (firstChargeProgress < 1.0f)
         {
             //Just charge up
-            float chargeSpeed = clockwise ? m_ChargeSpeed : m_DechargeSpeed;
+            float chargeSpeed = counterClockwise ? m_ChargeSpeed : m_DechargeSpeed;
             // The first set rises while velocity is negative, at m_ChargeSpeed, and falls while it
             // is positive, at m_DechargeSpeed. Velocity -2, speed 0.5 and a 0.02 s frame add 0.02.
             float newChargeProgress = Mathf.Clamp01(firstChargeProgress + Time.deltaTime * chargeSpeed * -m_RotationVelocity.Get());
@@ -150,7 +150,7 @@ public class RootCannonManager : MonoBehaviour
         else if (secondChargeProgress < 1.0f)
         {
             //Just charge up
-            float chargeSpeed = clockwise ? m_DechargeSpeed : m_ChargeSpeed;
+            float chargeSpeed = counterClockwise ? m_DechargeSpeed : m_ChargeSpeed;
             // The sign is the reverse of the first set: positive velocity charges, negative
             // decharges.
             float newSecondChargeProgress = Mathf.Clamp01(secondChargeProgress + Time.deltaTime * chargeSpeed * m_RotationVelocity.Get());
