@@ -130,9 +130,9 @@ public class ReliefSymbolPuzzle : MonoBehaviour
             return false;
 
         //Check if all correctly placed
-        foreach (int symbol in m_CorrectSymbols)
+        foreach (int symbolIndex in m_CorrectSymbols)
         {
-            if (!m_IsCentered[symbol])
+            if (!m_IsCentered[symbolIndex])
             {
                 return false;
             }
