@@ -6,11 +6,11 @@ public class PzWaypointPreview : FyCameraPreview, IFyCameraPreview {
     /// transform.
     /// </summary>
     public void UpdateTransform(ref Vector3 vPosition, ref Quaternion qRotation) {
-        PzWaypointCameraParameters scanPreview = GetComponentInChildren<PzWaypointCameraParameters>();
+        PzWaypointCameraParameters cameraParameters = GetComponentInChildren<PzWaypointCameraParameters>();
 
-        if(scanPreview != null) {
-            vPosition = scanPreview.transform.position;
-            qRotation = scanPreview.transform.rotation;
+        if(cameraParameters != null) {
+            vPosition = cameraParameters.transform.position;
+            qRotation = cameraParameters.transform.rotation;
         } else {
             vPosition = transform.position;
             qRotation = transform.rotation;
