@@ -184,8 +184,8 @@ public class UIAIBox : MonoBehaviour, IFyEventListener
 	{
 		// Random.Range with ints excludes the top, so any index is valid; an empty array fails
 		// here.
-		int text = Random.Range(0, m_AfterAutosolveTexts.Length);
-		SetText(m_AfterAutosolveTexts[text]);
+		int textIndex = Random.Range(0, m_AfterAutosolveTexts.Length);
+		SetText(m_AfterAutosolveTexts[textIndex]);
 		PzPuzzleAsset.AutoSolveActivePuzzles();
 		StartAutoClose(m_AutoCloseTime);
 	}
@@ -289,7 +289,7 @@ public class UIAIBox : MonoBehaviour, IFyEventListener
 			float fWidth = vSize.x;
 			// Moves by the full distance over m_AnimationTime seconds; clamping stops overshoot.
 			fWidth += (fTo - fFrom) * (Time.deltaTime / m_AnimationTime);
-			ClampWidth(fFrom, fTo, ref fWidth);
+			ClampBetween(fFrom, fTo, ref fWidth);
 			vSize.x = fWidth;
 			m_BoxRect.sizeDelta = vSize;
 			yield return null;
@@ -304,7 +304,7 @@ public class UIAIBox : MonoBehaviour, IFyEventListener
 		}
 	}
 
-	private void ClampWidth(float fFrom, float fTo, ref float fValue)
+	private void ClampBetween(float fFrom, float fTo, ref float fValue)
 	{
 		// Keeps the value between the two ends, whichever is larger; also used for height.
 		fValue = fFrom < fTo ? Mathf.Clamp(fValue, fFrom, fTo) : Mathf.Clamp(fValue, fTo, fFrom);
@@ -335,7 +335,7 @@ public class UIAIBox : MonoBehaviour, IFyEventListener
 		{
 			// Height moves its full distance in 0.05 seconds, much faster than width.
 			fCurrent += (fTo - fFrom) * Time.deltaTime / (0.05f);
-			ClampWidth(fFrom, fTo, ref fCurrent);
+			ClampBetween(fFrom, fTo, ref fCurrent);
 			Vector2 vSize = m_BoxRect.sizeDelta;
 			vSize.y = fCurrent;
 			m_BoxRect.sizeDelta = vSize;
