@@ -157,7 +157,7 @@ public class PzWaypointMovementControl : FyInteraction, IFyEventListener {
         } else if(hEvent.m_eState == FyInputController.InputState.HELD || hEvent.m_eState == FyInputController.InputState.MOVED) {
             m_Input = hEvent.m_vInputPosition;
 
-            Vector2 delta = m_Input - m_InputDown;
+            Vector2 dragFromDown = m_Input - m_InputDown;
             // Per-event delta drives pan speed, while the delta from the press point only decides
             // whether the drag counts as a pan.
             m_Delta = m_Input - m_InputPrevious;
@@ -165,7 +165,7 @@ public class PzWaypointMovementControl : FyInteraction, IFyEventListener {
             // Threshold is a percentage of screen width, so the default 5 on a 1080-pixel-wide
             // screen means 54 pixels of drag before the pan is accepted.
             float fThreshold = Screen.width * (m_PanThreshold / 100f);
-            if(delta.magnitude > fThreshold) {
+            if(dragFromDown.magnitude > fThreshold) {
                 m_InputState = InputState.HOLD;
                 retVal = FyInputController.EventStatus.ACCEPT;
             }
@@ -420,23 +420,23 @@ public class PzWaypointMovementControl : FyInteraction, IFyEventListener {
 
             if(fElapsed < fPathStartTime) {
                 // A zero entry time skips this branch, since fElapsed is never below zero.
-                float f1 = Mathf.Clamp01(fElapsed / fPathStartTime);
-                float a = m_EaseIn.Evaluate(f1);
+                float fEntryT = Mathf.Clamp01(fElapsed / fPathStartTime);
+                float fEase = m_EaseIn.Evaluate(fEntryT);
                 // Nested lerps by the same eased weight blend from the start pose toward the path
                 // start and then onto the moving dolly point.
-                m_PathFollower.transform.position = Vector3.Lerp(Vector3.Lerp(vStartPosition, vPathStartPosition, a), vDolly, a);
-                m_InternalTargetRotation = Quaternion.Slerp(Quaternion.Slerp(qStartRotation, qPathStartRotation, a), qDolly, a);
+                m_PathFollower.transform.position = Vector3.Lerp(Vector3.Lerp(vStartPosition, vPathStartPosition, fEase), vDolly, fEase);
+                m_InternalTargetRotation = Quaternion.Slerp(Quaternion.Slerp(qStartRotation, qPathStartRotation, fEase), qDolly, fEase);
             } else if(fElapsed < fPathEndTime) {
                 m_PathFollower.transform.position = vDolly;
                 m_InternalTargetRotation = qDolly;
             } else {
                 // The exit phase blends from the dolly point toward the waypoint camera pose so
                 // the move ends on it.
-                float f2 = (fElapsed - fPathEndTime) / (hPath.TransitionTime - fPathEndTime);
-                float a = m_EaseOut.Evaluate(f2);
-                m_PathFollower.transform.position = Vector3.Lerp(vDolly, Vector3.Lerp(vPathEndPosition, m_CurrentCameraParameters.transform.position, a), a);
+                float fExitT = (fElapsed - fPathEndTime) / (hPath.TransitionTime - fPathEndTime);
+                float fEase = m_EaseOut.Evaluate(fExitT);
+                m_PathFollower.transform.position = Vector3.Lerp(vDolly, Vector3.Lerp(vPathEndPosition, m_CurrentCameraParameters.transform.position, fEase), fEase);
                 if(hPath.m_AlignToWaypoint) {
-                    m_InternalTargetRotation = Quaternion.Slerp(qDolly, Quaternion.Slerp(qPathEndRotation, m_CurrentCameraParameters.transform.rotation, a), a);
+                    m_InternalTargetRotation = Quaternion.Slerp(qDolly, Quaternion.Slerp(qPathEndRotation, m_CurrentCameraParameters.transform.rotation, fEase), fEase);
                 } else {
                     m_InternalTargetRotation = qDolly;
                 }
