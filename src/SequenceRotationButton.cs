@@ -16,10 +16,10 @@ public class SequenceRotationButton : MonoBehaviour
         m_InteractionCounterclockwise.enabled = status;
     }
 
-    public void PlayerClickedButton(bool i)
+    public void PlayerClickedButton(bool clockwise)
     {
         // true raises the clockwise event and false the counterclockwise one.
-        if (i)
+        if (clockwise)
         {
             PlayerClickedClockwise.Invoke();
         }
