@@ -112,8 +112,7 @@ public class SequenceRotationPuzzle : MonoBehaviour
             // The notch count and the visual rotation must agree: each notch is 45 degrees, so
             // startNotch 2 turns the ring 90 degrees.
             m_AllRings[i].AddNotch (m_AllRings[i].startNotch);
-            var original = m_AllRings[i].m_Transform.localRotation;
-            m_AllRings[i].m_Transform.localRotation = original * Quaternion.Euler(Vector3.up * 45f * m_AllRings[i].startNotch);
+            m_AllRings[i].m_Transform.localRotation *= Quaternion.Euler(Vector3.up * 45f * m_AllRings[i].startNotch);
         }
         if (m_StartCharged)
         {
@@ -213,14 +212,14 @@ public class SequenceRotationPuzzle : MonoBehaviour
 
     private void CheckIfAllLensesAimingToExits()
     {
-        bool status = true;
+        bool allAimingToExits = true;
         // lastFrameAimingToExit makes the beam sound play only when a lens newly reaches its exit,
         // not on every check.
         foreach (var item in m_AllLenses)
         {
             if (item.exitNotch != item.m_ring.currentNotch)
             {
-                status = false;
+                allAimingToExits = false;
                 item.lastFrameAimingToExit = false;
             }
             else
@@ -235,7 +234,7 @@ public class SequenceRotationPuzzle : MonoBehaviour
 
             }
         }
-        if (status)
+        if (allAimingToExits)
             PlayerSolvedPuzzle();
     }
     void PlayerSolvedPuzzle()
@@ -257,18 +256,18 @@ public class SequenceRotationPuzzle : MonoBehaviour
     {
         // Lenses are chained from the charger; the count stops at the first lens that misses, and
         // only the beams up to that lens are drawn.
-        bool status = true;
+        bool allAimingToCharger = true;
         int activeLenses = 0;
         foreach (var item in m_AllLenses)
         {
             if (item.chargeNotch != item.m_ring.currentNotch)
             {
-                status = false;
+                allAimingToCharger = false;
                 break;
             }
             activeLenses ++;
         }
-        if (activeLenses > 0 && !status)
+        if (activeLenses > 0 && !allAimingToCharger)
             audio_BeamMiss.Play(this.gameObject);
         for (int i = 0; i < m_AllLenses.Count; i++)
         {
@@ -284,7 +283,7 @@ public class SequenceRotationPuzzle : MonoBehaviour
             }
             else m_AllChargeBeams[i].enabled = false;
         }
-        if (status)
+        if (allAimingToCharger)
         {
             audio_FlapCharged.Play(this.gameObject);
             // Index _NRINGS is the extra beam made in Awake, drawn from the second charger point
@@ -330,9 +329,9 @@ public class SequenceRotationPuzzle : MonoBehaviour
         /// Wraps over eight notches, 0..7: 7 + 1 becomes 0 and 0 - 1 becomes 7. Only steps of ±1
         /// wrap correctly.
         /// </summary>
-        public void AddNotch (int i)
+        public void AddNotch (int step)
         {
-            currentNotch += i;
+            currentNotch += step;
             if (currentNotch < 0)
                 currentNotch = maxNotches;
             if (currentNotch > maxNotches)
