@@ -10,7 +10,7 @@ public class TactileToPuzzle : MonoBehaviour
     [SerializeField] FyGameObjectAsset m_PuzzleRoot;
     [SerializeField] FyGameObjectAsset m_TactileRoot;
     [SerializeField] FyGameObjectAsset m_ScreenRoot;
-    private FyTextureOffsetInterpolator m_matOffsetText;
+    private FyTextureOffsetInterpolator m_ScreenOffsetInterpolator;
 
     [SerializeField] FyEvent m_TriggerOnFinished;
 
@@ -24,11 +24,7 @@ public class TactileToPuzzle : MonoBehaviour
 
     private void Start()
     {
-        bool isAssetAlreadySet = true;
-        if (isAssetAlreadySet)
-        {
-            DoBasicSetup();
-        }
+        DoBasicSetup();
     }
 
     /// <summary>
@@ -85,9 +81,9 @@ public class TactileToPuzzle : MonoBehaviour
 
     IEnumerator DoScreenRemoval()
     {
-        m_matOffsetText = m_ScreenRoot.m_Value.GetComponent<FyTextureOffsetInterpolator>();
+        m_ScreenOffsetInterpolator = m_ScreenRoot.m_Value.GetComponent<FyTextureOffsetInterpolator>();
         m_DissolveSound.Play();
-        yield return StartCoroutine(m_matOffsetText.InterpolateCoroutine(false));
+        yield return StartCoroutine(m_ScreenOffsetInterpolator.InterpolateCoroutine(false));
         m_ScreenRoot.m_Value.SetActive(false);
         yield return 0;
     }
