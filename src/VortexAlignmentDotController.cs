@@ -15,17 +15,17 @@ public class VortexAlignmentDotController : MonoBehaviour
     /// </summary>
     private void Awake()
     {
-        VortexAlignmentDot[] t_AllCells = GetComponentsInChildren<VortexAlignmentDot>();
+        VortexAlignmentDot[] t_AllDots = GetComponentsInChildren<VortexAlignmentDot>();
 
-        for (int i = 0; i < t_AllCells.Length; i++)
+        for (int i = 0; i < t_AllDots.Length; i++)
         {
-            if (t_AllCells[i].DotType == VortexAlignmentDot.EDotType.RED)
+            if (t_AllDots[i].DotType == VortexAlignmentDot.EDotType.RED)
             {
-                m_RedDots.Add(t_AllCells[i]);
+                m_RedDots.Add(t_AllDots[i]);
             }
-            else if (t_AllCells[i].DotType == VortexAlignmentDot.EDotType.BLUE)
+            else if (t_AllDots[i].DotType == VortexAlignmentDot.EDotType.BLUE)
             {
-                m_BlueDots.Add(t_AllCells[i]);
+                m_BlueDots.Add(t_AllDots[i]);
             }
         }
     }
