@@ -31,24 +31,24 @@ public class UIEchoEffect : MonoBehaviour
 
 	IEnumerator DoEffect()
 	{
-		float fProgress = 0.0f;
+		float fElapsed = 0.0f;
 
 		Color cCurrent = m_OriginalColor;
 		cCurrent.a = 1.0f;
 
 		Vector3 vScale = Vector3.one;
 
-		while (fProgress < m_EffectTime)
+		while (fElapsed < m_EffectTime)
 		{
-			fProgress += Time.deltaTime;
-			float fTimeScale = Mathf.Lerp(0.0f, 1.0f, fProgress / m_EffectTime);
+			fElapsed += Time.deltaTime;
+			float fT = Mathf.Lerp(0.0f, 1.0f, fElapsed / m_EffectTime);
 
 			// A curve value of 0 gives scale 1; a value of 1 with mult 1.5 gives 2.5.
-			vScale = Vector3.one + ( Vector3.one * m_ScaleCurve.Evaluate(fTimeScale) * m_ScaleMult );
+			vScale = Vector3.one + ( Vector3.one * m_ScaleCurve.Evaluate(fT) * m_ScaleMult );
 
 			m_Transform.localScale = vScale;
 
-			cCurrent.a = 1.0f - m_AlphaCurve.Evaluate(fTimeScale);
+			cCurrent.a = 1.0f - m_AlphaCurve.Evaluate(fT);
 			m_Image.color = cCurrent;
 
 			yield return null;
