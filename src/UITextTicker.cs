@@ -84,16 +84,16 @@ public class UITextTicker : MonoBehaviour, IFyLocalize
 		// Snapshot, so text set while ticking only takes effect on the next Begin.
 		string sText = string.Copy(m_ReferenceText);
 		float fTimeBetweenCharacters = 1f / m_CharactersPerSecond.Get();
-		float iCurrentChar = -1;
+		float fCurrentChar = -1;
 		int nDisplayedChars = -1;
 
 		while (sText.Length > nDisplayedChars)
 		{
 			// Characters are counted in fractions; at 20 per second and 60 fps, each frame adds
 			// about 0.33.
-			iCurrentChar += Time.deltaTime / fTimeBetweenCharacters;
+			fCurrentChar += Time.deltaTime / fTimeBetweenCharacters;
 
-			int iDiff = (int)iCurrentChar - nDisplayedChars;
+			int iDiff = (int)fCurrentChar - nDisplayedChars;
 			for (int a = 0; a < iDiff; a++)
 			{
 				nDisplayedChars++;
@@ -108,7 +108,7 @@ public class UITextTicker : MonoBehaviour, IFyLocalize
 			}
 
 			// Resync to the whole count; once it reaches the text length, the loop ends.
-			nDisplayedChars = (int)iCurrentChar;
+			nDisplayedChars = (int)fCurrentChar;
 
 			// Plays once per frame, not per character, and stays silent while the last shown
 			// character is a space.
