@@ -66,11 +66,11 @@ public struct FyAudioParameterInstance
         }
 
         // Normalises into 0..1 over the range; with range 0..10 a source of 4 gives 0.4.
-        float latestVal = Mathf.Clamp01(Mathf.InverseLerp( m_AudioParameter.m_Range.x, m_AudioParameter.m_Range.y, val));
+        float targetVal = Mathf.Clamp01(Mathf.InverseLerp( m_AudioParameter.m_Range.x, m_AudioParameter.m_Range.y, val));
 
         // Moves towards the target by rate times frame time; at rate 20 and 1/60 s about one third
         // of the gap each frame.
-        m_LatestValue = m_Dampening == 0 ? latestVal : Mathf.Lerp(Value, latestVal, m_Dampening * Time.deltaTime);
+        m_LatestValue = m_Dampening == 0 ? targetVal : Mathf.Lerp(Value, targetVal, m_Dampening * Time.deltaTime);
 
     }
 }
