@@ -94,8 +94,8 @@ public class UILevelReel : MonoBehaviour, IFyEventListener
 			{
 				// A frame at the centre gets falloff input 0, and one m_FurthestDistance or more
 				// away gets 1.
-				float lerp = Mathf.Lerp( 0.0f, 1.0f, Mathf.Abs( m_Root.anchoredPosition.x + trans.anchoredPosition.x ) / m_FurthestDistance );
-				float size = m_SizeFalloff.Evaluate( lerp );
+				float distanceRatio = Mathf.Lerp( 0.0f, 1.0f, Mathf.Abs( m_Root.anchoredPosition.x + trans.anchoredPosition.x ) / m_FurthestDistance );
+				float size = m_SizeFalloff.Evaluate( distanceRatio );
 
 				trans.localScale = Vector3.one * size;
 			}
