@@ -91,8 +91,7 @@ public class UICollectiblesTab : MonoBehaviour
 
 		foreach (RectTransform segmentTransform in m_SegmentTransforms)
 		{
-			float fSegmentHeight = 0f;
-			fSegmentHeight += segmentTransform.GetComponentInChildren<LayoutGroup>().GetComponent<RectTransform>().sizeDelta.y;
+			float fSegmentHeight = segmentTransform.GetComponentInChildren<LayoutGroup>().GetComponent<RectTransform>().sizeDelta.y;
 			segmentTransform.sizeDelta = new Vector2(segmentTransform.sizeDelta.x, fSegmentHeight);
 			segmentTransform.anchoredPosition = new Vector2(segmentTransform.anchoredPosition.x, -fHeight - m_SegmentSpacing);
 			fHeight += fSegmentHeight + 32;
@@ -140,15 +139,15 @@ public class UICollectiblesTab : MonoBehaviour
 			fT = Mathf.Clamp(fT + Time.deltaTime, 0, fTotalTime);
 			for (int i = 0; i < m_SegmentTransforms.Length; ++i)
 			{
-				// 0.3f and f here are just for cosmetic effect while also making group spawn -after- entirety of element group.
+				// 0.3f and fProgress here are just for cosmetic effect while also making group spawn -after- entirety of element group.
 
 				float fDelay = i * m_EntryTimePerGroup * 0.3f;
 				// Before its delay the input is negative and Lerp clamps it to 0, so a segment
 				// waits hidden at the outer position.
-				float f = m_EntryCurve.Evaluate(Mathf.Lerp(0, 1, (fT - fDelay) / m_EntryTimePerGroup));
+				float fProgress = m_EntryCurve.Evaluate(Mathf.Lerp(0, 1, (fT - fDelay) / m_EntryTimePerGroup));
 
-				m_SegmentTransforms[i].anchoredPosition = new Vector2(Mathf.Lerp(fOuterPosition, 0, f), m_SegmentTransforms[i].anchoredPosition.y);
-				m_SegmentGroups[i].alpha = f;
+				m_SegmentTransforms[i].anchoredPosition = new Vector2(Mathf.Lerp(fOuterPosition, 0, fProgress), m_SegmentTransforms[i].anchoredPosition.y);
+				m_SegmentGroups[i].alpha = fProgress;
 			}
 
 			// Each frame is waited for at end of frame, after layout.
