@@ -38,7 +38,7 @@ public class UICollectibleOverlay : MonoBehaviour, IFyEventListener
 		m_OnMediaStopped.Deregister( this );
 	}
 	
-	void OnCollectiblePlayed( Collectible collectible, FyStringKeyValueAsset name, int index, float duration )
+	void OnCollectiblePlayed( Collectible collectible, FyStringKeyValueAsset collectibleName, int index, float duration )
 	{
 		// The index arrives zero-based and is shown one-based, padded to two digits: 0 becomes
 		// "01", 11 stays "11".
@@ -50,7 +50,7 @@ public class UICollectibleOverlay : MonoBehaviour, IFyEventListener
 
 		m_Canvas.gameObject.SetActive( true );
 		m_DurationRoutine =StartCoroutine( DurationBar( duration ) );
-		m_LevelName.SetLocalizationKey( name );
+		m_LevelName.SetLocalizationKey( collectibleName );
 		m_IndexText.text = index < 10 ? "0" + index : index.ToString();
 	}
 
