@@ -24,7 +24,7 @@ public class J42_FlowerFlipperTests : GameTest, System.IDisposable
 	static Vector3 At(int column) { return new Vector3(2f * column, 0f, 5f); }
 
 	/// <summary>A highlight sequence as the scene holds it: retargeted by the puzzle at each tile.</summary>
-	static FySequence Highlight()
+	internal static FySequence Highlight()
 	{
 		var go = new GameObject("Highlight");
 		go.SetActive(false);

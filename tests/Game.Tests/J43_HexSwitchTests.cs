@@ -50,18 +50,6 @@ public class J43_HexSwitchTests : GameTest, System.IDisposable
 		return points;
 	}
 
-	static FySequence Highlight()
-	{
-		var go = new GameObject("Highlight");
-		go.SetActive(false);
-		var sequence = go.AddComponent<FySequence>();
-		var entry = new FySequence.Entry { m_Action = FySequence.Action.ENABLE };
-		entry.m_Object.SetToValue(go);
-		sequence.m_Entries = new[] { entry };
-		go.SetActive(true);
-		return sequence;
-	}
-
 	/// <summary>Slots at the given axial coordinates, each holding a pressable tile open at the given edges (null: the tile's own flags); light enters the first slot at SIXTH and must leave the third at THIRD.</summary>
 	HexSwitchPuzzle Grid(HexSwitchPuzzle.TileSwapMethod method, params (Vector2Int axial, int[] open)[] cells)
 	{
@@ -95,9 +83,9 @@ public class J43_HexSwitchTests : GameTest, System.IDisposable
 		}
 		var puzzle = root.AddComponent<HexSwitchPuzzle>();
 		puzzle.m_PuzzleAsset = m_Asset;
-		BootScene.Set(puzzle, "m_SelectionHighlightSequence", Highlight());
-		BootScene.Set(puzzle, "m_OptionHighlightSequence", Highlight());
-		BootScene.Set(puzzle, "m_DeselectSequence", Highlight());
+		BootScene.Set(puzzle, "m_SelectionHighlightSequence", J42_FlowerFlipperTests.Highlight());
+		BootScene.Set(puzzle, "m_OptionHighlightSequence", J42_FlowerFlipperTests.Highlight());
+		BootScene.Set(puzzle, "m_DeselectSequence", J42_FlowerFlipperTests.Highlight());
 		BootScene.Set(puzzle, "m_StartLaserObject", m_StartLaser);
 		BootScene.Set(puzzle, "m_EndLaserObject", m_EndLaser);
 		BootScene.Set(puzzle, "m_TileSwapMethod", method);
