@@ -49,10 +49,9 @@ public class FyColorModifier : FyMaterialPropertyModifier<Color>
 		{
 			m_VertexColor = m_InitialColor;
 			m_Mesh = m_MeshFilter.mesh;
-			m_Mesh.vertices = m_MeshFilter.sharedMesh.vertices;
 
-			// m_Mesh is a copy of the source mesh; if it has no colors, the white
-			// mask is used.
+			// m_Mesh is the filter's own copy of the source mesh, already the one drawn; if it has
+			// no colors, the white mask is used.
 			if (m_Mesh.colors.Length == 0)
 			{
 				m_Mesh.colors = GetColorArray(m_VertexColor);
@@ -66,7 +65,6 @@ public class FyColorModifier : FyMaterialPropertyModifier<Color>
 			}
 
 			m_Mesh.MarkDynamic();
-			m_MeshFilter.sharedMesh = m_Mesh;
 			SetPropertyValue(m_InitialColor);
 		}
 		else
