@@ -469,13 +469,13 @@ public class PzLevelSerializationAsset : ScriptableObject, IFySerializable
         continue;
       }
 
-      bool occupiedState = m_ItemHoldersOccupied[ itemHolder.GUID ];
+      // A saved item that is no longer available is skipped, as in the inventory loop, and the
+      // holder restores empty.
+      bool occupiedState = m_ItemHoldersOccupied[ itemHolder.GUID ] && items.ContainsKey( m_ItemHolderItems[ itemHolder.GUID ] );
       itemHolder.m_Occupied.Set( occupiedState, false, this );
       if( occupiedState )
       {
         string itemGUID = m_ItemHolderItems[ itemHolder.GUID ];
-        // Here a missing item GUID throws; unlike the inventory loop, there is no ContainsKey
-        // check.
         var itemHolderItem = items[ itemGUID ];
         itemHolder.ResumeWithItem( itemHolderItem );
       }
@@ -518,21 +518,21 @@ public class PzLevelSerializationAsset : ScriptableObject, IFySerializable
     {
       var holderAsset = (PzItemHolder)itemHolderObj;
 
-      var occupiedAsset = holderAsset.m_Occupied;
       var holderItem = holderAsset.m_CurrentItem;
+      // A holder flagged occupied with no current item is saved empty, since it has no item to
+      // save.
+      bool occupied = holderAsset.m_Occupied.m_Value && holderItem != null;
 
       if( !m_ItemHoldersOccupied.ContainsKey( holderAsset.GUID ) )
       {
-        m_ItemHoldersOccupied.Add( holderAsset.GUID, occupiedAsset.m_Value );
+        m_ItemHoldersOccupied.Add( holderAsset.GUID, occupied );
       }
       else
       {
-        m_ItemHoldersOccupied[ holderAsset.GUID ] = occupiedAsset.m_Value;
+        m_ItemHoldersOccupied[ holderAsset.GUID ] = occupied;
       }
 
-      // An occupied holder with no current item gets no item entry, yet is saved as occupied.
-      // Serialize's lookup would then throw for it.
-      if( occupiedAsset.m_Value && holderItem != null )
+      if( occupied )
       {
         if( !m_ItemHolderItems.ContainsKey( holderAsset.GUID ) )
         {

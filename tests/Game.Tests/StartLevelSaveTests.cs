@@ -237,4 +237,27 @@ public class StartLevelSaveTests : GameTest
 		next.Boot.GameSerialization.ClearData();
 		Assert.False(File.Exists(Path.Combine(Application.persistentDataPath, "save.json")));
 	}
+
+	[Fact]
+	public void J04_HolderItemNoLongerAvailable_LoadsEmpty_AndAFlagWithoutItemSavesEmpty()
+	{
+		Level first = Build();
+		Assert.True(StartLevel(first.Boot));
+		first.Holder.Deliver(first.Key);
+		first.Boot.SaveEvent.Invoke();
+		EngineDriver.Reset();
+
+		Level next = Build();
+		next.Boot.IntroSerialization.m_AvailableItems.m_Value = new Object[0];
+		Assert.True(StartLevel(next.Boot));
+		Assert.Null(next.Holder.CurrentItem);
+		Assert.False(next.Holder.m_Occupied.Get());
+
+		next.Holder.m_Occupied.Set(true);
+		next.Boot.SaveEvent.Invoke();
+		EngineDriver.Reset();
+		Level last = Build();
+		Assert.True(StartLevel(last.Boot));
+		Assert.False(last.Holder.m_Occupied.Get());
+	}
 }
