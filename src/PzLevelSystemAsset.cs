@@ -206,11 +206,10 @@ public class PzLevelSystemAsset : ScriptableObject, IFyEventListener
             }
         }
 
-        // Each call adds one reference per scene, even for a definition that is already loaded.
-        TrackNestedSceneData(hDefinition);
-
+        // A definition adds one reference per scene, so one that is already loaded adds none.
         if (!m_aDefinitions.Contains(hDefinition))
         {
+            TrackNestedSceneData(hDefinition);
             m_aDefinitions.Add(hDefinition);
         }
 
@@ -247,9 +246,10 @@ public class PzLevelSystemAsset : ScriptableObject, IFyEventListener
         m_aDefinitions.Clear();
         m_aSceneData.Clear();
         m_aSceneDataToRemove.Clear();
+        m_nScenesLoading = m_nScenesUnloading = 0;
 
         // Tracking is cleared before scene 0 is loaded alone, since that replaces every open
-        // scene.
+        // scene, including those still loading or unloading.
         SceneManager.LoadScene(0);
     }
 

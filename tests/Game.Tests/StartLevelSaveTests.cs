@@ -116,6 +116,40 @@ public class StartLevelSaveTests : GameTest
 		Assert.Equal(1, SceneManager.sceneCount);
 	}
 
+	[Fact]
+	public void J03_LoadingALoadedLevelAgain_OneUnloadStillUnloadsIt_AndAResetMidUnloadLetsTheNextLoadEnd()
+	{
+		BootScene boot = BootScene.Create();
+		PzLevelSystemAsset system = boot.LevelSystem;
+		int ended = 0;
+		boot.LoadingEnded.Register(new BootScene.Listener(() => ended++));
+		EngineDriver.Step();
+
+		system.LoadDefinition(boot.IntroLevel, false);
+		Assert.True(EngineDriver.RunUntil(() => ended == 1));
+		system.LoadDefinition(boot.IntroLevel, false);
+		system.UnloadDefinition(boot.IntroLevel);
+		Assert.True(EngineDriver.RunUntil(() => ended == 2));
+		Assert.False(Loaded("Intro-Main") || Loaded("Intro-Art"));
+
+		system.LoadDefinition(boot.IntroLevel, false);
+		Assert.True(EngineDriver.RunUntil(() => ended == 3));
+		system.UnloadDefinition(boot.IntroLevel);
+		EngineDriver.Step();
+		Assert.True(system.IsUnloading);
+		system.ResetGame();
+		// The boot scene loads again with its own level controller.
+		var go = new GameObject("LevelController");
+		go.SetActive(false);
+		var controller = go.AddComponent<PzLevelController>();
+		controller.m_System = system;
+		controller.m_GameReadyEvent = boot.GameReadyEvent;
+		go.SetActive(true);
+		system.LoadDefinition(boot.IntroLevel, false);
+		Assert.True(EngineDriver.RunUntil(() => ended == 4));
+		Assert.True(Loaded("Intro-Main") && Loaded("Intro-Art"));
+	}
+
 	class Level
 	{
 		public BootScene Boot;
