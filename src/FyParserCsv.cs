@@ -144,10 +144,10 @@ public class FyParserCsv : IEnumerable, IEnumerator
         // Any delimiter other than a separator, or the end of text, ends the row. A separator
         // means more fields follow.
         bLastTokenInRow = (nIndex >= sText.Length || sText[nIndex] != c_cSeperator);
-        // Steps past the delimiter and skips following whitespace, including a following line
-        // break.
+        // Steps past the delimiter and skips following whitespace. A line break is skipped only
+        // after a row's end; after a separator it ends the row's last, empty field.
         ++nIndex;
-        while(nIndex < sText.Length && char.IsWhiteSpace(sText[nIndex]))
+        while(nIndex < sText.Length && char.IsWhiteSpace(sText[nIndex]) && (bLastTokenInRow || (sText[nIndex] != '\r' && sText[nIndex] != '\n')))
         {
             ++nIndex;
         }

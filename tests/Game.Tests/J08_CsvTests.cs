@@ -34,6 +34,7 @@ public class J08_CsvTests : GameTest
 	{
 		Assert.Equal(new[] { "0,0:a", "0,1:", "0,2:b" }, Csv("a,\"\",b"));
 		Assert.Equal(new[] { "0,0:a" }, Csv("a,\"b"));
+		Assert.Equal(new[] { "0,0:a", "0,1:", "1,0:b", "1,1:c" }, Csv("a, \r\nb,c"));
 	}
 
 	[Fact]
