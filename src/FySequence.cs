@@ -119,6 +119,7 @@ public class FySequence : MonoBehaviour, IFyInvoke, IFyEditorHierarchyMessage
 	public Entry[] m_Entries;
 
 	private bool m_Playing = false;
+	private Coroutine m_Run;
 	private float m_PlaybackTime;
 	/// <summary>
 	/// Starts at 1 so a fresh entry's m_Reference of 0 never counts as finished in the current
@@ -141,7 +142,11 @@ public class FySequence : MonoBehaviour, IFyInvoke, IFyEditorHierarchyMessage
 		{
 			m_Playing = true;
 
-			StartCoroutine(RunSequence());
+			// A run stopped earlier in this frame has not ended yet, so it is stopped here rather
+			// than left running alongside the new one.
+			if (m_Run != null)
+				StopCoroutine(m_Run);
+			m_Run = StartCoroutine(RunSequence());
 		}
 	}
 

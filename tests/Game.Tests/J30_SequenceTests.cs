@@ -113,6 +113,23 @@ public class J30_SequenceTests : GameTest
 	}
 
 	[Fact]
+	public void J30_Sequence_StopThenReplayInOneFrame_AdvancesOnceAFrame()
+	{
+		var box = new GameObject("Box");
+		var move = Entry(A.MOVE, box, 1);
+		move.m_ValueType = FySequence.ValueType.RANGE;
+		move.m_TargetValue = new Vector3(0, 2, 0);
+		var sequence = Sequence(move);
+
+		sequence.Play();
+		EngineDriver.Step(0.5f);
+		sequence.Stop();
+		sequence.Replay();
+		EngineDriver.Step(0.25f);
+		Near(0.5f, box.transform.localPosition.y);
+	}
+
+	[Fact]
 	public void J30_Sequence_SpeedOfARotateVariableOrColourRange_IsMeasuredOnItsOwnValues()
 	{
 		var box = new GameObject("Box");
