@@ -182,18 +182,16 @@ public class PzItemCursor : MonoBehaviour, IFyEventListener
 
     private void OnHoverHolder()
     {
-        // The holder is chosen and validated once on entering; moving straight onto another holder
-        // keeps the first until the ray leaves all holders.
-        if(!m_AlignedToHolder)
+        // The holder is chosen and validated on entering it, also when moving straight onto
+        // another holder.
+        PzItemHolder hHolder = m_ItemHit.transform.GetComponent<PzItemHolder>();
+        if(!m_AlignedToHolder || hHolder != m_TargetHolder)
         {
             m_AlignedToHolder = true;
             // Throws if an object on the holder layer has no PzItemHolder.
-            m_TargetHolder = m_ItemHit.transform.GetComponent<PzItemHolder>();
+            m_TargetHolder = hHolder;
             Debug.Log("Hovering over Item Holder '" + m_TargetHolder.name + "'.");
-            if(m_TargetHolder.ValidateItem(SelectedItem))
-            {
-                m_HolderValid = true;
-            }
+            m_HolderValid = m_TargetHolder.ValidateItem(SelectedItem);
         }
     }
 

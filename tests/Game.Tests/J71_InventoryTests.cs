@@ -189,6 +189,23 @@ public class J71_InventoryTests : GameTest
 	}
 
 	[Fact]
+	public void J71_Cursor_DraggedStraightFromOneHolderOntoTheNext_DeliversToTheOneUnderThePointer()
+	{
+		InventoryUI();
+		Cursor();
+		PzItemHolder shelf = Holder("Shelf", ShelfAt, null, m_Gem), box = Holder("Box", BoxAt, null, m_Gem);
+		m_Inventory.AddItem(m_Gem);
+		EngineDriver.Step();
+		m_Rig.MouseDown(SlotAt(0));
+		EngineDriver.Step(70, 1f / 60f);
+		m_Rig.MouseMove(ShelfAt);
+		m_Rig.MouseMove(BoxAt);
+		m_Rig.MouseUp();
+		Assert.Same(m_Gem, box.CurrentItem);
+		Assert.Null(shelf.CurrentItem);
+	}
+
+	[Fact]
 	public void J71_InventoryUI_ShowsTheItemsHeldBeforeItLoads()
 	{
 		m_Inventory.AddItem(m_Key);
