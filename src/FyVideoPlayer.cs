@@ -246,8 +246,8 @@ public class FyVideoPlayer : MonoBehaviour, IFyInvoke
 		m_VideoClip = Resources.Load<VideoClip>(sVideoResource);
 		m_Subtitles = Resources.Load<FySubtitlesAsset>(sSubtitleResource);
 
-		// Only the clip is swapped here. A player configured for url playback keeps its url
-		// source.
+		// The player is switched to clip playback, whatever source it had.
+		m_hVideoPlayer.source = VideoSource.VideoClip;
 		m_hVideoPlayer.clip = m_VideoClip;
 	}
 
@@ -365,7 +365,8 @@ public class FyVideoPlayer : MonoBehaviour, IFyInvoke
 	 */
 	public void SetAssets (string streamingVideoPath, FySubtitlesAsset subtitlesAsset)
 	{
-		// Only the url is set here; the source mode stays as it was configured in the inspector.
+		// The player is switched to url playback, whatever source the inspector configured.
+		m_hVideoPlayer.source = VideoSource.Url;
 		m_hVideoPlayer.url = GetStreamingAssetURL (streamingVideoPath);
 		m_Subtitles = subtitlesAsset;
 	}

@@ -160,6 +160,24 @@ public class J75_MediaPlaybackTests : GameTest
 	}
 
 	[Fact]
+	public void J75_VideoPlayer_SetAssetsPlaysItsUrl_AndLoadItsClip_WhateverTheSourceWas()
+	{
+		VideoPlayer.urlClips["late.mp4"] = new VideoClip("late.mp4", 1);
+		var video = new GameObject("LateVideo").AddComponent<FyVideoPlayer>();
+		video.SetAssets("late.mp4", null);
+		video.Play();
+		StepFor(0.2f);
+		Assert.True(video.IsPlaying);
+
+		video.Stop();
+		Resources.table["Clips/Intro"] = new VideoClip("intro", 3);
+		video.Load("Clips/Intro", "Clips/IntroSubtitles");
+		video.Play();
+		StepFor(0.2f);
+		Assert.Equal(3f, video.Duration, 3);
+	}
+
+	[Fact]
 	public void J75_SubtitlesAssetWithNoEntries_ShowsNothingAndDoesNotThrow()
 	{
 		FySubtitlesAsset empty = Subtitles();
