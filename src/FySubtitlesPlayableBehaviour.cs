@@ -26,14 +26,14 @@ public class FySubtitlesPlayableBehaviour : PlayableBehaviour
         // The track binds a Transform, which is passed on so the subtitle can be placed at that
         // origin.
         m_Origin = playerData as Transform;
-        // The single subtitle is set only once per play. After that, every later frame falls
-        // through to the timed path.
+        // The single subtitle is set only once per play; only a clip using the parsed asset
+        // follows the timed path.
         if (!m_UseSRT && !m_HasShown)
         {
             SetSingleSubtitle();
             m_HasShown = true;
         }
-        else
+        else if (m_UseSRT)
         {
             UpdateSRTTrack();
         }
@@ -58,8 +58,10 @@ public class FySubtitlesPlayableBehaviour : PlayableBehaviour
 
     public override void OnBehaviourPause(Playable playable, FrameData data)
     {
-        // Pausing or leaving the clip always removes whatever subtitle is showing.
+        // Pausing or leaving the clip always removes whatever subtitle is showing, so the cached
+        // entry is forgotten too and is set again when playback comes back to it.
         ClearSubtitle();
+        m_CurrentSubEntry = null;
     }
 
     void SetSingleSubtitle()

@@ -177,4 +177,29 @@ public class J76_CutsceneTests : GameTest
 		EngineDriver.Step(2, Dt);
 		Assert.Equal("Hello", m_Text.text);
 	}
+
+	[Fact]
+	public void J76_Subtitles_AFixedKeyStaysBesideTimedEntries_AndATimedEntryComesBackWhenItsClipIsEnteredAgain()
+	{
+		var timed = Asset<FySubtitlesAsset>();
+		timed.m_Entries = new[] { new FySubtitlesAsset.Entry(0, 2, "Timed") { m_KeyValueAsset = Line("Timed") } };
+		var timeline = Timeline(2);
+		var track = timeline.CreateTrack<FySubtitlesPlayableTrack>("Subtitles");
+		var fixedKey = Clip<FySubtitlesPlayableClip>(track, 0, 1).m_Behaviour;
+		(fixedKey.m_SubtitleKey, fixedKey.m_ParsedSRTSubtitle) = (Line("Fixed"), timed);
+		Clip<FySubtitlesPlayableClip>(track, 1, 1).m_Behaviour.m_ParsedSRTSubtitle = timed;
+		var director = new GameObject("Director").AddComponent<PlayableDirector>();
+		director.SetGenericBinding(track, director.transform);
+		director.extrapolationMode = DirectorWrapMode.Loop;
+
+		director.Play(timeline);
+		EngineDriver.Step(3, 0.25f);
+		Assert.Equal("Fixed", m_Text.text);
+		EngineDriver.Step(2, 0.25f);
+		Assert.Equal("Timed", m_Text.text);
+		EngineDriver.Step(4, 0.25f);            // looped back into the fixed key
+		Assert.Equal("Fixed", m_Text.text);
+		EngineDriver.Step(4, 0.25f);
+		Assert.Equal("Timed", m_Text.text);
+	}
 }
