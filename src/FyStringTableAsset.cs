@@ -31,8 +31,9 @@ public class FyStringTableAsset : ScriptableObject
     public int GetEntry(string sCategory, string sId)
     {
         int nEntry;
-        // Key layout: the category hash in the upper 32 bits plus the id hash, matching SetEntry.
-        ulong nKey = ((ulong)sCategory.GetHashCode() << 32) + (ulong)sId.GetHashCode();
+        // Key layout: the category hash in the upper 32 bits plus the id hash, taken unsigned so
+        // a negative one leaves the upper bits alone, matching SetEntry.
+        ulong nKey = ((ulong)(uint)sCategory.GetHashCode() << 32) + (uint)sId.GetHashCode();
 
         BuildMap();
         // Returns -1 when the pair is absent.
@@ -58,7 +59,7 @@ public class FyStringTableAsset : ScriptableObject
             m_bMapInitialized = false;
         }
 
-        m_Entries[nEntry].m_Key = ((ulong)sCategory.GetHashCode() << 32) + (ulong)sId.GetHashCode();
+        m_Entries[nEntry].m_Key = ((ulong)(uint)sCategory.GetHashCode() << 32) + (uint)sId.GetHashCode();
         m_Entries[nEntry].m_Value = sValue;
         m_Entries[nEntry].m_Parameters = CountParameters(sValue);
     }

@@ -1,11 +1,12 @@
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 using Xunit;
 
 public class J07_StringTableTests : GameTest
 {
 	/// <summary>The key SetEntry gives a category / id pair: the category hash shifted up, plus the id hash.</summary>
-	static ulong Key(string category, string id) { return ((ulong)category.GetHashCode() << 32) + (ulong)id.GetHashCode(); }
+	static ulong Key(string category, string id) { return ((ulong)(uint)category.GetHashCode() << 32) + (uint)id.GetHashCode(); }
 
 	[Fact]
 	public void J07_SetEntry_FindsEntriesByCategoryAndIdWithTheirParameterCounts()
@@ -40,6 +41,14 @@ public class J07_StringTableTests : GameTest
 		table.ModifyEntryKeys(Key("menu", "begin"), 0ul, ~0ul);
 		Assert.Equal(new[] { "Quit" }, System.Array.ConvertAll(table.m_Entries, e => e.m_Value));
 		Assert.Equal(0, table.GetEntry("menu", "quit"));
+
+		// A category rename masks the upper half, and reaches ids whose hash is negative too.
+		string line = Enumerable.Range(0, 64).Select(i => "line" + i).First(id => id.GetHashCode() < 0);
+		table.SetEntry("menu", line, "Line");
+		const ulong category = 0xFFFFFFFF00000000ul;
+		table.ModifyEntryKeys(Key("menu", "") & category, Key("hud", "") & category, category);
+		Assert.Equal(0, table.GetEntry("hud", "quit"));
+		Assert.Equal(1, table.GetEntry("hud", line));
 	}
 
 	[Fact]
