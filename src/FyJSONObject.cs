@@ -561,11 +561,11 @@ public sealed class FyJSONObject : IEnumerable
     {
         get
         {
-            // Unlike the string and int indexers, this getter does no bounds or key check.
+            // Like the string and int indexers, a missing key or index gives null.
             if (key.IsString)
-                return ObjectValue[key];
+                return this[key.StringValue];
             if (key.IsInteger)
-                return ArrayValue[key];
+                return this[key.IntegerValue];
             return null;
         }
         set

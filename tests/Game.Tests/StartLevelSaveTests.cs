@@ -273,6 +273,14 @@ public class StartLevelSaveTests : GameTest
 	}
 
 	[Fact]
+	public void J04_JSONTraverse_AMissingKeyOrIndexLeavesThePositionWhereItWas()
+	{
+		FyJSONObject json = FyJSONObject.Deserialize("{\"Levels\": {\"Intro\": [1, 2]}}");
+		Assert.Equal(2, (int)json.Traverse("Levels", "Missing", "Intro", 5, 1));
+		Assert.Null(json.Traverse("Missing"));
+	}
+
+	[Fact]
 	public void J04_HolderItemNoLongerAvailable_LoadsEmpty_AndAFlagWithoutItemSavesEmpty()
 	{
 		Level first = Build();
