@@ -101,9 +101,9 @@ public class FyInteractionPinchZoom : FyInteraction
 
         if (hEvent.m_eState == FyInputController.InputState.BEGAN)
         {
-            // Once two inputs are tracked, or a third begins, the new input is refused. The
-            // counter is still incremented for a third input, so its own end event keeps the count
-            // balanced.
+            // Once two inputs are tracked, or a third begins, the new input is refused. While two
+            // are tracked it is not counted, and the CANCEL drops it from this interaction, so its
+            // end event never reaches here.
             if (m_bInitialized || ++m_nUniqueInputs > 2)
             {
                 m_Released.Invoke(this);
